@@ -1,0 +1,9 @@
+/// <summary>
+/// Kinds of purchasable item reported to the InMobi service.
+/// </summary>
+public enum IMItemType
+{
+	CONSUMABLE,
+	DURABLE,
+	PERSONALIZATION
+}

@@ -1,0 +1,18 @@
+namespace CardDefense
+{
+    /// <summary>
+    /// 特殊开关信息
+    /// </summary>
+    [ProtoBuf.ProtoChildMember(133)]
+    [ProtoBuf.ProtoContract]
+    public class SpecialSwitchProto : DataProto
+    {
+        /// <summary>
+        /// Switches are identified by this name string.
+        /// </summary>
+        [ProtoBuf.ProtoMember(1)]
+        public string name;
+        [ProtoBuf.ProtoMember(2)]
+        public bool isOpen;
+    }
+}
