@@ -173,7 +173,7 @@ namespace AlbeRex
 			return null;
 		}
 
-		public static Type FindBaseType(Type mainType, ContainAlignment alignment, string matchName)
+		public static Type FindBaseType(this Type mainType, ContainAlignment alignment, string matchName)
 		{
 			if (mainType != null && !string.IsNullOrEmpty(matchName)) {
 

@@ -8,12 +8,16 @@ namespace CardDefense
         public enum Result : int
         {
             None = 0,
-            Success = 1,
+            // The serializer leaves success (wire 0) off and reads an absent field as 0, so success is 0.
+            Success = 0,
             Fail = 2,
+            SUCCESS = Success, Ok = Success, success = Success, Sucess = Success, Result_Success = Success,
+            Failed = 1, GENERIC_ERROR = Failed,
+            Goback = Fail, FAIL_EXCEPTION = Fail,
         }
 
         /// <summary>
-        /// None is 0, which is also the value when the field is absent from the payload.
+        /// None and Success are 0, which is also the value when the field is absent from the payload.
         /// </summary>
         [ProtoMember(1)]
         public Result CurrentResult;

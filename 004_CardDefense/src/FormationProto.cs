@@ -246,7 +246,7 @@ namespace CardDefense
             if (order <= 0)
                 order = 1;
             // For example, group Two and order 3 give "positionTwo3RefId".
-            string fieldName = string.Format("position{0}{1}RefId", group.ToString(), order);
+            string fieldName = string.Format("position{0}{1}RefId", GroupName(group), order);
             return FieldUtils.FindField(GetType(), f => f.Name.Equals(fieldName));
         }
 
@@ -254,8 +254,14 @@ namespace CardDefense
         {
             if (group == FormationGroup.None)
                 return null;
-            string fieldName = string.Format("master{0}RefId", group.ToString());
+            string fieldName = string.Format("master{0}RefId", GroupName(group));
             return FieldUtils.FindField(GetType(), f => f.Name.Equals(fieldName));
+        }
+
+        // Other names share the groups' values, so ToString may not give the field's name.
+        private static string GroupName(FormationGroup group)
+        {
+            return group >= FormationGroup.One && group <= FormationGroup.Six ? new[] { "One", "Two", "Three", "Four", "Five", "Six" }[(int)group - 1] : group.ToString();
         }
 
         /// <summary>

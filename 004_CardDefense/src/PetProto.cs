@@ -11,7 +11,7 @@ namespace CardDefense
     {
 
         /// <summary>
-        /// Values start at 1, so a default of 0 matches no named color.
+        /// Named colours start at 1; 0 is None, the unset colour.
         /// </summary>
         public enum PetColor
         {
@@ -19,7 +19,10 @@ namespace CardDefense
             Black = 2,
             Green = 3,
             Blue = 4,
-            White= 5
+            White= 5,
+            // The serializer's names; None is the unset colour it leaves off.
+            None = 0, Yellow = 6, Purple = 7,
+            WHITE = White, GREEN = Green, BLUE = Blue, PURPLE = Purple, YELLOW = Yellow
         }
 
         /// <summary>
@@ -46,7 +49,11 @@ namespace CardDefense
             /// <summary>
             /// ======死亡
             /// </summary>
-            Dead = 4
+            Dead = 4,
+            // The serializer's names (by wire number) and the game's names for the same stages.
+            Blue = Seed, White = Young, Purple = Big, Black = Ripe, Gold = Dead,
+            REMAKE_TYPE_10 = Seed, ATTACK_CARD = Young, LIFE_CARD = Big, COST_CARD = Ripe, KEY_CARD = Dead,
+            Immature = Seed, Baby = Young, Construct = Young, Adult = Big, Harvest = Ripe, Dying = Dead, Passive = Dead
         }
        
 

@@ -3,7 +3,7 @@ namespace CardDefense
     /// <summary>
     /// 商城记录
     /// </summary>
-    [ProtoBuf.ProtoChildMember(105)]
+    [ProtoChildMember(105)]
     [ProtoBuf.ProtoContract]
     public class ShopCommodityProto : DataProto
     {

@@ -3,7 +3,7 @@ namespace CardDefense
     /// <summary>
     /// 特殊开关信息
     /// </summary>
-    [ProtoBuf.ProtoChildMember(133)]
+    [ProtoChildMember(133)]
     [ProtoBuf.ProtoContract]
     public class SpecialSwitchProto : DataProto
     {

@@ -381,7 +381,7 @@ public sealed partial class ProtoBufSerializer: ProtoBuf.Meta.TypeModel
     /// Dispatches on the key from GetKeyImpl. Each case casts value to the type registered under
     /// that number, so a value of a different type throws InvalidCastException.
     /// </summary>
-    protected internal override void Serialize(int key, object value, ProtoBuf.ProtoWriter dest)
+    protected override void Serialize(int key, object value, ProtoBuf.ProtoWriter dest)
     {
         // There is no default branch. A key outside 0 to 51 writes nothing and raises no error.
         switch (key)
@@ -656,7 +656,7 @@ public sealed partial class ProtoBufSerializer: ProtoBuf.Meta.TypeModel
     /// Reads an instance of the type under key. value is the existing instance to read into, or
     /// null when there is none. A key outside 0 to 51 falls through to return null.
     /// </summary>
-    protected internal override object Deserialize(int key, object value, ProtoBuf.ProtoReader source)
+    protected override object Deserialize(int key, object value, ProtoBuf.ProtoReader source)
     {
         switch (key)
         {

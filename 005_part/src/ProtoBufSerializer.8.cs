@@ -122,52 +122,52 @@ public sealed partial class ProtoBufSerializer : global::ProtoBuf.Meta.TypeModel
             // The header for field 1 with Varint is the single byte (1 << 3) | 0 = 0x08. Field
             // numbers here must match the cases in the QuestProto reader, or stored data lands in
             // the wrong members.
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
             // A negative int32 is sign-extended to 64 bits as a varint. With its header, -1 costs
             // 11 bytes while 1 costs 2.
             global::ProtoBuf.ProtoWriter.WriteInt32(tmp1260, dest);
         }
         int tmp1212 = value.ShowType;
         if ((tmp1212 != 0)) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteInt32(tmp1212, dest);
         }
         int tmp1164 = value.Current;
         if ((tmp1164 != 0)) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteInt32(tmp1164, dest);
         }
         // Each reward flag is written only when true. Absent and false read back the same.
         bool tmp1116 = value.Reward1;
         if (tmp1116) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteBoolean(tmp1116, dest);
         }
         bool tmp1068 = value.Reward2;
         if (tmp1068) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(5, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(5, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteBoolean(tmp1068, dest);
         }
         bool tmp1022 = value.Reward3;
         if (tmp1022) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(6, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(6, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteBoolean(tmp1022, dest);
         }
         bool tmp974 = value.Reward4;
         if (tmp974) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(7, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(7, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteBoolean(tmp974, dest);
         }
         bool tmp1358 = value.fighted;
         if (tmp1358) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(8, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(8, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteBoolean(tmp1358, dest);
         }
         // A resetTimeTick of 0 writes nothing and cannot be told apart from an absent field on
         // read.
         long tmp1306 = value.resetTimeTick;
         if ((tmp1306 != 0L)) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(9, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(9, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteInt64(tmp1306, dest);
         }
     }
@@ -294,7 +294,7 @@ public sealed partial class ProtoBufSerializer : global::ProtoBuf.Meta.TypeModel
         if (((object)(((object)(value))).GetType()) != typeof(global::CardDefense.QuestTreasureProto)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::CardDefense.QuestTreasureProto), ((object)(value)).GetType());
         int tmp121 = value.treasureType;
         if ((tmp121 != 0)) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteInt32(tmp121, dest);
         }
         // A null itemData writes nothing. On read, an absent field 2 leaves itemData as it was.
@@ -313,7 +313,7 @@ public sealed partial class ProtoBufSerializer : global::ProtoBuf.Meta.TypeModel
         }
         int tmp244 = value.index;
         if ((tmp244 != 0)) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteInt32(tmp244, dest);
         }
     }
@@ -387,17 +387,17 @@ public sealed partial class ProtoBufSerializer : global::ProtoBuf.Meta.TypeModel
         if (((object)(((object)(value))).GetType()) != typeof(global::CardDefense.RoadProto)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::CardDefense.RoadProto), ((object)(value)).GetType());
         int tmp568 = value.roadId;
         if ((tmp568 != 0)) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteInt32(tmp568, dest);
         }
         int tmp651 = value.ShowType;
         if ((tmp651 != 0)) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteInt32(tmp651, dest);
         }
         int tmp603 = value.CurrentDoc;
         if ((tmp603 != 0)) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteInt32(tmp603, dest);
         }
     }
@@ -464,34 +464,34 @@ public sealed partial class ProtoBufSerializer : global::ProtoBuf.Meta.TypeModel
         if (((object)(((object)(value))).GetType()) != typeof(global::CardDefense.VipProto)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::CardDefense.VipProto), ((object)(value)).GetType());
         int tmp662 = value.vipLevel;
         if ((tmp662 != 0)) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteInt32(tmp662, dest);
         }
         int tmp725 = value.vipExp;
         if ((tmp725 != 0)) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteInt32(tmp725, dest);
         }
         int tmp818 = value.buyRuneTimes;
         if ((tmp818 != 0)) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteInt32(tmp818, dest);
         }
         // Field 4 is buyGoldTimes and field 3 is buyRuneTimes, even though they are written in
         // this order. The reader must keep the same number-to-member pairing.
         int tmp770 = value.buyGoldTimes;
         if ((tmp770 != 0)) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteInt32(tmp770, dest);
         }
         int tmp911 = value.buyTokenTimes;
         if ((tmp911 != 0)) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(5, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(5, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteInt32(tmp911, dest);
         }
         int tmp863 = value.buyApTimes;
         if ((tmp863 != 0)) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(6, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(6, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteInt32(tmp863, dest);
         }
     }
@@ -586,17 +586,17 @@ public sealed partial class ProtoBufSerializer : global::ProtoBuf.Meta.TypeModel
         // must use ReadInt64 for field 1 to match.
         long tmp912 = value.FriendId;
         if ((tmp912 != 0L)) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteInt64(tmp912, dest);
         }
         int tmp995 = value.FriendRank;
         if ((tmp995 != 0)) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteInt32(tmp995, dest);
         }
         long tmp1047 = value.FriendLastLoginTime;
         if ((tmp1047 != 0L)) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteInt64(tmp1047, dest);
         }
         // A null FriendName writes nothing. A non-null name is written as length-prefixed UTF-8.
@@ -614,7 +614,7 @@ public sealed partial class ProtoBufSerializer : global::ProtoBuf.Meta.TypeModel
         }
         bool tmp1106 = value.IsFriend;
         if (tmp1106) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(6, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(6, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteBoolean(tmp1106, dest);
         }
     }
@@ -721,12 +721,12 @@ public sealed partial class ProtoBufSerializer : global::ProtoBuf.Meta.TypeModel
         // instance default.
         long tmp2182 = value.ownCardId;
         if ((tmp2182 != 0L)) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteInt64(tmp2182, dest);
         }
         int tmp2265 = value.hp;
         if ((tmp2265 != 0)) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteInt32(tmp2265, dest);
         }
     }
@@ -786,7 +786,7 @@ public sealed partial class ProtoBufSerializer : global::ProtoBuf.Meta.TypeModel
         // A false isOpen is omitted, so a reader sees it as whatever the new instance holds.
         bool tmp2331 = value.isOpen;
         if (tmp2331) {
-            global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Varint, dest);
+            global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, dest);
             global::ProtoBuf.ProtoWriter.WriteBoolean(tmp2331, dest);
         }
     }

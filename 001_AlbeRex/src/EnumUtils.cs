@@ -1,0 +1,61 @@
+namespace AlbeRex
+{
+	using System;
+
+	public static class EnumUtils
+	{
+		/// <summary>
+		/// The number as the enum T, as a cast would give it (a number that names no member is kept as is).
+		/// </summary>
+		public static T GetEnumValue<T>(this int value)
+		{
+			return (T)Enum.ToObject(typeof(T), value);
+		}
+
+		/// <summary>
+		/// The member of T named so (ignoring case); an unknown name throws ArgumentException.
+		/// </summary>
+		public static T GetEnumValue<T>(string name)
+		{
+			return (T)GetEnumValue(typeof(T), name);
+		}
+
+		/// <summary>
+		/// The member at the given position among the enum's values (in order of value).
+		/// </summary>
+		public static object GetEnumValue(Type enumType, int index)
+		{
+			return Enum.GetValues(enumType).GetValue(index);
+		}
+
+		public static object GetEnumValue(Type enumType, string name)
+		{
+			return Enum.Parse(enumType, name.Trim(), true);
+		}
+
+		/// <summary>
+		/// True and the member when the number names a member of T; else false and default(T).
+		/// </summary>
+		public static bool TryGetEnumValue<T>(this int value, out T result)
+		{
+			Type enumType = typeof(T);
+			if (enumType.IsEnum) {
+				object enumValue = Enum.ToObject(enumType, value);
+				if (Enum.IsDefined(enumType, enumValue)) {
+					result = (T)enumValue;
+					return true;
+				}
+			}
+			result = default(T);
+			return false;
+		}
+
+		/// <summary>
+		/// Every member of the enum T, in order of value.
+		/// </summary>
+		public static T[] GetEnumValues<T>()
+		{
+			return (T[])Enum.GetValues(typeof(T));
+		}
+	}
+}
