@@ -241,7 +241,7 @@ namespace AlbeRex
 			return outsLst;
 		}
 
-		public static T[] ShiftPrimary<T>(T[] source, T find)
+		public static T[] ShiftPrimary<T>(this T[] source, T find)
 		{
 			if (source != null && find != null && source.Contains(find)) {
 				List<T> newList = new List<T>(source);
@@ -289,7 +289,7 @@ namespace AlbeRex
 			return 0;
 		}
 
-		public static TK FindDicKey<TK, TV>(Dictionary<TK, TV> dic, Predicate<TK> predicate)
+		public static TK FindDicKey<TK, TV>(this Dictionary<TK, TV> dic, Predicate<TK> predicate)
 		{
 			if (dic != null && predicate != null) {
 				foreach (TK key in dic.Keys) {
@@ -301,7 +301,7 @@ namespace AlbeRex
 			return default(TK);
 		}
 
-		public static bool Any<T>(IEnumerable<T> ie, Predicate<T> predicate)
+		public static bool Any<T>(this IEnumerable<T> ie, Predicate<T> predicate)
 		{
 			if (ie != null && predicate != null) {
 				foreach (T q in ie) {
@@ -313,7 +313,7 @@ namespace AlbeRex
 			return false;
 		}
 
-		public static bool All<T>(IEnumerable<T> ie, Predicate<T> predicate)
+		public static bool All<T>(this IEnumerable<T> ie, Predicate<T> predicate)
 		{
 			if (ie != null && predicate != null) {
 				foreach (T q in ie) {
@@ -340,7 +340,7 @@ namespace AlbeRex
 			return new T[0];
 		}
 
-		public static List<T> CastList<T>(IEnumerable ie)
+		public static List<T> CastList<T>(this IEnumerable ie)
 		{
 			List<T> ret = new List<T>();
 			if (ie != null) {
@@ -351,7 +351,7 @@ namespace AlbeRex
 			return ret;
 		}
 
-		public static List<T> DistinctList<T>(IEnumerable<T> ie)
+		public static List<T> DistinctList<T>(this IEnumerable<T> ie)
 		{
 			List<T> ret = new List<T>();
 			if (ie != null) {
@@ -401,7 +401,7 @@ namespace AlbeRex
 			return rets;
 		}
 
-		public static T ElementAtOrDefault<T>(ICollection<T> ic, int idx)
+		public static T ElementAtOrDefault<T>(this ICollection<T> ic, int idx)
 		{
 			int forIdx;
 			if (ic != null && idx >= 0 && idx < ic.Count) {
@@ -643,7 +643,7 @@ namespace AlbeRex
 	using System.Collections.Generic;
 	using System.Text.RegularExpressions;
 
-	public static class StringUtils
+	public static partial class StringUtils
 	{
 		public static readonly string[] UriSchemes = new string[]{
 			Uri.UriSchemeFile,
@@ -814,7 +814,7 @@ namespace AlbeRex
 			return null;
 		}
 
-		public static string StringJoin(IEnumerable ie)
+		public static string StringJoin(this IEnumerable ie)
 		{
 			return StringJoin(null, ie);
 		}

@@ -5,9 +5,9 @@ namespace AlbeRex.Extensions
 
 	public static class DateTimeExtension
 	{
-		public static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		private static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
-		public const string GeneralFormat = "yyyy-MM-dd HH:mm:ss";
+		private const string GeneralFormat = "yyyy-MM-dd HH:mm:ss";
 
 		/// <summary>
 		/// Whole seconds since 1970-01-01 UTC; a local time is turned to UTC first.

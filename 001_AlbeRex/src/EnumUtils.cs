@@ -1,6 +1,7 @@
 namespace AlbeRex
 {
 	using System;
+	using System.Collections.Generic;
 
 	public static class EnumUtils
 	{
@@ -21,11 +22,11 @@ namespace AlbeRex
 		}
 
 		/// <summary>
-		/// The member at the given position among the enum's values (in order of value).
+		/// The value at the given position among the enum's distinct values (in order of value).
 		/// </summary>
 		public static object GetEnumValue(Type enumType, int index)
 		{
-			return Enum.GetValues(enumType).GetValue(index);
+			return DistinctValues(enumType)[index];
 		}
 
 		public static object GetEnumValue(Type enumType, string name)
@@ -51,11 +52,27 @@ namespace AlbeRex
 		}
 
 		/// <summary>
-		/// Every member of the enum T, in order of value.
+		/// Every value of the enum T once (a value with several names comes once), in order of value.
 		/// </summary>
 		public static T[] GetEnumValues<T>()
 		{
-			return (T[])Enum.GetValues(typeof(T));
+			List<object> values = DistinctValues(typeof(T));
+			T[] result = new T[values.Count];
+			for (int i = 0; i < result.Length; i++) {
+				result[i] = (T)values[i];
+			}
+			return result;
+		}
+
+		private static List<object> DistinctValues(Type enumType)
+		{
+			List<object> values = new List<object>();
+			foreach (object value in Enum.GetValues(enumType)) {
+				if (!values.Contains(value)) {
+					values.Add(value);
+				}
+			}
+			return values;
 		}
 	}
 }

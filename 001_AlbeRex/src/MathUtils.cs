@@ -19,8 +19,8 @@ namespace AlbeRex
 
 		public static string ConvertPercentageStyle(float f, int rounding)
 		{
-			// Through decimal so that 0.1f stays 0.1 and not 0.100000001.
-			return ConvertPercentageStyle((double)(decimal)f, rounding);
+			// Through its shortest text so that 0.1f stays 0.1 and not 0.100000001.
+			return ConvertPercentageStyle(double.Parse(f.ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture), rounding);
 		}
 	}
 }

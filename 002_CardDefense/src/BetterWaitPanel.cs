@@ -7,7 +7,6 @@ using UnityEngine;
 using CardDefense;
 using Renmeto.UnityEngine;
 using Renmeto.UnityEngine.Extensions;
-using Renmeto.UnityEngine.Fsm;
 
 /// <summary>
 /// 用於等待服務器處理工作,以進行場景轉場

@@ -53,7 +53,7 @@ public class BuyCommodityHandler : BaseHandler{
 			dialogueEventDic.Add(UIDialogueWindow.EventUsage.Confirm, (self)=>{ onSelectWindow = self; Payment(realArgs); });
 			
 
-			w = UITable.ShowDialogue(UITable.Dialogue.BuyingTips, dialogueEventDic);
+			w = DialogueWindowTable.ShowDialogue(DialogueWindowTable.Dialogue.BuyingTips, dialogueEventDic);
 				if(w != null)
 				{
 					w.ReplaceSymbolOfMessageText(new string[]{ shopItem.Commodity.name });
@@ -94,7 +94,7 @@ public class BuyCommodityHandler : BaseHandler{
 							playerCollection.AddItem(resources[i]);
 						}
 
-						w = UITable.ShowDialogue(UITable.Dialogue.GainingItemTips, UITable.DefaultTriggerDic);
+						w = DialogueWindowTable.ShowDialogue(DialogueWindowTable.Dialogue.GainingItemTips, DialogueWindowTable.DefaultTriggerDic);
 						if(w != null){
 							w.RenderMaterialIcon(shopItem.Commodity);
 							w.ReplaceSymbolOfMessageText(new string[]{ shopItem.Commodity.name, shopItem.Commodity.itemMemo });

@@ -5,6 +5,7 @@ using System.Linq;
 using UnityEngine;
 using CardDefense;
 using Renmeto.UnityEngine;
+using Renmeto.UnityEngine.Extensions;
 using UITable = CardDefense.DialogueWindowTable;
 
 public class GameEvents{
@@ -61,7 +62,7 @@ public class GameEvents{
 	/// Returns to the current remain screen: resources are released and the remain panel type is
 	/// the one checked, then player and remain panel are both shown.
 	/// </summary>
-	public static void Transition(EventDelegate.Callback onBegin, EventDelegate.Callback onEnd){		
+	public static void Transition(EventDelegate.Callback onBegin, EventDelegate.Callback onEnd = null){		
 		var parameter = new TransformParameter()
 			{
 				releaseAllResource = true,
@@ -392,6 +393,13 @@ public class GameEvents{
 	#region wait
 	public static void AlphaWait(IEnumerator[] handles){
 		AlphaWait(handles, BetterWaitPanel.ShowType.AlphaBackground, null);
+	}
+	public static void AlphaWait(){
+		AlphaWait((IEnumerator[])null);
+	}
+	// Generic so that AlphaWait(null) still means the IEnumerator[] overload.
+	public static void AlphaWait<T>(T handle) where T : IEnumerator{
+		AlphaWait(new IEnumerator[]{ handle });
 	}
 	public static void AlphaWait(IEnumerator[] handles, EventDelegate.Callback onEnd){
 		AlphaWait(handles, BetterWaitPanel.ShowType.AlphaBackground, onEnd);

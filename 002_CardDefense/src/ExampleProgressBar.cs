@@ -1,5 +1,4 @@
 using System;
-using Renmeto.Extensions;
 using Renmeto.UnityEngine;
 using Renmeto.UnityEngine.Extensions;
 using Renmeto.UnityEngine.NGUI.Extensions;

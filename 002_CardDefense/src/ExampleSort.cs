@@ -1,5 +1,4 @@
 using Renmeto.UnityEngine;
-using Renmeto.UnityEngine.EventTriggerAssist;
 using Renmeto.UnityEngine.NGUI.Extensions;
 using UnityEngine;
 using System;

@@ -7,7 +7,7 @@ using Renmeto.UnityEngine;
 /// <summary>
 /// 有關於每日委託之內容，集中管理之
 /// </summary>
-public class GatherQuest : ASingleton<GatherQuest>
+public partial class GatherQuest : ASingleton<GatherQuest>
 {
     /// <summary>
     /// 已經開啟且正在進行中的委託 Key則為ItemId  Value則為是哪個表格的ItemId

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Renmeto.UnityEngine;
 using Renmeto.UnityEngine.Extensions;
 using CardDefense;
-using Renmeto.UnityEngine.UI;
 
 [Prefab("Game/Pvp/BattleRecord")]
 public class PanelBattleRecord : BaseGamePanel<PanelBattleRecord>

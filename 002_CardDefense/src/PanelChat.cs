@@ -1,5 +1,6 @@
 using Renmeto.UnityEngine.NGUI.Extensions;
 using UnityEngine;
+using AlbeRex;
 
 [Renmeto.UnityEngine.Prefab("Game/Chat/Chat")]
 public class PanelChat : BaseGamePanel<PanelChat>, IGamePanel

@@ -1498,7 +1498,7 @@ public class PanelCountries : BaseGamePanel<PanelCountries>, IGamePanel
         isDoingAction = true;
     }
 
-    public void HideBack(bool IsShow)
+    public void HideBack(bool IsShow = false)
     {
         if (backBtn == null)
         {

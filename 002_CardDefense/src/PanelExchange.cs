@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using CardDefense;
+using AlbeRex;
 
 using Renmeto.UnityEngine;
 using Renmeto.UnityEngine.Extensions;
@@ -265,7 +266,7 @@ public class PanelExchange : BaseGamePanel<PanelExchange>, IGamePanel
 				UIDialogueWindow window = DialogueWindowTable.ShowDialogue(1009);
 				window.transform.localPosition = new Vector3(0, 0, -50);
 				window.ReplaceSymbolOfMessageText(new string[] { itemData.name });
-				window.AddEventClick(UIDialogueWindow.EventUsage.Self, delegate
+				window.AddEventClick(UIDialogueWindow.EventUsage.Self, delegate()
 				{
 					window.Close();
 				});
@@ -286,13 +287,13 @@ public class PanelExchange : BaseGamePanel<PanelExchange>, IGamePanel
 			window.transform.localPosition = new Vector3(0, 0, -50);
 			// The dialogue text gets the current capacity, not the number of free slots.
 			window.ReplaceSymbolOfMessageText(new string[] { space.ToString() });
-			window.AddEventClick(UIDialogueWindow.EventUsage.Confirm, delegate
+			window.AddEventClick(UIDialogueWindow.EventUsage.Confirm, delegate()
 			{
 				ExpandSpace();
 				window.Close();
 			});
 
-			window.AddEventClick(UIDialogueWindow.EventUsage.Cancel, delegate
+			window.AddEventClick(UIDialogueWindow.EventUsage.Cancel, delegate()
 			{
 				window.Close();
 			});
@@ -319,7 +320,7 @@ public class PanelExchange : BaseGamePanel<PanelExchange>, IGamePanel
 				{
 					UIDialogueWindow window = DialogueWindowTable.ShowDialogue(1056);
 					window.transform.localPosition = new Vector3(0, 0, -50);
-					window.AddEventClick(UIDialogueWindow.EventUsage.Self, delegate
+					window.AddEventClick(UIDialogueWindow.EventUsage.Self, delegate()
 					{
 						window.Close();
 					});
@@ -346,7 +347,7 @@ public class PanelExchange : BaseGamePanel<PanelExchange>, IGamePanel
 		{
 			UIDialogueWindow window = DialogueWindowTable.ShowDialogue(1058);
 			window.transform.localPosition = new Vector3(0, 0, -50);
-			window.AddEventClick(UIDialogueWindow.EventUsage.Self, delegate
+			window.AddEventClick(UIDialogueWindow.EventUsage.Self, delegate()
 			{
 				window.Close();
 			});

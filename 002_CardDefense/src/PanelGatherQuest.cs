@@ -5,7 +5,6 @@ using UnityEngine;
 using Renmeto;
 using Renmeto.UnityEngine;
 using CardDefense;
-using CardDefense.ObjectCollection;
 
 using GatherMission = CardDefense.GatherQuestTable;
 

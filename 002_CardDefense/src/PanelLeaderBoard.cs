@@ -4,7 +4,6 @@ using Renmeto.UnityEngine;
 using Renmeto.UnityEngine.Extensions;
 using System.Collections.Generic;
 using CardDefense;
-using Renmeto.UnityEngine.UI;
 
 [Prefab("Game/Pvp/Leaderboard")]
 public class PanelLeaderBoard : BaseGamePanel<PanelLeaderBoard>

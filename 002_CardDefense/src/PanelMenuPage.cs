@@ -34,7 +34,7 @@ public class PanelMenuPage : BaseGamePanel<PanelMenuPage>, IGamePanel
 
     private CardDefense.FormationCollection formationCollection
     {
-        get { return base.GetCollection<CardDefense.FormationCollection>(); }
+        get { return GetCollection<CardDefense.FormationCollection>(); }
     }
     
     protected override void RealInit()

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using CardDefense;
-using DropTreasure;
+using static DropTreasure;
 using Renmeto;
 using Renmeto.UnityEngine;
 using UnityEngine;

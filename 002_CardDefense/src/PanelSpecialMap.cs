@@ -112,7 +112,7 @@ public class PanelSpecialMap : BaseGamePanel<PanelSpecialMap>, IGamePanel
     /// <summary>
     /// 展示关闭特殊关卡专属界面返回按钮
     /// </summary>
-    public void HideBack(bool IsShow)
+    public void HideBack(bool IsShow = false)
     {
         if (backBtn != null)
         {

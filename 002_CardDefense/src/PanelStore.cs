@@ -4,14 +4,12 @@ using System.Linq;
 using System;
 
 using CardDefense;
+using AlbeRex;
 using Renmeto.UnityEngine;
 using Renmeto.UnityEngine.Extensions;
 using Renmeto.UnityEngine.NGUI.Extensions;
-using Renmeto.UnityEngine.TWDownload;
 
-using TWSDK;
 
-using CommunicationDefines;
 
 using ProtoBuf;
 
@@ -453,7 +451,7 @@ public class PanelStore : BaseGamePanel< PanelStore >, IGamePanel
     public void EventConfirmPurchasing()
     {
         // Nothing is sent while no commodity is selected or player data is missing.
-        if( SelectCommodity == null || this.playerData == null )
+        if( SelectCommodity == null || playerData == null )
             return;
 
         UICardIcon uiCard = SelectCommodity.GetComponent<UICardIcon>();

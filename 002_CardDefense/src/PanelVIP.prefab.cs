@@ -6,9 +6,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using Vexe.Runtime.Types;
 using CardDefense;
-using Vexe.Runtime.Extensions;
 
 /// <summary>
 /// VIP panel: shows the current level, the experience bar toward the next level, privilege text

@@ -5,13 +5,8 @@ using System;
 using AlbeRex;
 using CardDefense;
 using Renmeto.UnityEngine;
-using JsonFx.Json;
-using gcloud;
 using ProtoBuf;
-using ProtoBufModels;
-using ProtoBufSerializer;
 using System.IO;
-using Assets.Scripts.BaseCommon.UI.AnimTools;
 
 /// <summary>
 /// 任务勝利画面。
@@ -74,7 +69,7 @@ public class PanelVictory : AMonoSingleton<PanelVictory>, IGamePanel
     /// panel stays hidden until Update sees LoadFinished. The team group picked here must be the
     /// same one Run reads.
     /// </summary>
-    public void PreLoad(int id, bool longBattle)
+    public void PreLoad(int id, bool longBattle = false)
     {
         var victory = transform.Find("victory").gameObject;
         victory.SetActive(false);

@@ -2,7 +2,6 @@ using UnityEngine;
 using Welbetia;
 using System.Collections;
 using Renmeto.UnityEngine;
-using Renmeto.UnityEngine.Logging;
 using System.Collections.Generic;
 using CardDefense;
 

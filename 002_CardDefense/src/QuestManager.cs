@@ -2,10 +2,9 @@ using UnityEngine;
 using System.Collections.Generic;
 using CardDefense;
 using Renmeto.UnityEngine;
+using Renmeto.UnityEngine.Extensions;
 using Renmeto;
-using DropTreasure;
-using Renmeto.LogoUI;
-using Renmeto.UI;
+using static DropTreasure;
 using Utils = CardDefense.Utils;
 
 public class QuestManager : ASingleton<QuestManager>

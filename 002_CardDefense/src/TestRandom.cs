@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Collections;
 using System.Diagnostics;
+using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Writes FastRandom output for a seed to out.txt, asks a local server for the same sequence, then

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using CardTable;
 [ExecuteInEditMode]
 public class Treasure : MonoBehaviour {
     public Vector3 endPos = new Vector3( -400f, 275f );

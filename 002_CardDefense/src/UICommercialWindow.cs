@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using NxStringTable;
+using AlbeRex;
 using Renmeto.UnityEngine;
 using Renmeto.UnityEngine.Extensions;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using NxStringTable;
 using Renmeto.UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DS = CardDefense;
-using Extensions;
 using Renmeto.UnityEngine;
 
 public class UIForgingSculpture : UIIcon

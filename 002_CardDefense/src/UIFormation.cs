@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using CardDefense;
-using CardDefense.CardTable;
+using static CardDefense.CardTable;
 using LinqTools;
 using Renmeto.UnityEngine.NGUI.Extensions;
 using UnityEngine;

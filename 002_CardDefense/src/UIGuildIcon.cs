@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Renmeto.UnityEngine;
-using Extensions;
 using System.Linq;
 using DS = CardDefense;
 

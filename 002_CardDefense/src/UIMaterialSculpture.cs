@@ -1,6 +1,5 @@
 using UnityEngine;
 using Renmeto;
-using Renmeto.Manager.Asset;
 using Renmeto.UnityEngine;
 using Renmeto.UnityEngine.Extensions;
 

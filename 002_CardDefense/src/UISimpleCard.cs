@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using CardDefense;
 using Renmeto;
+using Renmeto.UnityEngine;
 using Renmeto.UnityEngine.Extensions;
 using Renmeto.UnityEngine.NGUI.Extensions;
 

@@ -1,8 +1,7 @@
+using System;
 using AlbeRex;
-using Renmeto.XUI;
 using UnityEngine;
 using CardDefense;
-using Assets.Scripts.BaseCommon.UI.AnimTools;
 
 /// <summary>
 /// UI victory exp info.

@@ -3,7 +3,6 @@ using Renmeto.UnityEngine;
 using Renmeto.UnityEngine.NGUI;
 using Renmeto.UnityEngine.NGUI.Extensions;
 using UnityEngine;
-using Vexe.Runtime.Types;
 using CardDefense;
 
 public class SimpleBundleVersion

@@ -10,12 +10,12 @@ public class TextClipboardBindingFactory : BaseBindingFactory<ITextClipboard>
 	/// <summary>
 	/// Adds the binding as a component, so it lives and dies with the creator object.
 	/// </summary>
-	protected override ITextClipboard CreatePlatform_UNITY_ANDROID(GameObject creatorObj)
+	protected ITextClipboard CreatePlatform_UNITY_ANDROID(GameObject creatorObj)
 	{
 		return creatorObj.AddComponent<TextClipboardAndroidBinding>();
 	}
 
-	protected override ITextClipboard CreatePlatform_UNITY_IPHONE(GameObject creatorObj)
+	protected ITextClipboard CreatePlatform_UNITY_IPHONE(GameObject creatorObj)
 	{
 		// The iOS binding does nothing, so callbacks are never invoked there.
 		return creatorObj.AddComponent<TextClipboardIOSBinding>();

@@ -1,5 +1,4 @@
 using System;
-using MiniJSON;
 
 public class TextClipboardIOSBinding : BaseIOSBinding, ITextClipboard
 {

@@ -1,4 +1,3 @@
-using Renmeto.UnityEngine.Actions;
 using UnityEngine;
 
 namespace CardDefense

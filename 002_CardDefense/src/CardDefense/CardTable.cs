@@ -11,7 +11,7 @@ namespace CardDefense
     /// Card table loaded from "db_card"; each row becomes an Item keyed by id. Callers clone rows
     /// before mutating per-card state such as level, limit break or equipment.
     /// </summary>
-    public class CardTable : DataTable<CardTable, CardTable.Item>
+    public partial class CardTable : DataTable<CardTable, CardTable.Item>
     {
         private const string CharacterTexture = "characters_textures";
         public const int INCREASE_MAX_LV_PER_EXTREME_BREAK_THROUGH = 5;
@@ -140,7 +140,7 @@ namespace CardDefense
             return new int[0];
         }
 
-        public class Item : DataItem, ICard, IResourceItem, IComparable<Item>
+        public partial class Item : DataItem, ICard, IResourceItem, IComparable<Item>
         {
             public int lv;//lv
             public int rarity;//rarity

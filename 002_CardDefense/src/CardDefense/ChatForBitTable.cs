@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using AlbeRex;
 using UnityEngine;
-using GameSupport;
 using Random = UnityEngine.Random;
 
 namespace CardDefense

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Hive.CardDefense;
 using UnityEngine;
 
 namespace CardDefense

@@ -219,7 +219,7 @@ namespace CardDefense
             Type t = itm.GetType();
 
             // 通过反射找到
-            foreach (FieldInfo field in t.GetFields(BindingFlags.Public
+            foreach (FieldInfo field in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic
                 | BindingFlags.FlattenHierarchy
                 | BindingFlags.Instance))
             {

@@ -173,7 +173,7 @@ namespace CardDefense
         /// <returns>EvoluAnimateHelper</returns>
         public static EvoluAnimateHelper Create(string resources)
         {
-            var go = resources.Create();
+            var go = UnityUtil.Create(resources);
             if (go != null)
             {
                 // Reuses an existing helper on the prefab or adds one.

@@ -59,7 +59,7 @@ namespace CardDefense
 
         private EvoluItem[] _evoluItems;
 
-        private ExampleScrollViewBox _scrollViewBox;
+        private AlbeRex.ExampleScrollViewBox _scrollViewBox;
 
         private UIButton _rightListBtn;
 
@@ -894,7 +894,7 @@ namespace CardDefense
             if (go != null)
             {
                 _evoluItems = go.GetComponentsInChildren<EvoluItem>();
-                _scrollViewBox = go.GetComponentInChildren<ExampleScrollViewBox>();
+                _scrollViewBox = go.GetComponentInChildren<AlbeRex.ExampleScrollViewBox>();
 
                 if (_scrollViewBox != null)
                 {

@@ -1316,7 +1316,7 @@ namespace CardDefense
             fightInput.selectedHero = null;
         }
 
-        public Monster CreateMonster(Incoming incoming, int plusLevel)
+        public Monster CreateMonster(Incoming incoming, int plusLevel = 0)
         {
             // Monsters always spawn in the last column, in the row the wave names.
             int tileX = numTileX - 1;

@@ -1,6 +1,5 @@
 using System;
 
-using Hive.CardDefense;
 using System.Collections.Generic;
 
 namespace CardDefense

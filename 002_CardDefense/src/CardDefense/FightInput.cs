@@ -7,7 +7,7 @@ using System;
 
 namespace CardDefense
 {
-	public class FightInput : Singleton<FightInput>
+	public partial class FightInput : Singleton<FightInput>
 	{
 		enum Dragging
 		{
@@ -272,7 +272,7 @@ namespace CardDefense
 				if(mTargetTile == value)
 					return;
 				if(debugTiles)
-					global::Debug.Log("targetTile " + (mTargetTile? mTargetTile.name : "null")
+					global::UnityEngine.Debug.Log("targetTile " + (mTargetTile? mTargetTile.name : "null")
 						+ " -> " + (value? value.name : "null"));
 
 				if(mTargetTile != null)

@@ -3,7 +3,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using Renmeto.Reflection;
 
 using AlbeRex;
 using System.Text.RegularExpressions;

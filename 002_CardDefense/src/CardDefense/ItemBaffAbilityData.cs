@@ -6,7 +6,6 @@ using AlbeRex;
 using AlbeRex.Extensions;
 
 using Renmeto;
-using Renmeto.Reflection;
 
 namespace CardDefense
 {
@@ -47,7 +46,6 @@ namespace CardDefense
                 return ItemBaffType.Unknow;
             }
         }
-
 
         /// <summary>
         /// 增益数值系数
@@ -108,7 +106,6 @@ namespace CardDefense
         public override void PostMapping()
         {
         }
-
 
         #region Tools methods.
 

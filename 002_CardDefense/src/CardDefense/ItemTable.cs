@@ -6,7 +6,7 @@ using AlbeRex;
 namespace CardDefense
 {
 	[Serializable()]
-	public class ItemTable : DataTable<ItemTable, ItemTable.Item>
+	public partial class ItemTable : DataTable<ItemTable, ItemTable.Item>
 	{
 		/// <summary>
 		/// Sell prices keyed by item id, filled once in the constructor.
@@ -196,7 +196,7 @@ namespace CardDefense
 		}
 
 		[Serializable()]
-		public class Item : DataItem, IResourceItem
+		public partial class Item : DataItem, IResourceItem
 		{
 			/// <summary>
 			/// keyId is private and no shown code sets it, so this returns whatever the loader

@@ -15,6 +15,8 @@ namespace CardDefense
         StreamWriter mWriter;
 
         static List<GameObject> mCameraEventHandlers = new List<GameObject>();
+        // Further listeners that OnLog hands each log message on to.
+        public static class LogCallbacks { public static List<Application.LogCallback> value = new List<Application.LogCallback>(); }
 
         [System.Serializable]
         public class LogEntry

@@ -4,7 +4,6 @@ using System;
 
 using AlbeRex.Extensions;
 
-using Renmeto.CSV;
 using Renmeto.UnityEngine;
 
 using CardDefense;

@@ -6,7 +6,6 @@ using Renmeto.UnityEngine;
 
 using ProtoBuf;
 
-using CardDefense.Communication;
 
 namespace CardDefense
 {

@@ -11,7 +11,7 @@ using Renmeto.UnityEngine.NGUI.Extensions;
 using AlbeRex;
 
 // DialogueWindowTable.Dialogue.ManufactureTip
-using Dialogue = DialogueWindowTable.Dialogue;
+using Dialogue = CardDefense.DialogueWindowTable.Dialogue;
 
 namespace CardDefense
 {

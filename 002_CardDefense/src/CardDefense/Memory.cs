@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Text;
 using UnityEngine;
 using System.IO;
+using AlbeRex;
 
 namespace CardDefense
 {

@@ -104,7 +104,7 @@ namespace CardDefense
 
 		public int maxCardWarehouse {
 			get {
-				return VariableTable.DefaultCardWarehouse + this.DataCollectionFactory.CurrentPlayerData.ExpandCardWarehouse;
+				return VariableTable.DefaultCardWarehouse + DataCollectionFactory.CurrentPlayerData.ExpandCardWarehouse;
 			}
 		}
 
@@ -125,7 +125,7 @@ namespace CardDefense
 					amount = VariableTable.MaxCardWarehouse - this.maxCardWarehouse;
 				}
                 
-                this.DataCollectionFactory.CurrentPlayerData.ExpandCardWarehouse += amount;
+                DataCollectionFactory.CurrentPlayerData.ExpandCardWarehouse += amount;
 				return true;
 			}
 			return false;

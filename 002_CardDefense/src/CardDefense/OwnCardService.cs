@@ -13,7 +13,7 @@ namespace CardDefense
 		/// <summary>
 		/// The lock flag goes out as bool.ToString(), which gives "True" or "False".
 		/// </summary>
-		public NetworkFrame SaveLock(long ownCardId, bool islock, Action<bool> resultCallback)
+		public NetworkFrame SaveLock(long ownCardId, bool islock, Action<bool> resultCallback = null)
 		{
 			// A non-positive card id fails at once with false, and nothing is sent.
 			if (ownCardId > 0)

@@ -5,7 +5,6 @@ using Renmeto.UnityEngine.Extensions;
 using Renmeto.UnityEngine.NGUI.Extensions;
 using Welbetia;
 using System.Collections;
-using AppEnum;
 using System.Collections.Generic;
 
 namespace CardDefense

@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Renmeto;
-using BaseEntities;
-using BaseLogic;
 using AlbeRex;
 using AlbeRex.Extensions;
 

@@ -1,5 +1,3 @@
-using BaseEntities;
-using BaseLife.Network;
 using System;
 using System.Collections.Generic;
 using Renmeto;

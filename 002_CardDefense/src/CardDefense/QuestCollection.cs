@@ -3,10 +3,7 @@ using System;
 using System.Collections.Generic;
 using Renmeto;
 using Renmeto.UnityEngine;
-using BaseEntities;
-using BaseLogic;
 
-using BaseLife.Network;
 using System.Reflection;
 using AlbeRex;
 

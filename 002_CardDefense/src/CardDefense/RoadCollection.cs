@@ -2,10 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Renmeto;
-using BaseEntities;
 using Renmeto.UnityEngine;
-using GameFramework.Mobile.DataTableExt;
-using BaseLife.Network;
 
 namespace CardDefense
 {

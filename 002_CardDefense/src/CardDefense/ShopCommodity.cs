@@ -1,6 +1,5 @@
 using UnityEngine;
 using Renmeto;
-using BaseEntities;
 using LitJson;
 
 namespace CardDefense

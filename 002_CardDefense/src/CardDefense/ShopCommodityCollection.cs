@@ -1,11 +1,8 @@
-using BaseEntities;
-using BaseLogic;
 using AlbeRex;
 using LitJson;
 using System;
 using Renmeto;
 using UnityEngine;
-using BaseLife.Network;
 
 namespace CardDefense
 {

@@ -21,7 +21,7 @@ namespace CardDefense
 		}
 
 		[Serializable]
-		[StructLayout(LayoutKind.Sequential, Pack = 4)]
+		[StructLayout(LayoutKind.Auto)]
 		public class Item : DataItem
 		{
 			int itemId;

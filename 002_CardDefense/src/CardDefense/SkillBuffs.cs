@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using CardTable;
 namespace CardDefense {
 /// <summary>
 /// Buff list of one character; every entry is built with that same owner.

@@ -1,5 +1,3 @@
-using BaseEntities;
-using BaseLife.Network;
 using Renmeto;
 using UnityEngine;
 using AlbeRex;

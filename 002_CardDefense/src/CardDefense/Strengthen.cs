@@ -10,6 +10,7 @@ using Renmeto.UnityEngine.NGUI;
 using Renmeto.UnityEngine.NGUI.Extensions;
 using Renmeto.UnityEngine.Extensions;
 using UnityEngine;
+using static BaseEntities;
 
 namespace CardDefense
 {

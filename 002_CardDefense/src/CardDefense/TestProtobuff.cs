@@ -3,11 +3,9 @@ using UnityEngine;
 using System.IO;
 using System.Collections.Generic;
 using ProtoBuf;
-using Renmeto.DB;
 using AlbeRex;
-using Renmeto.IO;
 using Renmeto.UnityEngine;
-using ProtoBuf.Added;
+using Renmeto.UnityEngine.Extensions;
 
 namespace CardDefense
 {

@@ -426,7 +426,7 @@ namespace CardDefense
 			}
 		}
 
-		public static bool IsBlank(string str)
+		public static bool IsBlank(this string str)
 		{
 			// The string "0" counts as blank, just like null or empty.
 			if (string.IsNullOrEmpty(str) || str == "0")
@@ -442,7 +442,7 @@ namespace CardDefense
 			{"<", "[00BFFF]"},
 			{">", "[-]"},
 		};
-		public static string ChangeKeywordToColor(string text)
+		public static string ChangeKeywordToColor(this string text)
 		{
 			//在尾巴加空格, 以防替换关键字「[-]」後面沒有东西而无法设定change event. 
 			if (!string.IsNullOrEmpty(text))
@@ -495,7 +495,7 @@ namespace CardDefense
 			return source;
 		}
 
-		public static string ReplaceTextSymbol(string text, params string[] subjects)
+		public static string ReplaceTextSymbol(this string text, params string[] subjects)
 		{
 			// Only the first symbol in the list is used, and it is null if the list is empty. The
 			// list is public and mutable, so callers can change which symbols every overload uses.
@@ -560,7 +560,7 @@ namespace CardDefense
 			return build;
 		}
 
-		public static bool CheckResourcesNotExist(string[] paths)    
+		public static bool CheckResourcesNotExist(params string[] paths)    
 		{
 			bool build = false;
 			foreach (var r in paths)
@@ -575,7 +575,7 @@ namespace CardDefense
 			return build;
 		}
 
-		public static bool IsNull(object obj, string objName)
+		public static bool IsNull(this object obj, string objName)
 		{
 			if (obj == null)
 			{

@@ -2,6 +2,7 @@ using UnityEngine;
 using Renmeto;
 using Renmeto.UnityEngine;
 using CardDefense;
+using AlbeRex;
 
 namespace Welbetia
 {

@@ -1,0 +1,10 @@
+namespace CardDefense
+{
+    /// <summary>
+    /// An experience table: Find gives the row of a level.
+    /// </summary>
+    public interface IExpAssistance
+    {
+        DataItem Find(int lv);
+    }
+}

@@ -1,0 +1,9 @@
+namespace CardDefense
+{
+    /// <summary>
+    /// Marks a data table (DataTable).
+    /// </summary>
+    public interface ITable
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace CardDefense
+{
+    /// <summary>
+    /// State of a FileLoader request: waiting to start, downloading, finished (with or without an
+    /// error).
+    /// </summary>
+    public enum LoadState
+    {
+        Null,
+        Started,
+        Finished,
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks an icon component that shows an amount tip (UICardIcon, UIIcon).
+/// </summary>
+public interface IAmountTipAddon
+{
+}
