@@ -24,7 +24,15 @@ public static class Program
 		{
 			// The player's tap on the title screen: what its Background's event trigger calls.
 			Debug.Log("Example - tap on the title screen");
-			typeof(PanelLogin).GetMethod("EventStart", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(PanelLogin.Instance, null);
+			try
+			{
+				typeof(PanelLogin).GetMethod("EventStart", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(PanelLogin.Instance, null);
+			}
+			catch (TargetInvocationException e)
+			{
+				// As in Unity, an exception in an event handler is logged and the frames go on.
+				Debug.LogException(e.InnerException);
+			}
 		}
 		bool quit = StandIn.RunUntil(() => StandIn.QuitRequested, frames);
 		Debug.Log(quit ? "Example - Application.Quit" : "Example - frame limit reached");
