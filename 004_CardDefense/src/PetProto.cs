@@ -20,8 +20,8 @@ namespace CardDefense
             Green = 3,
             Blue = 4,
             White= 5,
-            // The serializer's names; None is the unset colour it leaves off.
-            None = 0, Yellow = 6, Purple = 7,
+            // The serializer's names (Yellow and Purple are its Black and White); None is the unset colour it leaves off.
+            None = 0, Yellow = Black, Purple = White,
             WHITE = White, GREEN = Green, BLUE = Blue, PURPLE = Purple, YELLOW = Yellow
         }
 

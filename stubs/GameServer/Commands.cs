@@ -67,7 +67,8 @@ namespace GameServer
 				return Fail(response);
 			}
 			session = null;
-			if (path == "login") return response;
+			// login/alive: a success alone would serialize to an empty body, which the client never answers.
+			if (path == "login") { response.GetMissingParameters()["alive"] = "1"; return response; }
 
 			// What the request carries is kept for the player (save.*, update.*, set.*, create.*, add.*).
 			var carried = new List<DataProto>();
@@ -121,6 +122,11 @@ namespace GameServer
 					if (used == null || used.Count <= 0) return Fail(response);
 					used.Count--;
 					used.LastUseUnixTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+					// A buff item (sub type 20xx) starts its timed boost, the first record of the answer.
+					var boost = Table("db_item").FirstOrDefault(r => Int(r, "id") == used.ItemId && Int(r, "subType") / 100 == 20);
+					float hours;
+					if (boost != null && float.TryParse(Get(boost, "timeValue"), NumberStyles.Float, CultureInfo.InvariantCulture, out hours))
+						data.Add(Keep(state, new ItemBaffAbilityProto { Ability = Int(boost, "subType"), Interval = hours, CreateDateUnixTime = used.LastUseUnixTime, PlayerId = state.Player.Id }));
 					data.Add(used);
 					return response;
 				case "ownItem/show.using.items":
@@ -138,15 +144,67 @@ namespace GameServer
 					data.Add(formation);
 					return response;
 				case "quest/battle.start":
+					if (!carried.OfType<QuestProto>().Any(q => Table("db_quest").Any(r => Int(r, "id") == q.questId))) return Fail(response);
 					answer["isSuperBoss"] = "false";
+					answer["ticks"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString(CultureInfo.InvariantCulture);
 					data.AddRange(carried);
 					return response;
+				case "quest/longbattle.reset":
+					answer["ticks"] = new DateTimeOffset(DateTime.UtcNow.Date.AddDays(1), TimeSpan.Zero).ToUnixTimeMilliseconds().ToString(CultureInfo.InvariantCulture);
+					state.Of(typeof(LongBattleCharacterProto)).Clear();
+					foreach (var longQuest in state.Of(typeof(QuestProto)).OfType<QuestProto>().Where(q => Table("db_quest").Any(r => Int(r, "id") == q.questId && Int(r, "type") == 9)))
+					{
+						longQuest.Current = 0;
+						longQuest.fighted = false;
+						data.Add(longQuest);
+					}
+					return response;
 				case "quest/battle.finished":
-				case "pvp/battle.finished":
 					data.AddRange(carried);
+					return response;
+				case "pvp/battle.finished":
+					var fought = state.Of(typeof(BattleRecordProto)).OfType<BattleRecordProto>().LastOrDefault();
+					if (fought != null) fought.IsWin = Get(p, "victory") == bool.TrueString;
 					return response;
 				case "quest/update.quest":
 					data.AddRange(state.Of(typeof(QuestProto)));
+					return response;
+				case "road/update.value":
+					var walked = carried.OfType<RoadProto>().FirstOrDefault();
+					var road = walked == null ? null : Table("db_road").FirstOrDefault(r => Int(r, "id") == walked.roadId);
+					int point = walked == null ? 0 : walked.CurrentDoc + 1;
+					if (Get(p, "cmd1") == "GoTreasure" && road != null && Int(road, "point" + point + "Type") == 2)
+						data.AddRange(Give(state, Int(road, "point" + point + "Content"), 1, false));
+					data.AddRange(carried);
+					return response;
+				case "pet/get.all":
+				case "pet/create.all":
+					// The farm's plots are 1-8, 11-18 and 21-28 (the train screen's Dump objects); ItemId 0 is an empty plot.
+					if (state.Of(typeof(PetProto)).Count == 0)
+						for (int plot = 1; plot < 30; plot++)
+							if (plot % 10 != 0 && plot % 10 != 9) Keep(state, new PetProto { petId = plot });
+					data.AddRange(state.Of(typeof(PetProto)));
+					return response;
+				case "pet/update.feedFood":
+					// The request names only the plot and the food: the plot's kept pet answers.
+					foreach (var fed in carried.OfType<PetProto>())
+					{
+						state.Of(typeof(PetProto)).Remove(fed);
+						var pet = state.Of(typeof(PetProto)).OfType<PetProto>().FirstOrDefault(k => k.petId == fed.petId);
+						if (pet != null) data.Add(pet);
+					}
+					return response;
+				case "pet/update.buyPetItem":
+					var seed = Table("db_shop").FirstOrDefault(r => Int(r, "itemId") == Int(p, "seedItemId"));
+					if (seed == null) return Fail(response);
+					data.AddRange(Give(state, Int(seed, "itemId"), Math.Max(1, Int(seed, "itemCount")), false));
+					return response;
+				case "pet/set.background":
+				case "pet/set.containerId":
+					var farm = (FarmProto)Single(state, typeof(FarmProto));
+					if (cmd == "set.background") farm.currentBackground = Int(p, "backgroundId");
+					else farm.currentContainer = Int(p, "containerId");
+					data.Add(farm);
 					return response;
 				case "pet/get.farm":
 					data.Add(state.Of(typeof(FarmProto)).FirstOrDefault() ?? Keep(state, new FarmProto()));
@@ -189,9 +247,14 @@ namespace GameServer
 					data.AddRange(Give(state, Int(change, "card1"), 1, true));
 					return response;
 				case "kacha/get.largeGem":
+					// The client sets its soul gem (30300001) count to the first record's total.
+					var gems = state.Of(typeof(OwnItemProto)).OfType<OwnItemProto>().FirstOrDefault(r => r.ItemId == 30300001);
+					data.Add(gems ?? new OwnItemProto { ItemId = 30300001, PlayerId = state.Player.Id });
 					return response;
 				case "alchemy/strengthen.play":
 					answer["seed"] = (Long(p, "main") % 1000).ToString(CultureInfo.InvariantCulture);
+					// The Strengthen screen commits the result only when "commit" is present.
+					answer["commit"] = "1";
 					foreach (var id in (Get(p, "materials") ?? "").Split(',').Where(s => s.Length > 0))
 					{
 						var material = Find<OwnCardProto>(state, long.Parse(id, CultureInfo.InvariantCulture));
@@ -210,10 +273,29 @@ namespace GameServer
 					if (making == null) return Fail(response);
 					data.AddRange(Give(state, Int(making, "outcardId"), 1, true));
 					return response;
+				case "FightFriend/GetFightFriend":
+					foreach (var helper in players.Values.Where(s => s != state).OrderByDescending(s => s.Player.Id))
+					{
+						var lineup = helper.Of(typeof(FormationProto)).OfType<FormationProto>().FirstOrDefault();
+						var leader = (lineup == null ? null : Find<OwnCardProto>(helper, lineup.GetPosition(lineup.masterGroup, 1))) ?? helper.Of(typeof(OwnCardProto)).OfType<OwnCardProto>().FirstOrDefault();
+						if (leader == null) continue;
+						data.Add(new FightFriendProto { FriendId = helper.Player.Id, FriendName = helper.Player.NickName, FriendRank = helper.Player.Rank, FriendLastLoginTime = helper.Player.LastLoginUnixTime, FriendCard = leader, IsFriend = Friends(state).Any(f => f.FriendData != null && f.FriendData.FriendPlayerId == helper.Player.Id) });
+						if (data.Count == 5) break;
+					}
+					return response;
 				case "pvp/get.rivals":
 					answer["piace"] = "0";
+					foreach (var rival in players.Values.Where(s => s != state).OrderByDescending(s => s.Player.Id).Take(3))
+					{
+						var team = rival.Of(typeof(FormationProto)).OfType<FormationProto>().FirstOrDefault() ?? new FormationProto();
+						var cards = Enumerable.Range(1, 4).Select(i => Find<OwnCardProto>(rival, team.GetPosition(team.masterGroup, i))).ToArray();
+						data.Add(new PvpProto { rivalPlayer = rival.Player, card1 = cards[0], card2 = cards[1], card3 = cards[2], card4 = cards[3] });
+					}
 					return response;
 				case "pvp/battle.start":
+					PlayerState opponent;
+					players.TryGetValue(Long(p, "rivalId"), out opponent);
+					Keep(state, new BattleRecordProto { Name = opponent != null ? opponent.Player.NickName : null, rank = opponent != null ? opponent.Player.Rank : 0, battleTimeTick = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() });
 					return response;
 				case "pvp/get.battlerecord":
 					data.AddRange(state.Of(typeof(BattleRecordProto)));
@@ -221,49 +303,132 @@ namespace GameServer
 				case "fight/revive":
 				case "fight/reset.all":
 				case "longbattle/reset.all":
-				case "quest/longbattle.reset":
 					if (cmd.EndsWith("reset.all", StringComparison.Ordinal) && path == "longbattle") state.Of(typeof(LongBattleCharacterProto)).Clear();
 					return response;
+				case "vip/get.all":
+					data.Add(Single(state, typeof(VipProto)));
+					return response;
+				case "vip/add.viplv":
+				case "vip/add.goldtimes":
+				case "vip/add.tokentimes":
+				case "vip/add.runetimes":
+				case "vip/add.aptimes":
+					// One more bought chance (or VIP level), and the amount db_variable names for it.
+					var vip = (VipProto)Single(state, typeof(VipProto));
+					string bought = cmd == "add.goldtimes" ? "gold" : cmd == "add.tokentimes" ? "token" : cmd == "add.runetimes" ? "rune" : null;
+					if (cmd == "add.viplv")
+					{
+						if (!Table("db_vip").Any(r => Int(r, "vip") == vip.vipLevel + 1)) return Fail(response);
+						vip.vipLevel++;
+					}
+					else if (cmd == "add.aptimes") vip.buyApTimes++;
+					else if (bought == "gold") vip.buyGoldTimes++;
+					else if (bought == "token") vip.buyTokenTimes++;
+					else vip.buyRuneTimes++;
+					data.Add(vip);
+					var amount = Table("db_variable").FirstOrDefault(r => Get(r, "name") == "buy_" + bought + "_amount");
+					if (amount != null) data.AddRange(Give(state, bought == "gold" ? 30300004 : bought == "token" ? 30300003 : 30300002, Int(amount, "value"), false));
+					return response;
+				case "awardsCalendar/get.all":
+					data.Add(Calendar(state));
+					return response;
+				case "awardsCalendar/update.getMonth":
+					answer["month"] = DateTime.Now.Month.ToString(CultureInfo.InvariantCulture);
+					Calendar(state).lastMonth = DateTime.Now.Month;
+					data.Add(Calendar(state));
+					return response;
+				case "awardsCalendar/update.getReward":
+					// type 0: today's gift of this month's db_loggift row; 1-3: the streak gifts.
+					var calendar = Calendar(state);
+					var gift = Table("db_loggift").FirstOrDefault(r => Int(r, "month") == DateTime.Now.Month);
+					int type = Int(p, "type");
+					if (gift == null || type < 0 || type > 3) return Fail(response);
+					if (type == 0)
+					{
+						if (calendar.lastDay == DateTime.Now.Day || calendar.rewardStep >= Int(gift, "totalDay")) return Fail(response);
+						calendar.rewardStep++;
+						calendar.lastDay = DateTime.Now.Day;
+						if (Int(gift, "itemId" + calendar.rewardStep) > 0)
+							data.AddRange(Give(state, Int(gift, "itemId" + calendar.rewardStep), Int(gift, "itemQuantity" + calendar.rewardStep), false));
+					}
+					else
+					{
+						var got = typeof(AwardsCalendarProto).GetField("isGotGift" + (type - 1));
+						if ((bool)got.GetValue(calendar) || Int(gift, "consecutiveItemId" + type) <= 0 || calendar.consecutiveDays < Int(gift, "consecutiveItemDay" + type)) return Fail(response);
+						got.SetValue(calendar, true);
+						data.AddRange(Give(state, Int(gift, "consecutiveItemId" + type), Int(gift, "consecutiveItemQuantity" + type), false));
+					}
+					data.Add(calendar);
+					return response;
+				case "gatherQuest/update.getReward":
+					var quest = carried.OfType<GatherQuestProto>().FirstOrDefault();
+					var questRow = quest == null ? null : Table("db_gatherQuest").FirstOrDefault(r => Int(r, "id") == quest.gatherQuestId);
+					if (questRow == null) return Fail(response);
+					data.Add(quest);
+					if (Int(questRow, "finishReward") > 0 && Int(questRow, "rewardCount") > 0)
+						data.AddRange(Give(state, Int(questRow, "finishReward"), Int(questRow, "rewardCount"), false));
+					return response;
 				case "SocialMainPanel/GetPlayerInfo":
-					answer["CurrentHeartPointCount"] = "0";
+					// One heart to give to each friend not yet given one.
+					answer["CurrentHeartPointCount"] = Hearts(state).Count(h => !h.HaveAddHeartPoint).ToString(CultureInfo.InvariantCulture);
 					answer[" CurrentFriendCount"] = Friends(state).Count.ToString(CultureInfo.InvariantCulture);
 					answer["MaxFriendCount"] = "50";
 					return response;
 				case "Friend/GetRandomPlayer":
-					var other = players.Values.FirstOrDefault(s => s != state);
+					var other = players.Values.FirstOrDefault(s => s != state && Befriended(state, s.Player.Id) == null);
 					var random = new FriendProto { FriendItemList = new List<FriendProto.FriendListItemData>() };
 					if (other != null) random.FriendItemList.Add(new FriendProto.FriendListItemData { FriendData = Social(other.Player) });
 					data.Add(random);
 					return response;
 				case "Friend/DeleteFriend":
-					Friends(state).RemoveAll(f => f.FriendData != null && f.FriendData.Id == Long(p, "FriendPlayerId"));
+					PlayerState parted;
+					if (players.TryGetValue(Long(p, "FriendPlayerId"), out parted))
+						Friends(parted).RemoveAll(f => f.FriendData.FriendPlayerId == state.Player.Id);
+					Friends(state).RemoveAll(f => f.FriendData.FriendPlayerId == Long(p, "FriendPlayerId"));
 					answer["FriendCount"] = Friends(state).Count.ToString(CultureInfo.InvariantCulture);
 					return response;
 				case "Friend/LikeFriend":
-					var liked = Friends(state).FirstOrDefault(f => f.FriendData != null && f.FriendData.Id == Long(p, "FriendPlayerId"));
+					var liked = Befriended(state, Long(p, "FriendPlayerId"));
 					if (liked == null) return Fail(response);
 					liked.LikeCount++;
 					liked.HaveDoLike = true;
 					answer["LikeCount"] = liked.LikeCount.ToString(CultureInfo.InvariantCulture);
 					return response;
 				case "AddFriendByCode/AddFriendByCode":
+					// A request: it waits in the other player's notifications until decided there.
+					PlayerState asked;
+					if (!players.TryGetValue(Long(p, "FriendPlayerId"), out asked) || asked == state || Befriended(state, asked.Player.Id) != null) return Fail(response);
+					var requests = ((FriendNotificationProto)Single(asked, typeof(FriendNotificationProto))).FriendItemList;
+					if (!requests.Any(r => r.FriendData.FriendPlayerId == state.Player.Id))
+						requests.Add(new FriendNotificationProto.FriendListItemData { FriendData = Social(state.Player) });
+					answer["RemainAddFriendGiftCount"] = "0";
+					return response;
 				case "FriendNotification/FriendNotificationDecision":
-					PlayerState friend;
-					if (!players.TryGetValue(Long(p, "FriendPlayerId"), out friend) || friend == state) return Fail(response);
-					bool accept = cmd == "AddFriendByCode" || Get(p, "FriendNotificationDecision") == "1" || string.Equals(Get(p, "FriendNotificationDecision"), "true", StringComparison.OrdinalIgnoreCase);
-					if (accept && !Friends(state).Any(f => f.FriendData.Id == friend.Player.Id))
-						Friends(state).Add(new FriendProto.FriendListItemData { FriendData = Social(friend.Player) });
+					PlayerState asker;
+					var pending = ((FriendNotificationProto)Single(state, typeof(FriendNotificationProto))).FriendItemList;
+					if (pending.RemoveAll(r => r.FriendData.FriendPlayerId == Long(p, "FriendPlayerId")) == 0 || !players.TryGetValue(Long(p, "FriendPlayerId"), out asker)) return Fail(response);
+					if (Get(p, "FriendNotificationDecision") == "1" && Befriended(state, asker.Player.Id) == null)
+					{
+						Friends(state).Add(new FriendProto.FriendListItemData { FriendData = Social(asker.Player) });
+						Friends(asker).Add(new FriendProto.FriendListItemData { FriendData = Social(state.Player) });
+					}
 					answer["FriendCount"] = Friends(state).Count.ToString(CultureInfo.InvariantCulture);
-					answer["CheckHaveAddNewFriendGift"] = "false";
 					return response;
 				case "AddFriendByCode/GetRemainAddFriendGiftCount":
 					answer["RemainAddFriendGiftCount"] = "0";
 					return response;
 				case "AddFriendByCode/ExchangeCode":
 					return Fail(response);
+				case "FriendGatherHeart/GetFriend":
+					data.Add(new FriendGatherHeartProto { FriendItemList = Hearts(state) });
+					return response;
 				case "FriendGatherHeart/AddHeartPoint":
+					var heart = Hearts(state).FirstOrDefault(h => h.FriendData.FriendPlayerId == Long(p, "FriendPlayerId"));
+					if (heart == null || heart.HaveAddHeartPoint) return Fail(response);
+					heart.HaveAddHeartPoint = true;
+					heart.ItemHeartPointCount++;
 					answer["ExchangeItemId"] = "0";
-					data.Add(Single(state, typeof(FriendGatherHeartProto)));
+					data.Add(new FriendGatherHeartProto { FriendItemList = new List<FriendGatherHeartProto.FriendListItemData> { heart } });
 					return response;
 				case "FacebookInviteFriend/GetInvitedFacebookFriendData":
 					answer["HaveInvitedAmount"] = "0";
@@ -312,10 +477,10 @@ namespace GameServer
 					data.Add(new IABItemPurchaseResultProto { Sku = purchase.Sku, IncrementResourceList = granted, CurrentPlayerInfo = state.Player });
 					return response;
 				case "chat/add.chat":
-					data.AddRange(state.Of(typeof(ChatProto)));
-					return response;
 				case "chat/get.chat":
-					data.AddRange(state.Of(typeof(ChatProto)).Where(c => c.Id > Long(p, "chatId")));
+					// One room: every player's lines, in the order they came (ids rise), after chatId.
+					foreach (var line in carried.OfType<ChatProto>()) line.playerId = state.Player.Id;
+					data.AddRange(players.Values.SelectMany(s => s.Of(typeof(ChatProto))).OrderBy(c => c.Id).Where(c => c.Id > Long(p, "chatId")));
 					return response;
 			}
 			if (cmd.StartsWith("get", StringComparison.OrdinalIgnoreCase) || cmd.StartsWith("open", StringComparison.Ordinal) || cmd == "create.all")
@@ -410,6 +575,13 @@ namespace GameServer
 			return (FormationProto)Single(state, typeof(FormationProto));
 		}
 
+		/// <summary>The player's one calendar record; a new one counts today as the first day, as the client's Create does.</summary>
+		AwardsCalendarProto Calendar(PlayerState state)
+		{
+			var calendar = state.Of(typeof(AwardsCalendarProto)).OfType<AwardsCalendarProto>().FirstOrDefault();
+			return calendar ?? (AwardsCalendarProto)Keep(state, new AwardsCalendarProto { consecutiveDays = 1, lastMonth = DateTime.Now.Month });
+		}
+
 		List<FriendProto.FriendListItemData> Friends(PlayerState state)
 		{
 			return ((FriendProto)Single(state, typeof(FriendProto))).FriendItemList;
@@ -423,9 +595,24 @@ namespace GameServer
 			return mail.GetMailListResultData.MailItemList;
 		}
 
+		FriendProto.FriendListItemData Befriended(PlayerState state, long playerId)
+		{
+			return Friends(state).FirstOrDefault(f => f.FriendData.FriendPlayerId == playerId);
+		}
+
+		/// <summary>The heart rows, one per friend (kept across calls, made for new friends, dropped for parted ones).</summary>
+		List<FriendGatherHeartProto.FriendListItemData> Hearts(PlayerState state)
+		{
+			var hearts = ((FriendGatherHeartProto)Single(state, typeof(FriendGatherHeartProto))).FriendItemList;
+			hearts.RemoveAll(h => Befriended(state, h.FriendData.FriendPlayerId) == null);
+			foreach (var f in Friends(state).Where(f => !hearts.Any(h => h.FriendData.FriendPlayerId == f.FriendData.FriendPlayerId)))
+				hearts.Add(new FriendGatherHeartProto.FriendListItemData { FriendData = f.FriendData });
+			return hearts;
+		}
+
 		static SocialFriendDataProto Social(PlayerProto player)
 		{
-			return new SocialFriendDataProto { Id = player.Id };
+			return new SocialFriendDataProto { Id = player.Id, FriendPlayerId = player.Id, FriendPlayerName = player.NickName, FriendPlayerLastLoginTime = player.LastLoginUnixTime, FriendGuild = player.Guild };
 		}
 
 		/// <summary>
@@ -449,7 +636,8 @@ namespace GameServer
 			var item = state.Of(typeof(OwnItemProto)).OfType<OwnItemProto>().FirstOrDefault(r => r.ItemId == id);
 			if (item == null) item = (OwnItemProto)Keep(state, new OwnItemProto { ItemId = id, PlayerId = state.Player.Id });
 			item.Count += count;
-			given.Add(item);
+			// The client adds what it is given to what it holds, so the answer carries the amount given.
+			given.Add(new OwnItemProto { Id = item.Id, ItemId = id, Count = count, PlayerId = item.PlayerId });
 			return given;
 		}
 

@@ -128,8 +128,8 @@ namespace GameServer
 
 		/// <summary>
 		/// The "file" source, under "data/": "tablelist.txt" lists the shipped tables, one name a line;
-		/// "name.gz" is the shipped table "name" (any case) gzipped; other files are the server's own
-		/// (appparameters.txt, ver.txt) or shipped ones.
+		/// "name.gz" is the shipped table "name" (any case) gzipped; other files (appparameters.txt,
+		/// ver.txt) are served as shipped.
 		/// </summary>
 		void ServeFile(HttpListenerContext context, string path)
 		{
@@ -161,8 +161,6 @@ namespace GameServer
 					return output.ToArray();
 				}
 			}
-			string own = Path.Combine(AppContext.BaseDirectory, "files", path);
-			if (File.Exists(own)) return File.ReadAllBytes(own);
 			string shipped = Path.Combine(DataRoot, path);
 			return File.Exists(shipped) ? File.ReadAllBytes(shipped) : null;
 		}

@@ -261,7 +261,7 @@ namespace CardDefense
                                 {
                                     // The server is expected to return the new boost as the first
                                     // resource; Merge puts it into this collection.
-                                    Merge((ItemBaffAbilityData)resources[0]);
+                                    Merge(((ItemBaffAbilityProto)resources[0]).MappingGet<ItemBaffAbilityData>());
                                     itemData.Count -= 1;
                                     DialogueMessage(item, null);
                                 }

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CardDefense;
+using UnityEngine;
+using Xunit;
+
+namespace CardDefense.Tests
+{
+	public class BattleTests
+	{
+		/// <summary>A hero as the fight leaves it, with only its card and hit points (no fight around it).</summary>
+		class WoundedHero : Hero
+		{
+			public void Wound(int max, int left)
+			{
+				mHpMax = max;
+				hp = left;
+			}
+		}
+
+		const int Quest = (int)QuestManager.EventTriggerType.QuestBattle;
+
+		static QuestCollection LoadedQuests()
+		{
+			var quests = Game.Collection<QuestCollection>();
+			quests.ResetAll(new List<QuestProto>());
+			quests.Load();
+			Play.Settle();
+			return quests;
+		}
+
+		[Fact]
+		public void BattleStartSeedsTheDropsFromTheServerTicksAndFinishKeepsTheQuest()
+		{
+			Game.NewPlayer();
+			var quests = LoadedQuests();
+			quests.SetQuestCurrent(1, 0);
+			quests.TestNetworkSave();
+			Play.Settle();
+			QuestManager.Instance.IsSuperBoss = true;
+			long before = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+
+			var started = Game.Await<List<DataProto>>(done => { quests.BattleStart(1, (int)FormationGroup.Team1, Quest, done); return null; });
+
+			Assert.InRange(DropTreasure.DropSeed, before, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
+			Assert.False(QuestManager.Instance.IsSuperBoss);
+			Assert.Equal(1, Assert.IsType<QuestProto>(Assert.Single(started)).questId);
+
+			quests.SetQuestCurrent(1, 1);
+			quests.SetQuestFighted(1, true);
+			bool finished = false;
+			quests.BattleFinished(1, Quest, true, null, () => finished = true);
+			Assert.True(Game.Run(() => finished));
+			quests = LoadedQuests();
+			Assert.Equal(1, quests.GetQuestCurrent(1));
+			Assert.True(quests.GetQuestFighted(1));
+		}
+
+		[Fact]
+		public void BattleStartRefusedOrWithoutQuestSetsNothing()
+		{
+			Game.NewPlayer();
+			var quests = LoadedQuests();
+			quests.Add(new QuestProto { questId = 987654 });
+			DropTreasure.DropSeed = 5;
+
+			var refused = Game.Await<List<DataProto>>(done => { quests.BattleStart(987654, 1, Quest, done); return null; });
+
+			Assert.Null(refused);
+			Assert.Equal(5, DropTreasure.DropSeed);
+			Assert.Null(Game.Service<QuestService>().BattleStart(null, 1, Quest, list => Assert.Fail("no request, no answer")));
+			Assert.Null(Game.Service<QuestService>().BattleFinished(Quest, true, null, null, list => Assert.Fail("no request, no answer")));
+		}
+
+		[Fact]
+		public void ReviveIsPaidByTheServer()
+		{
+			Game.NewPlayer();
+
+			var answer = Game.Await<ClientResponseProto>(done => { FightService.Instance.Revive(ReviveOption.Gems, done); return null; });
+
+			Assert.Equal(ClientResponseProto.Result.Success, answer.CurrentResult);
+		}
+
+		[Fact]
+		public void LongBattleHitPointsOfTheTeamAreKeptUntilReset()
+		{
+			var card = Play.PlayerWithLead();
+			Play.Place(FormationGroup.LongBattle, 1, card);
+			var go = new GameObject("hero");
+			go.SetActive(false);
+			var hero = go.AddComponent<WoundedHero>();
+			hero.chrData = card.CardItem;
+			hero.Wound(100, 37);
+			var service = LongBattleService.Instance;
+
+			service.UpdateCharacters(new List<Hero> { hero });
+			Play.Settle();
+			bool loaded = false;
+			service.GetAllCharacters(() => loaded = true);
+			Assert.True(Game.Run(() => loaded));
+			Assert.Equal(37, service.characters[card.Id].hp);
+
+			Assert.Equal(1, Game.Await<int>(done => { service.ResetAll(done); return null; }));
+			loaded = false;
+			service.GetAllCharacters(() => loaded = true);
+			Assert.True(Game.Run(() => loaded));
+			Assert.Empty(service.characters);
+			UnityEngine.Object.Destroy(go);
+		}
+
+		[Fact]
+		public void BoughtLongBattleResetStartsItsQuestsOverUntilNextUtcMidnight()
+		{
+			Game.NewPlayer();
+			var quests = LoadedQuests();
+			quests.SetQuestCurrent(118, 2);
+			quests.SetQuestFighted(118, true);
+			quests.SetQuestCurrent(1, 2);
+			quests.TestNetworkSave();
+			Play.Settle();
+
+			var reset = Game.Await<List<DataProto>>(done => { quests.ResetLongBattle(done); return null; });
+
+			Assert.Equal(118, Assert.IsType<QuestProto>(Assert.Single(reset)).questId);
+			Assert.Equal(0, quests.GetQuestCurrent(118));
+			Assert.False(quests.GetQuestFighted(118));
+			Assert.Equal(2, quests.GetQuestCurrent(1));
+			Assert.Equal(DateTime.UtcNow.Date.AddDays(1).Ticks, DataCollectionFactory.CurrentPlayerData.ResetLongBattleTime);
+		}
+
+		[Fact]
+		public void HelperFriendsAreOtherPlayersWithTheirLeadCardAndOneCanBeChosen()
+		{
+			var lead = Play.PlayerWithLead();
+			long helperId = DataCollectionFactory.CurrentPlayerData.Id;
+			Game.NewPlayer();
+			var friends = Game.Collection<FightFriendCollection>();
+
+			var helpers = Game.Await<List<FightFriendProto>>(done => { friends.GetFightFriendCommand(done); return null; });
+
+			var helper = helpers.Single(f => f.FriendId == helperId);
+			Assert.Equal(lead.CardId, helper.FriendCard.MappingGet<OwnCardData>().CardId);
+			bool chosen = false;
+			friends.SelectFightFriendCommand((int)helperId, () => chosen = true);
+			Assert.True(Game.Run(() => chosen));
+		}
+	}
+}

@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CardDefense;
+using Xunit;
+
+namespace CardDefense.Tests
+{
+	public class CalendarTests
+	{
+		static void Wait(NetworkFrame frame)
+		{
+			Assert.True(Game.Run(() => frame.isDone), "no answer came");
+		}
+
+		static AwardsCalendarCollection LoadCalendar()
+		{
+			var calendar = Game.Collection<AwardsCalendarCollection>();
+			calendar.Set(null);
+			Wait(calendar.Load());
+			Assert.Equal(1, calendar.dataCount);
+			return calendar;
+		}
+
+		static List<DataProto> Claim(AwardsCalendarCollection calendar, int type)
+		{
+			return Game.Await<List<DataProto>>(done => { calendar.getReward(type, done); return null; });
+		}
+
+		[Fact]
+		public void TodaysGiftOfTheMonthIsHandedOutAndTheClaimIsKept()
+		{
+			Game.NewPlayer();
+			var calendar = LoadCalendar();
+			Assert.Equal(DateTime.Now.Month, Game.Await<int>(done => { calendar.getMonth(done); return null; }));
+
+			var gift = Claim(calendar, 0).OfType<OwnItemProto>().Single();
+
+			Assert.Equal(30300004, gift.ItemId);
+			Assert.Equal(100, gift.Count);
+			Assert.Equal(1, calendar.GetRewardStep());
+			Assert.Equal(DateTime.Now.Day, calendar.GetLastDay());
+			Assert.Equal(1, LoadCalendar().GetRewardStep());
+		}
+
+		[Fact]
+		public void TodaysGiftCannotBeTakenTwiceNorAStreakGiftTheMonthHasNot()
+		{
+			Game.NewPlayer();
+			var calendar = LoadCalendar();
+			Claim(calendar, 0);
+
+			Assert.Empty(Claim(calendar, 0));
+			Assert.Empty(Claim(calendar, 1));
+			Assert.Equal(1, LoadCalendar().GetRewardStep());
+			Assert.False(calendar.GetIsGotGift(0));
+		}
+
+		[Fact]
+		public void DailyQuestProgressIsSavedAndItsRewardMerged()
+		{
+			Game.NewPlayer();
+			var items = Game.Collection<OwnItemCollection>();
+			items.Set(null);
+			Wait(items.Load());
+			var quests = Game.Collection<GatherQuestCollection>();
+			quests.Set(null);
+			quests.SetQuestFlagCount(2, 1);
+			quests.TestNetwork();
+			Assert.True(Game.Run(() => quests.Get().Id > 0));
+
+			quests.Set(null);
+			Wait(quests.Load());
+			Assert.Equal(1, quests.GetQuestFlagCount(2));
+
+			bool done = false;
+			quests.GetReward(2, () => done = true);
+			Assert.True(Game.Run(() => done));
+			Assert.Equal(50, items.Count(30300004));
+		}
+
+		[Fact]
+		public void TheAnnouncementComesAsOneNotice()
+		{
+			Game.NewPlayer();
+			var service = Game.Service<AnnouncementSQLService>();
+
+			var notice = Game.Await<AnnouncementProto>(done => service.GetAnnouncement(done));
+
+			Assert.NotNull(notice);
+		}
+	}
+}

@@ -1,0 +1,109 @@
+using System.IO;
+using CardDefense;
+using Xunit;
+
+namespace CardDefense.Tests
+{
+	/// <summary>Steps the map, battle, PvP and formation tests share.</summary>
+	static class Play
+	{
+		/// <summary>Runs frames until every request sent so far has had its answer.</summary>
+		public static void Settle()
+		{
+			Assert.True(Game.Run(() => Network.Instance.IsDone), "requests still unanswered");
+		}
+
+		/// <summary>A new player who chose the first lead (its card given by record.guild), cards and formation loaded as at login.</summary>
+		public static OwnCardData PlayerWithLead()
+		{
+			Game.NewPlayer();
+			Game.Await<OwnCardData[]>(done => Game.Service<PlayerService>().RecordGuild(1, done));
+			Game.Collection<OwnCardCollection>().Load();
+			Game.Collection<FormationCollection>().Load();
+			Settle();
+			return Game.Collection<OwnCardCollection>().Get();
+		}
+
+		/// <summary>Puts the card at a group's slot through the collection, as the formation screen does.</summary>
+		public static void Place(FormationGroup group, int order, OwnCardData card)
+		{
+			Assert.True(Game.Await<bool>(done => { Game.Collection<FormationCollection>().SavePosition(group, order, card, done); return null; }));
+		}
+	}
+
+	public class FormationTests
+	{
+		[Fact]
+		public void SavedPositionAndMasterGroupComeBackFromTheServerAndMakeTheLeader()
+		{
+			var card = Play.PlayerWithLead();
+			var formation = Game.Collection<FormationCollection>();
+
+			Play.Place(FormationGroup.Team2, 1, card);
+			Play.Place(FormationGroup.Team1, 3, card);
+			Assert.True(Game.Await<bool>(done => { formation.SaveMasterGroup(FormationGroup.Team2, done); return null; }));
+			formation.Set(null);
+			formation.Load();
+			Play.Settle();
+
+			Assert.Equal(card.Id, formation.Get().GetPosition(FormationGroup.Team1, 3));
+			Assert.Equal(card.Id, formation.Get().GetPosition(FormationGroup.One, 3));
+			Assert.Equal(FormationGroup.Team2, formation.MasterGroup);
+			Assert.Equal(card.Id, formation.Leader.Id);
+			Assert.Same(card, formation.GetPosition(FormationGroup.Team2, 1));
+		}
+
+		[Fact]
+		public void PositionsAreKeptPerGroupUnderEveryGroupNameAndClearedFromAllGroups()
+		{
+			var proto = new FormationProto();
+			proto.SetPosition(FormationGroup.Team1, 1, 11);
+			proto.SetPosition(FormationGroup.Pvp, 4, 11);
+			proto.SetPosition(FormationGroup.LongBattle, 2, 22);
+			proto.SetPosition(FormationGroup.Unkown, 1, 33);
+
+			Assert.Equal(11, proto.positionOne1RefId);
+			Assert.Equal(11, proto.GetPosition(FormationGroup.Support, 1));
+			Assert.Equal(11, proto.positionSix4RefId);
+			Assert.Equal(22, proto.GetPosition(FormationGroup.Six, 2));
+			Assert.Equal(0, proto.GetPosition(FormationGroup.None, 1));
+
+			Assert.Equal(2, proto.MatchAndClearPosition(11).Count);
+			Assert.False(proto.ContainPosition(11));
+			Assert.True(proto.ContainPosition(22));
+		}
+
+		[Fact]
+		public void TeamListAndTeamDicNameTheLongBattleTeamAndNothingForUnkown()
+		{
+			var card = Play.PlayerWithLead();
+			var formation = Game.Collection<FormationCollection>();
+			Play.Place(FormationGroup.LongBattle, 3, card);
+
+			Assert.Equal(new[] { card }, formation.GetTeamList(FormationGroup.LongBattle));
+			Assert.Same(card, formation.GetTeamDic(FormationGroup.Team6)[3]);
+			Assert.Null(formation.GetTeamDic(FormationGroup.Team6)[1]);
+			Assert.Empty(formation.GetTeamList(FormationGroup.Team1));
+			Assert.Null(formation.GetTeamList(FormationGroup.Unkown));
+			Assert.Null(formation.GetTeamDic(FormationGroup.Unkown));
+			Assert.Equal(new[] { FormationGroup.Six }, formation.GetCharacterStayGroups(card.Id));
+		}
+
+		[Fact]
+		public void PositionGroupKeepsItsWireNumberThroughTheSerializer()
+		{
+			var model = new ProtoBufSerializer();
+			foreach (var group in new[] { FormationGroup.Team1, FormationGroup.LongBattle })
+			{
+				using (var stream = new MemoryStream())
+				{
+					model.Serialize(stream, new FormationPositionProto { Group = group, Order = 2, OwnCardId = 5 });
+					stream.Position = 0;
+					var back = (FormationPositionProto)model.Deserialize(stream, null, typeof(FormationPositionProto));
+					Assert.Equal((int)group, (int)back.Group);
+					Assert.Equal(5, back.OwnCardId);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using AlbeRex;
+using CardDefense;
+using UnityEngine;
+using Welbetia;
+using Xunit;
+
+namespace CardDefense.Tests
+{
+	public class LibraryTests
+	{
+		[Fact]
+		public void AlbeRexMatchesByAlignmentShiftsThePrimaryFirstAndFindsTypesByName()
+		{
+			string[] sprites = { "icon_a", "Icon_B", "big_icon", "icon" };
+			Assert.Equal(new[] { "icon_a", "Icon_B", "icon" }, StringUtils.MatchAllString(sprites, "ICON"));
+			Assert.Equal(new[] { "big_icon", "icon" }, StringUtils.MatchAllString(sprites, "icon", ContainAlignment.EndsWith));
+			Assert.Equal(sprites, StringUtils.MatchAllString(sprites, "con", ContainAlignment.AnyContains));
+
+			Assert.Equal(new List<int> { 3, 4, 1, 2 }, GenericUtils.ShiftPrimary(new List<int> { 1, 2, 3, 4 }, 3));
+			Assert.Equal(new[] { 3, 4, 1, 2 }, new[] { 1, 2, 3, 4 }.ShiftPrimary(3));
+			Assert.Null(GenericUtils.ShiftPrimary(new List<int> { 1, 2 }, 9));
+
+			Assert.Equal(typeof(OwnCardProto), ClassUtils.GetType("CardDefense.OwnCardProto"));
+			Assert.Equal(typeof(OwnCardProto), ClassUtils.GetType("carddefense.owncardproto"));
+			Assert.ThrowsAny<Exception>(() => ClassUtils.GetType("CardDefense.NoSuchProto"));
+		}
+
+		[Fact]
+		public void PickupRatioPicksByItsPartsOfTheTotalAndRepeatsForASeed()
+		{
+			var always = new PickupRatio<bool>(100, 7);
+			always.Set(true, 100);
+			var never = new PickupRatio<bool>(100, 7);
+			never.Set(true, 100);
+			never.Set(true, 0);
+			var quarter = new PickupRatio<int>(100, 7);
+			quarter.Set(1, 25);
+			quarter.Set(2, 75);
+			var again = new PickupRatio<int>(100, 7);
+			again.Set(1, 25);
+			again.Set(2, 75);
+
+			int ones = 0;
+			for (int i = 0; i < 2000; i++)
+			{
+				Assert.True(always.Generate());
+				Assert.False(never.Generate());
+				int pick = quarter.Generate();
+				Assert.Equal(again.Generate(), pick);
+				if (pick == 1) ones++;
+			}
+			Assert.InRange(ones, 400, 600);
+		}
+
+		[Fact]
+		public void TextClipboardFactoryAddsTheAndroidBindingOnTheAndroidDevice()
+		{
+			var go = new GameObject("Clipboard");
+			ITextClipboard clipboard = new TextClipboardBindingFactory().CreateInstance(go);
+
+			Assert.IsType<TextClipboardAndroidBinding>(clipboard);
+			Assert.Same(clipboard, go.GetComponent<TextClipboardAndroidBinding>());
+			UnityEngine.Object.Destroy(go);
+		}
+	}
+}

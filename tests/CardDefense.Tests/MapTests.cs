@@ -1,0 +1,103 @@
+using System.Collections.Generic;
+using CardDefense;
+using Xunit;
+
+namespace CardDefense.Tests
+{
+	public class MapTests
+	{
+		static void Reload<T>(ABaseDataCollection<T> collection, System.Func<NetworkFrame> load) where T : class
+		{
+			collection.ResetAll(new List<T>());
+			load();
+			Play.Settle();
+		}
+
+		[Fact]
+		public void QuestProgressIsSavedUpdatedAndComesBackThroughGetOpenAndUpdateQuest()
+		{
+			Game.NewPlayer();
+			var quests = Game.Collection<QuestCollection>();
+			Reload(quests, quests.Load);
+			quests.SetQuestCurrent(1, 1);
+			quests.SetQuestShowType(2, 1);
+			quests.TestNetworkSave();
+			Play.Settle();
+			var first = quests.Find(q => q.questId == 1);
+			Assert.True(first.Id > 0);
+
+			first.Current = 2;
+			quests.SetQuestFighted(1, true);
+			quests.TestNetworkUpdate(first, "Current");
+			Play.Settle();
+			Reload(quests, quests.Load);
+			Assert.Equal(2, quests.GetQuestCurrent(1));
+			Assert.True(quests.GetQuestFighted(1));
+			Assert.Equal(1, quests.GetQuestShowType(2));
+
+			Reload(quests, () => { quests.OpenAllQuest(); return null; });
+			Assert.Equal(2, quests.dataCount);
+			quests.SetQuestCurrent(1, 0);
+			bool updated = false;
+			quests.UpdateQuest(1, () => updated = true);
+			Assert.True(Game.Run(() => updated));
+			Assert.Equal(2, quests.GetQuestCurrent(1));
+		}
+
+		[Fact]
+		public void TreasureOnTheRoadGivesItsItemAndTheRoadIsKept()
+		{
+			Game.NewPlayer();
+			var roads = Game.Collection<RoadCollection>();
+			var items = Game.Collection<OwnItemCollection>();
+			Reload(roads, roads.Load);
+			Reload(items, items.Load);
+			roads.SetRoadShowType(2, 1);
+			roads.SetRoadCurrentDoc(2, 0);
+
+			var got = Game.Await<List<DataProto>>(done => { roads.GoTreasure(2, done); return null; });
+
+			Assert.Contains(got, d => d is RoadProto);
+			Assert.Equal(1, items.Find(i => i.ItemId == 30300001).Count);
+			Reload(roads, roads.Load);
+			Assert.Equal(1, roads.GetRoadShowType(2));
+		}
+
+		[Fact]
+		public void DollPositionOfACountryIsKeptByTheServer()
+		{
+			Game.NewPlayer();
+			var clans = Game.Collection<ClanCollection>();
+			Reload(clans, clans.Load);
+			clans.Add(new ClanProto { clanId = 1, name = PanelCountries.Countries.body01.ToString(), isOpen = true });
+			clans.TestNetworkSave();
+			Play.Settle();
+
+			Assert.Equal("City_N1", clans.GetDollPos(PanelCountries.Countries.body01));
+			clans.SetDollPos(PanelCountries.Countries.body01, "road_1Dot1");
+			bool saved = false;
+			clans.UpdatePos(PanelCountries.Countries.body01, () => saved = true);
+			Assert.True(Game.Run(() => saved));
+			Reload(clans, clans.Load);
+
+			Assert.Equal(1, clans.dataCount);
+			Assert.Equal("road_1Dot1", clans.GetDollPos(PanelCountries.Countries.body01));
+			Assert.True(clans.GetClanSwitch("body01"));
+		}
+
+		[Fact]
+		public void SpecialSwitchesAreSavedAndLoadedBack()
+		{
+			Game.NewPlayer();
+			var switches = Game.Collection<SpecialSwitchCollection>();
+			Reload(switches, switches.Load);
+			switches.Add(new SpecialSwitchProto { name = "pet", isOpen = true });
+			switches.TestNetworkSave();
+			Play.Settle();
+			Reload(switches, switches.Load);
+
+			Assert.True(switches.GetSpSwitch("pet").isOpen);
+			Assert.Null(switches.GetSpSwitch("special_1"));
+		}
+	}
+}

@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CardDefense;
+using UnityEngine;
+using Xunit;
+
+namespace CardDefense.Tests
+{
+	public class PetTests
+	{
+		/// <summary>A new player's farm plots, loaded into the pet collection.</summary>
+		static PetCollection NewFarm()
+		{
+			Game.NewPlayer();
+			var pets = Game.Collection<PetCollection>();
+			pets.ResetAll(new List<PetProto>());
+			var load = pets.NetworkLoad();
+			Assert.True(Game.Run(() => load.state == Network.Frame.State.Done));
+			return pets;
+		}
+
+		/// <summary>The pets the server keeps, read back by the collection's own get.</summary>
+		static List<PetProto> Kept(PetCollection pets)
+		{
+			return Game.Await<List<PetProto>>(done => { pets.ReLoadPet(done); return null; });
+		}
+
+		[Fact]
+		public void SeedFeedAndHarvestAPlot()
+		{
+			var pets = NewFarm();
+			var seed = DataTable<TrainTable, TrainTable.Item>.Instance.GetData(30700003);
+			var food = DataTable<TrainTable, TrainTable.Item>.Instance.GetData(30700001);
+
+			// The seeding screen fills the plot's record with the seed and sends it.
+			var plot = pets.GetPetData(1);
+			plot.petColor = (PetProto.PetColor)seed.color;
+			plot.petType = PetProto.PetType.Immature;
+			plot.ItemId = seed.id;
+			var notCreated = Game.Await<List<int>>(done => { pets.CreatePet(new List<PetProto> { plot }, done); return null; });
+			Assert.Empty(notCreated);
+			var kept = Kept(pets).Single(p => p.petId == 1);
+			Assert.Equal(seed.id, kept.ItemId);
+			Assert.Equal(PetProto.PetColor.Red, kept.petColor);
+
+			// Feeding names only the plot and the food.
+			var fed = Game.Await<List<int>>(done => { pets.FeedFood(new List<PetProto> { new PetProto { petId = 1, ItemId = food.id } }, done); return null; });
+			Assert.Equal(new[] { 1 }, fed);
+			Assert.Equal(seed.id, pets.GetPetData(1).ItemId);
+			Assert.Equal(pets.dataCount, Kept(pets).Count);
+
+			var player = DataCollectionFactory.CurrentPlayerData;
+			player.ActionPoint = 5;
+			var harvested = Game.Await<List<int>>(done => { pets.Harvesting(new List<PetProto> { pets.GetPetData(1) }, done); return null; });
+			Assert.Equal(new[] { 1 }, harvested);
+			// "addAP" is the player's new total as the server keeps it (the stand-in keeps none).
+			Assert.Equal(0, player.ActionPoint);
+		}
+
+		[Fact]
+		public void FarmKeepsItsBackgroundAndContainerAndSellsSeeds()
+		{
+			var pets = NewFarm();
+			var seedShop = DataTable<ShopTable, ShopTable.Item>.Instance.GetData(3);
+			long before = DateTime.Now.Ticks;
+
+			Assert.Equal(1, Game.Await<int>(done => { pets.SetBackground(30700004, done); return null; }));
+			Assert.Equal(1, Game.Await<int>(done => { pets.SetContainner(30700002, done); return null; }));
+			Assert.Equal(1, Game.Await<int>(done => { pets.BuyPetItem(seedShop.CommodityId, done); return null; }));
+			var farm = Game.Await<FarmProto>(done => { pets.GetFarm(done); return null; });
+
+			Assert.Equal(30700004, farm.currentBackground);
+			Assert.Equal(30700002, farm.currentContainer);
+			Assert.InRange(DropTreasure.DropSeed, before, DateTime.Now.Ticks);
+			var items = Game.Collection<OwnItemCollection>();
+			var load = items.Load();
+			Assert.True(Game.Run(() => load.state == Network.Frame.State.Done));
+			Assert.Equal(seedShop.stackPerPackage, items.Count(seedShop.CommodityId));
+		}
+
+		[Fact]
+		public void EveryPetColourAndStageTheGameUsesSurvivesTheWire()
+		{
+			var sent = new ClientResponseProto { CurrentResult = ClientResponseProto.Result.Success };
+			var colours = new[] { PetProto.PetColor.Red, PetProto.PetColor.Black, PetProto.PetColor.Green, PetProto.PetColor.Blue, PetProto.PetColor.White };
+			var stages = new[] { PetProto.PetType.Seed, PetProto.PetType.Young, PetProto.PetType.Big, PetProto.PetType.Ripe, PetProto.PetType.Dead };
+			for (int i = 0; i < colours.Length; i++)
+				sent.GetMissingDataList().Add(new PetProto { petId = i + 1, petColor = colours[i], petType = stages[i] });
+
+			var stream = new MemoryStream();
+			SerialUtils.ProtoBufSerialize(stream, sent);
+			stream.Position = 0;
+			var back = SerialUtils.ProtoBufDeserialize<ClientResponseProto>(stream).ConvertDataList<PetProto>();
+
+			Assert.Equal(colours, back.Select(p => p.petColor));
+			Assert.Equal(stages, back.Select(p => p.petType));
+		}
+	}
+}

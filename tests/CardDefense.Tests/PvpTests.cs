@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+using System.Linq;
+using CardDefense;
+using Xunit;
+
+namespace CardDefense.Tests
+{
+	public class PvpTests
+	{
+		/// <summary>Another player with the lead card at slot 2 of the first team, then a new current player.</summary>
+		static PlayerData Rival(out OwnCardData card)
+		{
+			card = Play.PlayerWithLead();
+			Play.Place(FormationGroup.Team1, 2, card);
+			var rival = DataCollectionFactory.CurrentPlayerData;
+			Game.NewPlayer();
+			return rival;
+		}
+
+		[Fact]
+		public void RivalsAreOtherPlayersWithTheirTeamAndTheFightRankIsSet()
+		{
+			OwnCardData card;
+			var rival = Rival(out card);
+			PanelPVP.piace = -1;
+
+			var rivals = Game.Await<List<PvpProto>>(done => { Game.Collection<PvpCollection>().GetRivals(done); return null; });
+
+			var found = rivals.Single(r => r.rivalPlayer.Id == rival.Id);
+			Assert.Null(found.card1);
+			Assert.Equal(card.CardId, found.card2.MappingGet<OwnCardData>().CardId);
+			Assert.Equal(0, PanelPVP.piace);
+		}
+
+		[Fact]
+		public void BattlesAgainstARivalAreRecordedWithTheirOutcome()
+		{
+			OwnCardData card;
+			var rival = Rival(out card);
+			var pvp = Game.Collection<PvpCollection>();
+
+			foreach (bool victory in new[] { false, true })
+			{
+				Assert.Equal(1, Game.Await<int>(done => { pvp.BattleStart((int)FormationGroup.Team1, rival.Id, done); return null; }));
+				Assert.NotNull(Game.Await<List<DataProto>>(done => { pvp.BattleFinished(victory, done); return null; }));
+			}
+			var records = Game.Await<List<BattleRecordProto>>(done => { pvp.GetBattleRecord(done); return null; });
+
+			Assert.Equal(new[] { false, true }, records.Select(r => r.IsWin));
+			Assert.All(records, r => Assert.Equal(rival.NickName, r.Name));
+		}
+	}
+}

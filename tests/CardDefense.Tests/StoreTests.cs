@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using CardDefense;
+using Renmeto.UnityEngine;
+using UnityEngine;
+using Xunit;
+
+namespace CardDefense.Tests
+{
+	public class StoreTests
+	{
+		[Fact]
+		public void RefreshShopListsTheShopsCommodities()
+		{
+			Game.NewPlayer();
+			var shop = Game.Collection<ShopCommodityCollection>();
+
+			Assert.True(Game.Await<bool>(done => shop.AttachNewestFromNet(done)));
+
+			var rows = DataTable<ShopTable, ShopTable.Item>.Instance.GetValueList();
+			Assert.Equal(rows.Select(r => r.id), shop.ToList().Select(c => c.CommodityId));
+			Assert.Equal(rows[0].CommodityId, shop.Get().GetShopItem().CommodityId);
+		}
+
+		[Fact]
+		public void BuyingThroughTheHandlerGrantsTheCommodityAndTakesTheCost()
+		{
+			Game.NewPlayer();
+			var items = Game.Collection<OwnItemCollection>();
+			var row = DataTable<ShopTable, ShopTable.Item>.Instance.GetData(1);
+			items.Set(row.costId, row.costAmount + 4);
+			items.Set(row.CommodityId, 0);
+			bool bought = false, failed = false;
+
+			Messenger.Broadcast<EventArgs>("BuyCommodityHandler", new BuyCommodityParameter { ShopItem = row, onSuccess = () => bought = true, onFail = r => failed = true });
+			StandIn.RunFrames(2);
+			PressConfirm(UnityEngine.Object.FindObjectOfType<BuyCommodityHandler>());
+			Game.Run(() => bought || failed);
+
+			Assert.True(bought);
+			Assert.Equal(4, items.Count(row.costId));
+			Assert.Equal(row.stackPerPackage, items.Count(row.CommodityId));
+		}
+
+		/// <summary>The player's tap on the buying dialogue's Confirm button: the delegate the handler gave it.</summary>
+		static void PressConfirm(BuyCommodityHandler handler)
+		{
+			var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+			var events = (Dictionary<UIDialogueWindow.EventUsage, UIDialogueWindow.DialogueEventDelegate>)typeof(BuyCommodityHandler).GetField("dialogueEventDic", flags).GetValue(handler);
+			var window = (UIDialogueWindow)typeof(BuyCommodityHandler).GetField("w", flags).GetValue(handler);
+			try
+			{
+				events[UIDialogueWindow.EventUsage.Confirm](window);
+			}
+			catch (NullReferenceException e)
+			{
+				// As in Unity, an exception in a click handler is logged and the frames go on: the
+				// wait overlay (GameEvents.AlphaWait, after the request is sent) has no prefab here.
+				Debug.LogException(e);
+			}
+		}
+
+		[Fact]
+		public void CardWarehouseExpansionIsKeptOnThePlayer()
+		{
+			var player = Game.NewPlayer();
+
+			Assert.True(Game.Await<bool>(done => Game.Service<StoreService>().BuyWarehouse(Warehouse.Card, done)));
+
+			var pack = new AccountsProto.Pack { Id = player.Id, Account = player.Account, Salt = player.Salt };
+			var back = Game.Await<PlayerData>(done => Game.Service<AuthService>().LoginQuick(pack, done));
+			Assert.Equal(player.ExpandCardWarehouse + 1, back.ExpandCardWarehouse);
+			Assert.Equal(player.ExpandItemWarehouse, back.ExpandItemWarehouse);
+		}
+
+		[Fact]
+		public void PurchasesAnswerOwnedRecordsAndAnUnknownShopAnswersNull()
+		{
+			Game.NewPlayer();
+
+			Assert.Null(Game.Await<IPlayerResource[]>(done => Game.Service<StoreService>().BuyCommodity(999, done)));
+
+			var mapped = AService.FilterPlayerResources(new DataProto[] { new OwnCardProto { Id = 1, CardId = 10000001 }, new ShopCommodityProto(), new OwnItemProto { Id = 2, ItemId = 30300004, Count = 3 } });
+			Assert.Equal(2, mapped.Length);
+			Assert.Equal(10000001, Assert.IsType<OwnCardData>(mapped[0]).CardItem.id);
+			Assert.Equal(3, Assert.IsType<OwnItemData>(mapped[1]).Count);
+		}
+	}
+}

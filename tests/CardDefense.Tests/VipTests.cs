@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using CardDefense;
+using Xunit;
+
+namespace CardDefense.Tests
+{
+	public class VipTests
+	{
+		static void Wait(NetworkFrame frame)
+		{
+			Assert.True(Game.Run(() => frame.isDone), "no answer came");
+		}
+
+		static VipCollection LoadVip()
+		{
+			var vip = Game.Collection<VipCollection>();
+			vip.Set(null);
+			Wait(vip.Load());
+			Assert.Equal(1, vip.dataCount);
+			return vip;
+		}
+
+		[Fact]
+		public void BuyingGoldCountsTheBuyHandsOutGoldAndTheServerKeepsIt()
+		{
+			Game.NewPlayer();
+			var items = Game.Collection<OwnItemCollection>();
+			items.Set(null);
+			Wait(items.Load());
+			var vip = LoadVip();
+			Assert.Equal(5, vip.GetGoldTimes());
+
+			var list = Game.Await<List<DataProto>>(done => { vip.addGoldTimes(1, done); return null; });
+
+			Assert.Contains(list, d => d is VipProto);
+			Assert.Equal(4, vip.GetGoldTimes());
+			Assert.Equal(5, vip.GetRuneTimes());
+			Assert.Equal(1000, items.Count(30300004));
+			Assert.Equal(1, LoadVip().Get().buyGoldTimes);
+		}
+
+		[Fact]
+		public void RaisingTheVipLevelTakesTheLimitsFromTheNextLevelsRow()
+		{
+			Game.NewPlayer();
+			var vip = LoadVip();
+			Assert.Equal(0, vip.GetVipLevel());
+
+			bool done = false;
+			vip.AddVipLv(() => done = true);
+			Assert.True(Game.Run(() => done));
+
+			Assert.Equal(1, vip.GetVipLevel());
+			Assert.Equal(6, vip.GetApTimes());
+			Assert.Equal(1, LoadVip().GetVipLevel());
+		}
+	}
+}
