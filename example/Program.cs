@@ -20,6 +20,7 @@ public static class Program
 		Scene(server);
 		Debug.Log("Example - scene objects created; the server stand-in is " + server);
 		StandIn.RunFrames(10);
+		Debug.Log("Example - Network takes the \"app\" source: " + Network.CurrentUriBuilder.Uri + "; FileLoader the \"file\" source: " + FileLoader.Instance.host);
 		if (tap)
 		{
 			// The player's tap on the title screen: what its Background's event trigger calls.

@@ -57,7 +57,7 @@ namespace CardDefense
 		/// Three-state result: null means the item is neither an item row nor a card row, so it is
 		/// not known whether it is a prop.
 		/// </summary>
-		public static bool? IsProps(DataItem item)
+		public static bool? IsProps(this DataItem item)
 		{
 			if (item != null)
 			{

@@ -196,7 +196,7 @@ namespace CardDefense
 		}
 
 		[Serializable()]
-		public partial class Item : DataItem, IResourceItem
+		public class Item : DataItem, IResourceItem
 		{
 			/// <summary>
 			/// keyId is private and no shown code sets it, so this returns whatever the loader
