@@ -3,15 +3,15 @@ namespace CardDefense
 	public class CardLevelUpTable : DataTable<CardLevelUpTable, CardLevelUpTable.Item>
 	{
 		/// <summary>
-		/// Stat growth for one level step, read-only through the ILevelUp properties. The public
+		/// Stat growth for one level step, read-only through the ILevelUp properties. The private
 		/// fields are filled from db_card_levelup by name.
 		/// </summary>
 		public class Item : DataItem, ILevelUp {
 
-			public float maxHp;
-			public float attackPower;
-			public float def;
-			public float mdf;
+			private float maxHp;
+			private float attackPower;
+			private float def;
+			private float mdf;
 
 			public float HP { get { return maxHp; } }
 			public float Power { get { return attackPower; } }
