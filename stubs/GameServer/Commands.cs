@@ -94,7 +94,7 @@ namespace GameServer
 					answer["result"] = "1";
 					return response;
 				case "player/record.guild":
-					var lead = Table("db_maincharacter").FirstOrDefault(r => Int(r, "id") == Int(p, "mainCharacterId"));
+					var lead = Row("db_maincharacter", Int(p, "mainCharacterId"));
 					if (lead == null) return Fail(response);
 					data.AddRange(Give(state, Int(lead, "cardid"), 1, true));
 					state.Player.Guild = Int(p, "mainCharacterId");
@@ -144,7 +144,7 @@ namespace GameServer
 					data.Add(formation);
 					return response;
 				case "quest/battle.start":
-					if (!carried.OfType<QuestProto>().Any(q => Table("db_quest").Any(r => Int(r, "id") == q.questId))) return Fail(response);
+					if (!carried.OfType<QuestProto>().Any(q => Row("db_quest", q.questId) != null)) return Fail(response);
 					answer["isSuperBoss"] = "false";
 					answer["ticks"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString(CultureInfo.InvariantCulture);
 					data.AddRange(carried);
@@ -171,7 +171,7 @@ namespace GameServer
 					return response;
 				case "road/update.value":
 					var walked = carried.OfType<RoadProto>().FirstOrDefault();
-					var road = walked == null ? null : Table("db_road").FirstOrDefault(r => Int(r, "id") == walked.roadId);
+					var road = walked == null ? null : Row("db_road", walked.roadId);
 					int point = walked == null ? 0 : walked.CurrentDoc + 1;
 					if (Get(p, "cmd1") == "GoTreasure" && road != null && Int(road, "point" + point + "Type") == 2)
 						data.AddRange(Give(state, Int(road, "point" + point + "Content"), 1, false));
@@ -218,7 +218,7 @@ namespace GameServer
 						data.Add(new ShopCommodityProto { Id = Int(row, "id"), CommodityId = Int(row, "id"), RemainingCount = Int(row, "itemLimit"), Active = true });
 					return response;
 				case "store/buy.commodity":
-					var shop = Table("db_shop").FirstOrDefault(r => Int(r, "id") == Int(p, "shopId"));
+					var shop = Row("db_shop", Int(p, "shopId"));
 					if (shop == null) return Fail(response);
 					data.AddRange(Give(state, Int(shop, "itemId"), Math.Max(1, Int(shop, "itemCount")), false));
 					return response;
@@ -242,7 +242,7 @@ namespace GameServer
 						data.AddRange(Give(state, Int(sub, "card" + (i % 30 + 1)) > 0 ? Int(sub, "card" + (i % 30 + 1)) : Int(sub, "card1"), 1, true));
 					return response;
 				case "kacha/get.exchange":
-					var change = Table("db_change").FirstOrDefault(r => Int(r, "id") == Int(p, "selectedId"));
+					var change = Row("db_change", Int(p, "selectedId"));
 					if (change == null) return Fail(response);
 					data.AddRange(Give(state, Int(change, "card1"), 1, true));
 					return response;
@@ -262,14 +262,14 @@ namespace GameServer
 					}
 					return response;
 				case "alchemy/evolution.play":
-					var evolution = Table("db_alchemy").FirstOrDefault(r => Int(r, "id") == Int(p, "alchemyId"));
+					var evolution = Row("db_alchemy", Int(p, "alchemyId"));
 					var main = Find<OwnCardProto>(state, Long(p, "main"));
 					if (evolution == null || main == null) return Fail(response);
 					main.CardId = Int(evolution, "outcardId");
 					data.Add(main);
 					return response;
 				case "alchemy/making.play":
-					var making = Table("db_alchemy").FirstOrDefault(r => Int(r, "id") == Int(p, "alchemyId"));
+					var making = Row("db_alchemy", Int(p, "alchemyId"));
 					if (making == null) return Fail(response);
 					data.AddRange(Give(state, Int(making, "outcardId"), 1, true));
 					return response;
@@ -362,7 +362,7 @@ namespace GameServer
 					return response;
 				case "gatherQuest/update.getReward":
 					var quest = carried.OfType<GatherQuestProto>().FirstOrDefault();
-					var questRow = quest == null ? null : Table("db_gatherQuest").FirstOrDefault(r => Int(r, "id") == quest.gatherQuestId);
+					var questRow = quest == null ? null : Row("db_gatherQuest", quest.gatherQuestId);
 					if (questRow == null) return Fail(response);
 					data.Add(quest);
 					if (Int(questRow, "finishReward") > 0 && Int(questRow, "rewardCount") > 0)
@@ -624,7 +624,7 @@ namespace GameServer
 			var given = new List<DataProto>();
 			if (!isCard)
 			{
-				var row = Table("db_item").FirstOrDefault(r => Int(r, "id") == id);
+				var row = Row("db_item", id);
 				if (row != null && Int(row, "cardType") != 30 && Int(row, "cardId") > 0) { isCard = true; id = Int(row, "cardId"); }
 			}
 			if (isCard)
@@ -673,6 +673,12 @@ namespace GameServer
 		/// The rows of a shipped CSV table, keyed by header as the game names its fields (ITEM1_ID is
 		/// item1Id); an absent table has no rows.
 		/// </summary>
+		/// <summary>The row of a shipped table with that id, or null.</summary>
+		Dictionary<string, string> Row(string table, int id)
+		{
+			return Table(table).FirstOrDefault(r => Int(r, "id") == id);
+		}
+
 		List<Dictionary<string, string>> Table(string name)
 		{
 			List<Dictionary<string, string>> rows;
