@@ -1,7 +1,8 @@
 // Stand-in for the game's server: the answer to each path and command the client sends. Records the
-// client saves are kept per player and given back by the get commands; commands that hand something
-// to the player make records from the ids and counts in the request and the shipped tables. No game
-// rules (odds, costs, levels, damage) are computed.
+// client saves are kept per player and given back by the get commands. What the client reads of a
+// command is computed from the request, what is kept for the player and the shipped tables: a cost a
+// table names is taken, a reward it names is given, and what the player can't pay or doesn't own is
+// refused with Fail. No rule the client never sees is computed.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -506,7 +507,10 @@ namespace GameServer
 				DeviceId = Get(p, "deviceId"), Name = name, NickName = name, OpenId = Get(p, "openId"), OpenIdTypeCode = Int(p, "openIdType"),
 				LastLoginUnixTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
 			};
-			players[player.Id] = new PlayerState { Player = player };
+			var state = players[player.Id] = new PlayerState { Player = player };
+			// A new player starts with what db_default_gaining_items names (type 1 an item, 2 a card).
+			foreach (var start in Table("db_default_gaining_items"))
+				Give(state, Int(start, "tableItemId"), Int(start, "count"), Get(start, "tableItemType") == "Card" || Get(start, "tableItemType") == "2");
 			response.GetMissingDataList().Add(player);
 			session = NewSession(player.Id);
 			return response;
@@ -639,6 +643,22 @@ namespace GameServer
 			// The client adds what it is given to what it holds, so the answer carries the amount given.
 			given.Add(new OwnItemProto { Id = item.Id, ItemId = id, Count = count, PlayerId = item.PlayerId });
 			return given;
+		}
+
+		/// <summary>How many of an item the player holds.</summary>
+		int Held(PlayerState state, int itemId)
+		{
+			var item = state.Of(typeof(OwnItemProto)).OfType<OwnItemProto>().FirstOrDefault(r => r.ItemId == itemId);
+			return item == null ? 0 : item.Count;
+		}
+
+		/// <summary>Takes count of an item from the player; false, taking nothing, when it holds fewer.</summary>
+		bool Take(PlayerState state, int itemId, int count)
+		{
+			if (count <= 0) return true;
+			if (Held(state, itemId) < count) return false;
+			state.Of(typeof(OwnItemProto)).OfType<OwnItemProto>().First(r => r.ItemId == itemId).Count -= count;
+			return true;
 		}
 
 		PlayerState Named(Dictionary<string, string> p, string key)

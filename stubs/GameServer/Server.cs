@@ -2,7 +2,7 @@
 // ClientRequestProto with the game's own serializer, answers every path and command the client
 // sends with a well-formed ClientResponseProto (Commands.cs), keeps the records the client saves,
 // sets a session cookie on login/register, and serves the "file" source (tables, app parameters)
-// from the files the game ships. It computes no game rules.
+// from the files the game ships.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -73,10 +73,11 @@ namespace CardDefense.Tests
 			Wait(quests.Load());
 			Assert.Equal(1, quests.GetQuestFlagCount(2));
 
+			int gold = items.Count(30300004);
 			bool done = false;
 			quests.GetReward(2, () => done = true);
 			Assert.True(Game.Run(() => done));
-			Assert.Equal(50, items.Count(30300004));
+			Assert.Equal(gold + 50, items.Count(30300004));
 		}
 
 		[Fact]

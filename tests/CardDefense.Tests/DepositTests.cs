@@ -81,6 +81,10 @@ namespace CardDefense.Tests
 			var service = OpenBilling();
 			var charge = DataTable<IABItemsTable, IABItemsTable.Item>.Instance.GetItem("gem_pack_1");
 			var purchase = Paid(charge.billingId);
+			var items = Game.Collection<OwnItemCollection>();
+			var before = items.Load();
+			Assert.True(Game.Run(() => before.state == Network.Frame.State.Done));
+			int held = items.Count(charge.item1Id);
 			IABItemPurchaseResultProto credited = null;
 			service.OnPurchaseItemSucceedCallback += result => credited = result;
 
@@ -111,10 +115,9 @@ namespace CardDefense.Tests
 			Assert.Null(exchange);
 			Assert.Empty(new IABReceiptContainer().GetReceiptSkus());
 
-			var items = Game.Collection<OwnItemCollection>();
 			var load = items.Load();
 			Assert.True(Game.Run(() => load.state == Network.Frame.State.Done));
-			Assert.Equal(charge.item1Quantity, items.Count(charge.item1Id));
+			Assert.Equal(held + charge.item1Quantity, items.Count(charge.item1Id));
 			UnityEngine.Object.Destroy(service.gameObject);
 		}
 

@@ -50,11 +50,15 @@ namespace CardDefense.Tests
 		{
 			Game.NewPlayer();
 			var items = Game.Collection<OwnItemCollection>();
-			items.Set(VariableTable.SoulGemID, 7);
+			items.Set(null);
+			var load = items.Load();
+			Assert.True(Game.Run(() => load.isDone));
+			int kept = items.Count(VariableTable.SoulGemID);
+			items.Set(VariableTable.SoulGemID, kept + 7);
 
 			Game.Await<List<DataProto>>(done => { Game.Collection<KachaCollection>().getLargeGem(done); return null; });
 
-			Assert.Equal(0, items.Count(VariableTable.SoulGemID));
+			Assert.Equal(kept, items.Count(VariableTable.SoulGemID));
 		}
 	}
 }

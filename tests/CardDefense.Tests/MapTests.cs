@@ -54,11 +54,12 @@ namespace CardDefense.Tests
 			Reload(items, items.Load);
 			roads.SetRoadShowType(2, 1);
 			roads.SetRoadCurrentDoc(2, 0);
+			int gems = items.Count(30300001);
 
 			var got = Game.Await<List<DataProto>>(done => { roads.GoTreasure(2, done); return null; });
 
 			Assert.Contains(got, d => d is RoadProto);
-			Assert.Equal(1, items.Find(i => i.ItemId == 30300001).Count);
+			Assert.Equal(gems + 1, items.Find(i => i.ItemId == 30300001).Count);
 			Reload(roads, roads.Load);
 			Assert.Equal(1, roads.GetRoadShowType(2));
 		}

@@ -29,13 +29,14 @@ namespace CardDefense.Tests
 			Wait(items.Load());
 			var vip = LoadVip();
 			Assert.Equal(5, vip.GetGoldTimes());
+			int gold = items.Count(30300004);
 
 			var list = Game.Await<List<DataProto>>(done => { vip.addGoldTimes(1, done); return null; });
 
 			Assert.Contains(list, d => d is VipProto);
 			Assert.Equal(4, vip.GetGoldTimes());
 			Assert.Equal(5, vip.GetRuneTimes());
-			Assert.Equal(1000, items.Count(30300004));
+			Assert.Equal(gold + 1000, items.Count(30300004));
 			Assert.Equal(1, LoadVip().Get().buyGoldTimes);
 		}
 
