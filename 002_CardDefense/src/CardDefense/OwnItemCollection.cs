@@ -461,10 +461,10 @@ namespace CardDefense
 				var valueLimit = VariableTable.GetCommonItemLimitAmount(itemId);
 				var data = Find((d) => d.ItemId == itemId);
 				var bOverflow = false;
-				// Only the delta itself is compared with the limit. If the delta alone exceeds it,
-				// the count is overwritten with the limit rather than added to. For example, with
-				// a limit of 999 and 10 held, +1500 gives 999, while +500 gives 510 with no cap.
-				if (valueLimit != null && (int)valueLimit > 0 && count > (int)valueLimit)
+				// The count after adding is compared with the limit. If it would exceed it, the
+				// count is set to the limit. For example, with a limit of 999 and 900 held, +500
+				// gives 999, while +50 gives 950.
+				if (valueLimit != null && (int)valueLimit > 0 && (data != null ? data.Count : 0) + count > (int)valueLimit)
 				{
 					count = (int)valueLimit;
 					bOverflow = true;
@@ -580,11 +580,13 @@ namespace CardDefense
 		/// Each item's stacks are rounded up separately. For example, with 99 per stack, counts of
 		/// 100 and 1 use 2 + 1 = 3 slots. The forecast arguments add a hypothetical count to one
 		/// ItemId before rounding, to preview whether a gain would fit. An ItemId not already held
-		/// is not counted.
+		/// takes its own slots.
 		/// </summary>
 		public int CurrentTotalItemWarehouse(int? forecastItemId = null, int ?forecastItemCount = null)
 		{
 			var sum = 0;
+			if (forecastItemId != null && Find((d) => d.ItemId == forecastItemId) == null)
+				sum = (int)Mathf.Ceil(forecastItemCount.GetValueOrDefault() / (float)VariableTable.StackPerMaterial);
 			if(dataList != null)
 			{
 				for(int i = 0; i < dataList.Count; i++)

@@ -429,9 +429,9 @@ namespace CardDefense
 				OwnCardData ownCardData = ((OwnCardData)(selectUiCard.Parameter));
 				ownCardData.Locked = status;
 				ownCardData.CardItem.lockUp = status;
+				AMonoSingleton<ServiceFactory>.Instance.GetService<OwnCardService>().SaveLock(ownCardData.Id, status);
 
-				// Lock state is saved locally before these early returns, but cards in a formation
-				// or equipped return before the prompt changes and before SaveLock runs.
+				// Cards in a formation or equipped keep their prompt.
 				if (formationCollection.ContainFromCharacter(ownCardData))
 				{
 					return;
@@ -461,8 +461,6 @@ namespace CardDefense
 				{
 					selectUiCard.prompt = UICardIcon.Prompt.None;
 				}
-
-				AMonoSingleton<ServiceFactory>.Instance.GetService<OwnCardService>().SaveLock(ownCardData.Id, status);
             }
 		}
 

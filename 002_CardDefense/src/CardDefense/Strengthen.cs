@@ -253,11 +253,9 @@ namespace CardDefense
                                         }
                                         _ConfirmAnimation.Bind(_MainCardData, __MaterialCardDataList.ToArray());
                                         _ConfirmAnimation.ExpStatus.Bind(_MainCardData, TotalRecycleExpOfMaterials);
-                                        // This is "+=" on a reused animation, so each successful
-                                        // strengthen adds another handler that is never removed
-                                        // here; repeated runs fire the level-up effect once per
-                                        // earlier registration.
-                                        _ConfirmAnimation.OnSkipLevelUpWhenExpStatusRunning += () =>
+                                        // Plain assignment on the reused animation, so a skip
+                                        // fires the level-up effect once.
+                                        _ConfirmAnimation.OnSkipLevelUpWhenExpStatusRunning = () =>
                                             {
                                                 if (_ConfirmAnimation.ExpStatus.GainingLevels > 0)
                                                 {
@@ -1226,8 +1224,7 @@ namespace CardDefense
                     deckIcon.selected = false;
                     _InConfiguredForMaterialDeckList.Remove(deck);
                 }
-                // The success-rate value is removed for every material regardless of main card
-                // type, unlike attaching, which adds it only for type 20 mains.
+                // As attaching adds it, the success-rate value is removed only for type 20 mains.
                 if (config.name != "0")
                 {
                     CardTable.Item cardData = (CardTable.Item)uiCard.Parameter;
@@ -1236,7 +1233,7 @@ namespace CardDefense
                         int addition = DataTable<RecycleExpTable, RecycleExpTable.Item>.Instance.GetAdditionExpFollowVarTableRule(cardData, mainConfigureCardData);
                         accumulateExpProgressOccupy2(-addition);
                         ItemTable.Item relateItem = cardData.GetRelateItem();
-                        if (relateItem != null)
+                        if (relateItem != null && mainConfigureCardData != null && mainConfigureCardData.cardType == 20)
                         {
                             accumulateSuccessRate(-relateItem.value);
                         }

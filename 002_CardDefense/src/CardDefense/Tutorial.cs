@@ -717,7 +717,7 @@ namespace CardDefense
     {
       int p = int.Parse(pItem.p1);
       // If no fight is running yet, the delay starts counting when Fight.start fires. The handler
-      // is never removed here, so every later fight start resets the timer.
+      // removes itself, so a later fight start leaves the timer alone.
       if (Fight.IsNull() || Fight.Instance.startTime <= 0f)
       {
         Fight.start += OnFightStart;
@@ -729,6 +729,7 @@ namespace CardDefense
 
     void OnFightStart()
     {
+      Fight.start -= OnFightStart;
       startTime = Time.time + this.delay;
       this.realStartTime = false;
 
