@@ -543,8 +543,8 @@ public class Notification : MonoSingleton<Notification>
 				DateTime pettime =  petData.bigTimeTicks.ToDateTimeFromEpoch(true);
 				if(pettime.Ticks > current.Ticks)
 				{
-					// A pet finishing before the first slot gets a reminder at that slot. The
-					// break then ends the whole pet scan, so no later pet schedules anything.
+					// A pet finishing before the first slot gets a reminder at that slot, and the
+					// scan goes on to the next pet.
 					if(!bResultFlagList[0])
 					{
 						if(pettime.Ticks > current.Ticks && pettime.Ticks <= setTimeList[0].Ticks)
@@ -552,7 +552,7 @@ public class Notification : MonoSingleton<Notification>
 							string _scheduled =  ScheduleNotificationAPI(setTimeList[0],eNotificationRepeatInterval.NONE,_item.title,_item.message,_item.message);
 							m_scheduledNotificationIDSpList.Add(_scheduled);
 							bResultFlagList[0] = true;
-							break;
+							continue;
 						}
 					}
 					// Otherwise the reminder goes to the slot that ends the interval the pet

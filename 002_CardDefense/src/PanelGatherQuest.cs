@@ -346,8 +346,8 @@ public class PanelGatherQuest : BaseGamePanel<PanelGatherQuest>, IGamePanel
         bool isMidnight = false;
 
         // Missing times mean the whole day. Without limit days the window runs from today 00:00 to
-        // tomorrow 00:00. With limit days it runs from startDay 00:00 to endDay 00:00, so endDay
-        // itself is excluded.
+        // tomorrow 00:00. With limit days it runs from startDay 00:00 to the day after endDay
+        // 00:00, so endDay itself is included.
         if (_startTime == null || _endTime == null || _startTime.Equals("0") || _endTime.Equals("0"))
         {
             _startTime = "0:0";
@@ -380,7 +380,8 @@ public class PanelGatherQuest : BaseGamePanel<PanelGatherQuest>, IGamePanel
             // 10:30 to 15 March 22:00 of this year.
             _temp_start = new DateTime(DateTime.Now.Year, _start_month, _start_day, _start_hour, _start_min, 0);
             _temp_end = new DateTime(DateTime.Now.Year, _end_month, _end_day, _end_hour, _end_min, 0);
-
+            if (isMidnight)
+                _temp_end = _temp_end.AddDays(1);
         }
         else
         {

@@ -68,9 +68,7 @@ public class PanelStore : BaseGamePanel< PanelStore >, IGamePanel
                     break;
             }
             
-            // Choosing General never sets allowUpdateOnce here. Only the other categories do.
-            if( _currentStoreCategory != ShopTable.StoreCategory.General )
-                allowUpdateOnce = true;
+            allowUpdateOnce = true;
         }
     }
 
@@ -226,11 +224,7 @@ public class PanelStore : BaseGamePanel< PanelStore >, IGamePanel
 
         Debug.Log( string.Format( "{0}::EventOnSelectTab - on select category {1} ({2})", ToString(), toStoreCategory.ToString(), (int)toStoreCategory ) );
         this._currentStoreCategory = toStoreCategory;
-
-        // Same rule as the property setter: only categories other than General set
-        // allowUpdateOnce.
-        if( currentStoreCategory != ShopTable.StoreCategory.General )
-            allowUpdateOnce = true;
+        allowUpdateOnce = true;
     }
 
     #endregion

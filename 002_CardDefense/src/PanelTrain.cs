@@ -1163,6 +1163,7 @@ public class PanelTrain : BaseGamePanel<PanelTrain>, IGamePanel
         DropTreasure.DropLevel dropItemLevel = DropTreasure.DropLevel.High;
         int[] PerDropRates = new int[5];
         int[] AddDropRates = new int[5];
+        TempItemID = DefaultSeedID;
 
         if (itemType == ButtonState.Feeding)
         {
@@ -1231,8 +1232,7 @@ public class PanelTrain : BaseGamePanel<PanelTrain>, IGamePanel
             }
         }
 
-        // TempItemID is a field and keeps its value between calls. A pet whose drop id is 0
-        // therefore rolls on the id used last time, or on DefaultSeedID if none was set yet.
+        // A pet whose drop id is 0 rolls on DefaultSeedID, set above.
         int drop = TempItemID;
 
         ItemTable.Item itemDrop = null;

@@ -708,7 +708,7 @@ public class Pet
 
     /// <summary>
     /// Remaining time until full growth, as "hours:minutes". Minutes are not zero-padded (1 h 5 min
-    /// gives "1:5"), and TimeSpan.Hours drops whole days. Once the pet is grown, the text is "0:0".
+    /// gives "1:5"), and whole days count as 24 hours each. Once the pet is grown, the text is "0:0".
     /// </summary>
     public string GetMatureSliderText()
     {
@@ -719,7 +719,7 @@ public class Pet
         if (fromCreateTime < fromCreateTime_max)
         {
             TimeSpan time = new TimeSpan(fromCreateTime_max - fromCreateTime);             
-            hour = time.Hours;
+            hour = (int)time.TotalHours;
             min = time.Minutes;
         }
         return string.Format("{0}:{1}", hour, min);

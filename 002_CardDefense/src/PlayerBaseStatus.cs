@@ -448,20 +448,17 @@ public class PlayerBaseStatus : BaseGamePanel<PlayerBaseStatus>
             if (LastAPDateTime != null)
                 ts = DateTime.Now - LastAPDateTime.Value;
 
-            double diffApVolume = (double) ts.TotalSeconds/CDPerRecoverOfSeconds;
-            int recoverSec = (int) Math.Floor(diffApVolume)*(int) recover;
-            int lastCDSec = (int) ts.TotalSeconds - recoverSec*CDPerRecoverOfSeconds;
-            // If the offline leftover is at least the countdown that was pending, one more tick
-            // has finished. Only one tick's amount is added, capped at the maximum, and the
-            // countdown restarts from the overshoot.
-            int diffSec = lastCDSec - LastAPCDSec;
+            // If the time away is at least the countdown that was pending, that tick and one more
+            // per whole cycle after it have finished. Their amount is added, capped at the
+            // maximum, and the countdown restarts from the overshoot into the next cycle.
+            int diffSec = (int) ts.TotalSeconds - LastAPCDSec;
             if (diffSec >= 0)
             {
-                int recoverVal = playerData.ActionPoint + recover;
+                int recoverVal = playerData.ActionPoint + recover * (1 + diffSec / CDPerRecoverOfSeconds);
                 if (recoverVal > playerData.MaxActionPoint)
                     playerData.ActionPoint = playerData.MaxActionPoint;
-                else playerData.ActionPoint += recover;
-                LastAPCDSec = CDPerRecoverOfSeconds - diffSec;
+                else playerData.ActionPoint = recoverVal;
+                LastAPCDSec = CDPerRecoverOfSeconds - diffSec % CDPerRecoverOfSeconds;
                 allowUpdateOnce = true;
                 mIsPlaying = true;
             }

@@ -73,6 +73,7 @@ public class PurchaseWarehouseHandler : BaseHandler
             CardDefense.DialogueWindowTable.Dialogue.Warehouse_Over_Max,
             CardDefense.DialogueWindowTable.DefaultTriggerDic
         );
+        if(wargs.onFail != null) { wargs.onFail(); }
     }
 
     void Props(WarehouseParameter wargs)
@@ -86,7 +87,7 @@ public class PurchaseWarehouseHandler : BaseHandler
         int forecast = now + vEachExpandMaterials;
         CardDefense.ItemTable.Item soulGemItem = CardDefense.VariableTable.SoulGemItem;
 
-        // Over the ceiling only the warning dialogue is shown; onFail is not called on this path.
+        // Over the ceiling the warning dialogue is shown and onFail is called.
         if (forecast > vMaxItemWarehouse)
         {
             this.OverLimit();

@@ -366,9 +366,9 @@ namespace CardDefense
 				bool bFind = false;
 				foreach( var noName in noClearList )
 				{				
-					// Object names keep their original case plus the "(LoadType)" suffix, while
-					// the list entry is lowercased, so mixed-case names will not match.
-					if( pair.Value.name.Contains( noName.ToLower() ) ) 
+					// Object names keep their original case plus the "(LoadType)" suffix, so both
+					// sides are lowercased before the match.
+					if( pair.Value.name.ToLower().Contains( noName.ToLower() ) ) 
 					{
 						bFind = true;
 						break;
@@ -450,8 +450,8 @@ namespace CardDefense
 				foreach( var clearName in clearList )
 				{				
 					// As above, matching is a substring test of the lowercased entry against the
-					// object name.
-					if( pair.Value.name.Contains( clearName.ToLower() ) ) 
+					// lowercased object name.
+					if( pair.Value.name.ToLower().Contains( clearName.ToLower() ) ) 
 					{
 						objKeyList.Add( pair.Key );
 						if( pair.Value.name.Contains( LoadType.FromInternet.ToString() ) ) 

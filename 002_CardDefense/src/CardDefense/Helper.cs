@@ -301,8 +301,8 @@ public class ExpHelper
     /// <returns>可升級的等數</returns>
     public int GetGainingLevels(CardDefense.CardTable.Item cardData, int increaseExp, out int lastSurplusExp)
     {
-        // Returns 0 when cardData is null or when a level row or its starN field is missing, even
-        // if some levels were already counted in the loop.
+        // Returns 0 when cardData is null or when a level row's starN field is missing, even if
+        // some levels were already counted in the loop.
         lastSurplusExp = 0;
         bool isCalcSucceed = true;
         if (cardData != null)
@@ -321,8 +321,8 @@ public class ExpHelper
                 int subtraction = treatCurrentExp - treatTargetExp;
                 if (subtraction >= 0)    // 代表經驗值足夠了，檢查是否可以升等
                 {
-                    // The level about to be reached must have its own row; if it does not, for
-                    // example past the top of the table, the whole result becomes 0.
+                    // Past the top of the table the level about to be reached has no row of its
+                    // own: the count stops at the last row, with no experience missing.
                     int gainingLevel = cardData.lv + (++treatLevel);// 要檢查的下一個等級
                     CardDefense.DataItem expItem = mExpTable.Find(gainingLevel);
                     if(expItem != null)
@@ -344,7 +344,8 @@ public class ExpHelper
                     }
                     else
                     {
-                        isCalcSucceed = false;
+                        treatLevel--;
+                        lastSurplusExp = 0;
                         break;
                     }
                 }

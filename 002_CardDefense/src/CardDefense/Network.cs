@@ -451,27 +451,25 @@ namespace CardDefense {
 						}
 					
 						System.IO.Stream s = frame.inStream;
-						// An empty body calls back nothing, and neither does a failure dialog; the
-						// callback is then deferred until the dialog closes.
-						if(s.Length > 0L) {
-							response = SerialUtils.ProtoBufDeserialize<ClientResponseProto>(s);
+						// An empty body reads as a success with nothing set (success is the omitted
+						// default), as does a body with only defaults.
+						response = SerialUtils.ProtoBufDeserialize<ClientResponseProto>(s);
 
-							if(response == null) {
-								if(!(frame.response is HttpWebResponse)) {
-									Debug.LogError(string.Format("{0} is not http", frame));
-								}
-								else {
-									HttpWebResponse httpResponse = (HttpWebResponse)frame.response;
-									Debug.LogWarning(string.Format("Network::Send - parser response proto is null. {0} => {1}", httpResponse.ResponseUri != null ? httpResponse.ResponseUri.AbsoluteUri : null, httpResponse.StatusDescription));
-								}
+						if(response == null) {
+							if(!(frame.response is HttpWebResponse)) {
+								Debug.LogError(string.Format("{0} is not http", frame));
 							}
-							
-							// When the server's failure carries a message id and a dialog opens,
-							// the callback runs when the dialog closes instead of now.
-							if(CheckAndShowFailedResultDialog(response, protoResponseCallback) == null) {
-								if(protoResponseCallback != null)
-									protoResponseCallback(response);
+							else {
+								HttpWebResponse httpResponse = (HttpWebResponse)frame.response;
+								Debug.LogWarning(string.Format("Network::Send - parser response proto is null. {0} => {1}", httpResponse.ResponseUri != null ? httpResponse.ResponseUri.AbsoluteUri : null, httpResponse.StatusDescription));
 							}
+						}
+						
+						// When the server's failure carries a message id and a dialog opens,
+						// the callback runs when the dialog closes instead of now.
+						if(CheckAndShowFailedResultDialog(response, protoResponseCallback) == null) {
+							if(protoResponseCallback != null)
+								protoResponseCallback(response);
 						}
 					}
 					catch(Exception ex) {
