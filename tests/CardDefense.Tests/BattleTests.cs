@@ -86,21 +86,31 @@ namespace CardDefense.Tests
 		[Fact]
 		public void LongBattleHitPointsOfTheTeamAreKeptUntilReset()
 		{
-			var card = Play.PlayerWithLead();
+			Play.PlayerWithLead();
+			Game.Await<OwnCardData[]>(done => Game.Service<PlayerService>().RecordGuild(1, done));
+			var cards = Game.Collection<OwnCardCollection>();
+			cards.Load();
+			Play.Settle();
+			OwnCardData card = cards.ElementAt(0), copy = cards.ElementAt(1);
 			Play.Place(FormationGroup.LongBattle, 1, card);
+			Play.Place(FormationGroup.LongBattle, 2, copy);
 			var go = new GameObject("hero");
 			go.SetActive(false);
 			var hero = go.AddComponent<WoundedHero>();
 			hero.chrData = card.CardItem;
 			hero.Wound(100, 37);
+			var other = go.AddComponent<WoundedHero>();
+			other.chrData = copy.CardItem;
+			other.Wound(100, 12);
 			var service = LongBattleService.Instance;
 
-			service.UpdateCharacters(new List<Hero> { hero });
+			service.UpdateCharacters(new List<Hero> { hero, other });
 			Play.Settle();
 			bool loaded = false;
 			service.GetAllCharacters(() => loaded = true);
 			Assert.True(Game.Run(() => loaded));
 			Assert.Equal(37, service.characters[card.Id].hp);
+			Assert.Equal(12, service.characters[copy.Id].hp);
 
 			Assert.Equal(1, Game.Await<int>(done => { service.ResetAll(done); return null; }));
 			loaded = false;

@@ -101,9 +101,8 @@ namespace CardDefense
 				{
 					Hero _hero = heroes[j];
 
-					// A hero is matched by card id, not owned-card id; with two copies of a card,
-					// both copies get the first hero found.
-					if (_hero.chrData.id == ownCardData.CardId)
+					// A hero holds its owned card's own item, so two copies of a card each find theirs.
+					if (_hero.chrData == ownCardData.CardItem)
 					{
 						hero = _hero;
 						break;
