@@ -51,6 +51,9 @@ namespace CardDefense.Tests
 
 			Assert.Equal(0, items.Count(potion.id));
 			Assert.Equal(ap + (int)potion.value, player.ActionPoint);
+			items.Find(d => d.ItemId == potion.id).Count = 1;
+			Assert.False(Use(potion.id));
+			Assert.Equal(ap + (int)potion.value, player.ActionPoint);
 			var load = items.Load();
 			Assert.True(Game.Run(() => load.state == Network.Frame.State.Done));
 			Assert.Equal(0, items.Count(potion.id));

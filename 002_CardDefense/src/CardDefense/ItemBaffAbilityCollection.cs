@@ -247,10 +247,7 @@ namespace CardDefense
                             switch (t)
                             {
                             case UseItemCategory.Consume:
-                                // ConsumeAbility runs before the success check, so on a server
-                                // failure the potion effect can still be applied locally without
-                                // the count going down.
-                                if (ConsumeAbility(item) && success)
+                                if (success && ConsumeAbility(item))
                                 {
                                     itemData.Count -= 1;
                                     DialogueMessage(item, null);
