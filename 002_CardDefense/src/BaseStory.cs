@@ -184,10 +184,7 @@ public class BaseStory : MonoBehaviour {
 								PlayTween.AlphaFadeIn(Mask.gameObject, delegate() {
 									SetBackground(item.pic);
 
-									// This checks TextLabel, which was cleared at the top of the
-									// loop, not item.text. So it can only be true if SetText ran
-									// before the fade finished.
-									if (!TextLabel.text.Equals("0") && TextLabel.text != string.Empty) {
+									if (!item.text.Equals("0") && item.text != string.Empty) {
 										SetText(item);
 									}
 									else {
