@@ -493,14 +493,7 @@ public class BetterWaitPanel : AMonoSingleton<BetterWaitPanel> {
     public void AddWaitHandler(IEnumerator ie) {
         if (ie != null) {
             // prevent two same coroutine
-            string fullname = ie.ToString();
-            // Duplicates are rejected by reference and also by ToString, which for compiler-built
-            // iterators is the type name, so a second call of the same iterator method is dropped
-            // even with other arguments.
-            if ( !coroutineQueue.Contains(ie) &&
-                coroutineQueue.FirstOrDefault((IEnumerator c) => {
-                return c.ToString().Equals(fullname);
-            }) == null) {
+            if ( !coroutineQueue.Contains(ie)) {
                 coroutineQueue.Enqueue(ie);
             }
         }
