@@ -2530,8 +2530,6 @@ namespace CardDefense
             case EffectType.DHxAtt:
                 int att = pSkill.owner.attackPower;
                 if (pSkill.owner.chrType == ChrType.Friend) {
-                    // Team scaling affects only the att variable. The xAtt formula below still
-                    // reads the owner's unscaled attack for its percent part.
                     att = (int)(att * mFight.teamAttackScale);
                 }
                 if (pSkill.data.intervalRun) {
@@ -2539,7 +2537,7 @@ namespace CardDefense
                     // For example, att 100, value 20 and factor 0.2 give 24 per tick.
                     dmg = (int)((att + pSkill.data.effectValue) * VariableTable.dotBasicDamage);
                 } else if (pSkill.data.effectType == EffectType.DDxAtt || pSkill.data.effectType == EffectType.DHxAtt) {
-                    dmg = (int)(att + pSkill.data.effectValue * pSkill.owner.attackPower * 0.01f);
+                    dmg = (int)(att + pSkill.data.effectValue * att * 0.01f);
                 } else {
                     dmg = att + pSkill.data.effectValue;
                 }
