@@ -1556,14 +1556,6 @@ namespace CardDefense
             if (pvp) { 
                 enemyBase = CreateBase(prefab, Character.ChrType.Enemy);
             }
-
-            // Base HP comes from player data and starts full. baseLifeScale is not applied here.
-            PlayerData playerData = DataCollectionFactory.CurrentPlayerData;
-            if (playerData != null)
-            {
-                friendBase.attrHpMax.bas = playerData.BaseLife;
-                friendBase.hp = friendBase.hpMax;
-            }
         }
 
         private FightBase CreateBase(UnityEngine.Object prefab, Character.ChrType cType)
