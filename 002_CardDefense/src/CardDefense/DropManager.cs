@@ -132,11 +132,8 @@ namespace CardDefense
                 ItemTable.Item item = DataTable<ItemTable, ItemTable.Item>.Instance.GetData(itemId);
                 UITexture animTexture = go.transform.Find("Animation").GetComponent<UITexture>();
                 animTexture.mainTexture = treasureImages[item.rarity];
+                Audio.PlayOneShot(Fight.Instance.acTreasure);
             }
-
-            // The treasure sound plays for every monster that reaches Drop, even when itemId stays
-            // 0.
-            Audio.PlayOneShot(Fight.Instance.acTreasure);
         }
     }
 }
