@@ -11,10 +11,6 @@ namespace CardDefense
     {
         protected override IEnumerator Work()
         {
-            // Already logged in: Work ends without setting RealIsDone, so FrontWork keeps waiting
-            // for done or an error.
-            if (FB.IsLoggedIn) yield break;
-
             this.FBInit();
 
             // Polls each frame until the init callback marks FB initialized.
