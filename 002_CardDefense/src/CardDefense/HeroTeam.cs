@@ -217,8 +217,8 @@ namespace CardDefense
                 {
                     // Both counters restart for each hero, so the loop steps through the ys order
                     // until it finds a free tile. Classes 1-2 try column 3 first and classes 3-5
-                    // column 2, and each falls back to the other column once four tiles are tried.
-                    // If both columns are full, ys[4] throws.
+                    // column 2, and each falls back to the other column once its numTileY rows are
+                    // tried.
                     int warriorIndex = 0;
                     int magicIndex = 0;
                     do
@@ -230,7 +230,7 @@ namespace CardDefense
                         {
                             case 1:
                             case 2:
-                                if (warriorIndex < 4)
+                                if (warriorIndex < Fight.numTileY)
                                 {
                                     startPosition.x = 3;
                                     startPosition.y = ys[warriorIndex++];
@@ -244,7 +244,7 @@ namespace CardDefense
                             case 3:
                             case 4:
                             case 5:
-                                if (magicIndex < 4)
+                                if (magicIndex < Fight.numTileY)
                                 {
                                     startPosition.x = 2;
                                     startPosition.y = ys[magicIndex++];
@@ -288,8 +288,6 @@ namespace CardDefense
                     continue;
                 }
 
-                // If no floor tile is found, the hero does not move but is still counted as
-                // entering.
                 UIFloorTile ft = Fight.Instance.GetFloorTile(startPosition);
                 if (ft != null)
                 {
