@@ -30,11 +30,6 @@ public partial class GatherQuest : ASingleton<GatherQuest>
     /// </summary>
     private Dictionary<int, long> mWaittingPushQuest = new Dictionary<int, long>();
 
-    /// <summary>
-    /// The Mission and Reward flags set by CheckQuestTime and CheckRewardNeedToPush use the same id
-    /// split. In SetGatherQuest and CheckMissonNeedToPush, the Mission flags and table values use
-    /// the opposite mapping.
-    /// </summary>
     private bool _IsNewMission1;
     private bool _IsNewMission2;
 
@@ -302,7 +297,7 @@ public partial class GatherQuest : ASingleton<GatherQuest>
                 long now = DateTime.Now.Ticks;
                 if (now >= value)
                 {
-                    if (key < 1000)
+                    if (key >= 1000)
                     {
                         // Add throws if the key is already open, so a queued quest must not also
                         // be opened by another path.
