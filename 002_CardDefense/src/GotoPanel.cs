@@ -95,6 +95,11 @@ public class GotoPanel : MonoBehaviour {
 
     public void GoToCombine()
     {
+        GoToCombinePart(PanelCombine.Part.Strengthening);
+    }
+
+    void GoToCombinePart(PanelCombine.Part part)
+    {
         EventDelegate.Callback callback = () =>
         {
             Player.Instance.Show();
@@ -109,21 +114,17 @@ public class GotoPanel : MonoBehaviour {
                 Player.Instance.BaseStatus.Hide();
             }
         };
-        GameEvents.GotoCombine(PanelCombine.Part.Strengthening, callback);
+        GameEvents.GotoCombine(part, callback);
     }
 
-    /// <summary>
-    /// Evolution and crafting pass no back callback, unlike the other combine parts, so returning
-    /// from them does not restore the player bar or map here.
-    /// </summary>
     public void GoToEvolution()
     {
-        GameEvents.GotoCombine(PanelCombine.Part.Evolution, null);   
+        GoToCombinePart(PanelCombine.Part.Evolution);
     }
 
     public void GoToMake()
     {
-        GameEvents.GotoCombine(PanelCombine.Part.Making, null);   
+        GoToCombinePart(PanelCombine.Part.Making);
     }
 
     public void GoToDeck()
