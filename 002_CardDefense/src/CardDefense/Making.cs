@@ -101,12 +101,10 @@ namespace CardDefense
 				// card warehouse.
 				if(GameDefines.IsProps(__after_item).GetValueOrDefault())
 				{
-					// The warehouse check only blocks when the count already exceeds the maximum;
-					// a warehouse exactly at its maximum still lets the product through.
 					overflow = ownItemCollection.itemWarehouse > ownItemCollection.maxItemWarehouse;
 					optionType = WarehouseParameter.Option.Props;
 				} else {
-					overflow = ownCardCollection.cardTotals > ownCardCollection.maxCardWarehouse;
+					overflow = ownCardCollection.cardTotals >= ownCardCollection.maxCardWarehouse;
 					optionType = WarehouseParameter.Option.Card;
 				}
 
