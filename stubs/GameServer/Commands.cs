@@ -19,6 +19,9 @@ namespace GameServer
 			public PlayerProto Player;
 			public readonly Dictionary<Type, List<DataProto>> Records = new Dictionary<Type, List<DataProto>>();
 			public readonly HashSet<string> Receipts = new HashSet<string>();
+			public int FriendGifts;
+			public DateTime HeartDay;
+			public readonly HashSet<string> TakenQuests = new HashSet<string>();
 
 			public List<DataProto> Of(Type type)
 			{
@@ -347,6 +350,8 @@ namespace GameServer
 					if (type == 0)
 					{
 						if (calendar.lastDay == DateTime.Now.Day || calendar.rewardStep >= Int(gift, "totalDay")) return Fail(response);
+						// A claim the day after the last one lengthens the streak; a later one starts it again.
+						calendar.consecutiveDays = calendar.lastDay == DateTime.Now.AddDays(-1).Day ? calendar.consecutiveDays + 1 : 1;
 						calendar.rewardStep++;
 						calendar.lastDay = DateTime.Now.Day;
 						if (Int(gift, "itemId" + calendar.rewardStep) > 0)
@@ -362,9 +367,10 @@ namespace GameServer
 					data.Add(calendar);
 					return response;
 				case "gatherQuest/update.getReward":
+					// Paid when the kept flagCount reaches the row's flag_count, once in each reset period (resetTimeTick).
 					var quest = carried.OfType<GatherQuestProto>().FirstOrDefault();
 					var questRow = quest == null ? null : Row("db_gatherQuest", quest.gatherQuestId);
-					if (questRow == null) return Fail(response);
+					if (questRow == null || quest.flagCount < Int(questRow, "flagCount") || !state.TakenQuests.Add(quest.gatherQuestId + "/" + quest.resetTimeTick)) return Fail(response);
 					data.Add(quest);
 					if (Int(questRow, "finishReward") > 0 && Int(questRow, "rewardCount") > 0)
 						data.AddRange(Give(state, Int(questRow, "finishReward"), Int(questRow, "rewardCount"), false));
@@ -373,7 +379,7 @@ namespace GameServer
 					// One heart to give to each friend not yet given one.
 					answer["CurrentHeartPointCount"] = Hearts(state).Count(h => !h.HaveAddHeartPoint).ToString(CultureInfo.InvariantCulture);
 					answer[" CurrentFriendCount"] = Friends(state).Count.ToString(CultureInfo.InvariantCulture);
-					answer["MaxFriendCount"] = "50";
+					answer["MaxFriendCount"] = Variable("friend_max").ToString(CultureInfo.InvariantCulture);
 					return response;
 				case "Friend/GetRandomPlayer":
 					var other = players.Values.FirstOrDefault(s => s != state && Befriended(state, s.Player.Id) == null);
@@ -400,23 +406,30 @@ namespace GameServer
 					PlayerState asked;
 					if (!players.TryGetValue(Long(p, "FriendPlayerId"), out asked) || asked == state || Befriended(state, asked.Player.Id) != null) return Fail(response);
 					var requests = ((FriendNotificationProto)Single(asked, typeof(FriendNotificationProto))).FriendItemList;
+					// While the asker has new-friend gifts left (add_friend_gift_count), the ask carries one, mailed to whoever confirms it.
 					if (!requests.Any(r => r.FriendData.FriendPlayerId == state.Player.Id))
-						requests.Add(new FriendNotificationProto.FriendListItemData { FriendData = Social(state.Player) });
-					answer["RemainAddFriendGiftCount"] = "0";
+					{
+						bool withGift = state.FriendGifts < Variable("add_friend_gift_count");
+						if (withGift) state.FriendGifts++;
+						requests.Add(new FriendNotificationProto.FriendListItemData { FriendData = Social(state.Player), HaveNewFriendGift = withGift });
+					}
+					answer["RemainAddFriendGiftCount"] = (Variable("add_friend_gift_count") - state.FriendGifts).ToString(CultureInfo.InvariantCulture);
 					return response;
 				case "FriendNotification/FriendNotificationDecision":
 					PlayerState asker;
 					var pending = ((FriendNotificationProto)Single(state, typeof(FriendNotificationProto))).FriendItemList;
+					var ask = pending.FirstOrDefault(r => r.FriendData.FriendPlayerId == Long(p, "FriendPlayerId"));
 					if (pending.RemoveAll(r => r.FriendData.FriendPlayerId == Long(p, "FriendPlayerId")) == 0 || !players.TryGetValue(Long(p, "FriendPlayerId"), out asker)) return Fail(response);
 					if (Get(p, "FriendNotificationDecision") == "1" && Befriended(state, asker.Player.Id) == null)
 					{
 						Friends(state).Add(new FriendProto.FriendListItemData { FriendData = Social(asker.Player) });
 						Friends(asker).Add(new FriendProto.FriendListItemData { FriendData = Social(state.Player) });
+						if (ask.HaveNewFriendGift) Mail(state, Variable("add_friend_gift_item_id"), Variable("add_friend_gift_quantity"), asker.Player.NickName);
 					}
 					answer["FriendCount"] = Friends(state).Count.ToString(CultureInfo.InvariantCulture);
 					return response;
 				case "AddFriendByCode/GetRemainAddFriendGiftCount":
-					answer["RemainAddFriendGiftCount"] = "0";
+					answer["RemainAddFriendGiftCount"] = (Variable("add_friend_gift_count") - state.FriendGifts).ToString(CultureInfo.InvariantCulture);
 					return response;
 				case "AddFriendByCode/ExchangeCode":
 					return Fail(response);
@@ -428,8 +441,27 @@ namespace GameServer
 					if (heart == null || heart.HaveAddHeartPoint) return Fail(response);
 					heart.HaveAddHeartPoint = true;
 					heart.ItemHeartPointCount++;
-					answer["ExchangeItemId"] = "0";
+					// The tier of the friend's db_heart_gift row (by guild) these hearts reach mails its item; the next tier starts.
+					var tiers = Row("db_heart_gift", heart.FriendData.FriendGuild);
+					string tier = "heartgiftItem" + (heart.ExchangeItemIndex + 1);
+					int exchanged = tiers != null && heart.ItemHeartPointCount >= Int(tiers, tier + "Account") ? Int(tiers, tier + "Id") : 0;
+					if (exchanged > 0)
+					{
+						Mail(state, exchanged, Int(tiers, tier + "Quantity"), heart.FriendData.FriendPlayerName);
+						heart.ItemHeartPointCount = 0;
+						heart.ExchangeItemIndex = heart.ExchangeItemIndex < 3 && Int(tiers, "heartgiftItem" + (heart.ExchangeItemIndex + 2) + "Id") > 0 ? heart.ExchangeItemIndex + 1 : 0;
+					}
+					answer["ExchangeItemId"] = exchanged.ToString(CultureInfo.InvariantCulture);
 					data.Add(new FriendGatherHeartProto { FriendItemList = new List<FriendGatherHeartProto.FriendListItemData> { heart } });
+					return response;
+				case "Announcement/GetAnnouncement":
+					// The notice the stand-in ships in announcement.txt (id=, title=, message= lines); without it none, and the client shows 7001.
+					string notice = Path.Combine(DataRoot, "announcement.txt");
+					if (File.Exists(notice))
+					{
+						var lines = File.ReadAllLines(notice).Select(l => l.Split(new[] { '=' }, 2)).Where(l => l.Length == 2).ToDictionary(l => l[0].Trim(), l => l[1].Trim());
+						data.Add(new AnnouncementProto { Id = Long(lines, "id"), Title = Get(lines, "title"), Message = Get(lines, "message") });
+					}
 					return response;
 				case "FacebookInviteFriend/GetInvitedFacebookFriendData":
 					answer["HaveInvitedAmount"] = "0";
@@ -450,7 +482,7 @@ namespace GameServer
 						Mails(state).Remove(mail);
 						if (mail.ItemId > 0) data.AddRange(Give(state, mail.ItemId, Math.Max(1, mail.ItemCount), false));
 					}
-					answer["MailCount"] = Mails(state).Count(m => !m.HaveRead).ToString(CultureInfo.InvariantCulture);
+					answer["MailCount"] = Mails(state).Count.ToString(CultureInfo.InvariantCulture);
 					return response;
 				case "Mail/AcceptSingleTypeMail":
 					var accepted = Mails(state).Where(m => m.MailType == Get(p, "MailType")).ToList();
@@ -599,6 +631,23 @@ namespace GameServer
 			return mail.GetMailListResultData.MailItemList;
 		}
 
+		/// <summary>
+		/// Writes the player a mail of count of an item from sender, with the gift message (1201, as the heart
+		/// list shows an earned item), unless the mailbox holds mailbox_max mails.
+		/// </summary>
+		void Mail(PlayerState state, int itemId, int count, string sender)
+		{
+			if (Mails(state).Count >= Variable("mailbox_max")) return;
+			Mails(state).Add(new MailProto.MailItem { MailId = ++nextId, MailType = MailSQLService.MailType.GetItem.ToString(), MessageId = 1201, ItemId = itemId, ItemCount = count, OverrideTitle = sender, CreateDateTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() });
+		}
+
+		/// <summary>The value of a db_variable row as a number, 0 when absent.</summary>
+		int Variable(string name)
+		{
+			var row = Table("db_variable").FirstOrDefault(r => Get(r, "name") == name);
+			return row == null ? 0 : Int(row, "value");
+		}
+
 		FriendProto.FriendListItemData Befriended(PlayerState state, long playerId)
 		{
 			return Friends(state).FirstOrDefault(f => f.FriendData.FriendPlayerId == playerId);
@@ -608,6 +657,9 @@ namespace GameServer
 		List<FriendGatherHeartProto.FriendListItemData> Hearts(PlayerState state)
 		{
 			var hearts = ((FriendGatherHeartProto)Single(state, typeof(FriendGatherHeartProto))).FriendItemList;
+			// A heart goes to each friend once a day.
+			if (state.HeartDay != DateTime.Today) hearts.ForEach(h => h.HaveAddHeartPoint = false);
+			state.HeartDay = DateTime.Today;
 			hearts.RemoveAll(h => Befriended(state, h.FriendData.FriendPlayerId) == null);
 			foreach (var f in Friends(state).Where(f => !hearts.Any(h => h.FriendData.FriendPlayerId == f.FriendData.FriendPlayerId)))
 				hearts.Add(new FriendGatherHeartProto.FriendListItemData { FriendData = f.FriendData });

@@ -44,7 +44,7 @@ namespace CardDefense.Tests
 		}
 
 		[Fact]
-		public void TodaysGiftCannotBeTakenTwiceNorAStreakGiftTheMonthHasNot()
+		public void TodaysGiftComesOnceADayAndClaimsOnFollowingDaysReachTheStreakGiftOnce()
 		{
 			Game.NewPlayer();
 			var calendar = LoadCalendar();
@@ -54,6 +54,20 @@ namespace CardDefense.Tests
 			Assert.Empty(Claim(calendar, 1));
 			Assert.Equal(1, LoadCalendar().GetRewardStep());
 			Assert.False(calendar.GetIsGotGift(0));
+
+			// The next day, as the client's saved record tells it: the last claim was yesterday.
+			calendar.SetLastDay(DateTime.Now.AddDays(-1).Day);
+			calendar.TestNetworkSave();
+			Assert.True(Game.Run(() => Network.Instance.IsDone), "requests still unanswered");
+			Assert.NotEmpty(Claim(calendar, 0));
+			var month = GiftTable.Instance.GetData(DateTime.Now.Month);
+			Assert.Equal(month.consecutiveItemDay1, calendar.GetConsecutiveDays());
+
+			var streak = Claim(calendar, 1).OfType<OwnItemProto>().Single();
+			Assert.Equal(month.consecutiveItemId1, streak.ItemId);
+			Assert.Equal(month.consecutiveItemQuantity1, streak.Count);
+			Assert.Empty(Claim(calendar, 1));
+			Assert.True(LoadCalendar().GetIsGotGift(0));
 		}
 
 		[Fact]
@@ -74,21 +88,28 @@ namespace CardDefense.Tests
 			Assert.Equal(1, quests.GetQuestFlagCount(2));
 
 			int gold = items.Count(30300004);
-			bool done = false;
-			quests.GetReward(2, () => done = true);
-			Assert.True(Game.Run(() => done));
+			Action reward = () => { bool done = false; quests.GetReward(2, () => done = true); Assert.True(Game.Run(() => done)); };
+			quests.SetQuestFlagCount(2, 0);
+			reward();
+			Assert.Equal(gold, items.Count(30300004));
+			quests.SetQuestFlagCount(2, 1);
+			reward();
+			Assert.Equal(gold + 50, items.Count(30300004));
+			reward();
 			Assert.Equal(gold + 50, items.Count(30300004));
 		}
 
 		[Fact]
-		public void TheAnnouncementComesAsOneNotice()
+		public void TheAnnouncementIsTheNoticeTheServerShips()
 		{
 			Game.NewPlayer();
 			var service = Game.Service<AnnouncementSQLService>();
 
 			var notice = Game.Await<AnnouncementProto>(done => service.GetAnnouncement(done));
 
-			Assert.NotNull(notice);
+			var shipped = System.IO.File.ReadAllLines(System.IO.Path.Combine(GameServer.Server.FindDataRoot(), "announcement.txt"));
+			Assert.Contains("title=" + notice.Title, shipped);
+			Assert.Contains("message=" + notice.Message, shipped);
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace CardDefense.Tests
 	public class SocialTests
 	{
 		/// <summary>Logs in as the player again (the cookie follows the last login), as the game's quick login does.</summary>
-		static void As(PlayerData player)
+		internal static void As(PlayerData player)
 		{
 			var pack = new AccountsProto.Pack { Id = player.Id, Account = player.Account, Salt = player.Salt };
 			Assert.NotNull(Game.Await<PlayerData>(done => Game.Service<AuthService>().LoginQuick(pack, done)));
@@ -32,7 +32,7 @@ namespace CardDefense.Tests
 		}
 
 		/// <summary>a asks b by code, b confirms; b is then the current player.</summary>
-		static void MakeFriends(PlayerData a, PlayerData b)
+		internal static void MakeFriends(PlayerData a, PlayerData b)
 		{
 			As(a);
 			Assert.Equal(ClientResponseProto.Result.Success, AddByCode(b.Id).ResultState);
@@ -51,11 +51,13 @@ namespace CardDefense.Tests
 			As(b);
 			var asked = Game.Await<FriendNotificationProto>(done => Game.Service<FriendNotificationSQLService>().GetFriendNotifiction(done));
 			Assert.Equal(a.NickName, asked.FriendItemList.Single().FriendData.FriendPlayerName);
+			Assert.True(asked.FriendItemList.Single().HaveNewFriendGift);
 			Assert.Equal(1, Decide(a.Id, FriendNotificationListItemSQLService.NotificationDecision.Confirm));
 
 			Assert.Equal(new[] { a.Id }, FriendIds());
 			var info = Game.Await<SocialMainPanelSQLService.GetPlayerInfoResult>(done => Game.Service<SocialMainPanelSQLService>().GetPlayerInfo(done));
 			Assert.Equal(1, info.CurrentFriendCount);
+			Assert.Equal(VariableTable.GetSystemValue<int>("friend_max"), info.MaxFriendCount);
 			As(a);
 			Assert.Equal(new[] { b.Id }, FriendIds());
 		}
@@ -80,9 +82,10 @@ namespace CardDefense.Tests
 		}
 
 		[Fact]
-		public void AHeartGoesOncePerFriendAndSpendsTheHeartCount()
+		public void AHeartGoesOncePerFriendSpendsTheHeartCountAndReachesTheFriendsGiftTier()
 		{
 			var a = Game.NewPlayer();
+			Game.Await<OwnCardData[]>(done => Game.Service<PlayerService>().RecordGuild(1, done));
 			var b = Game.NewPlayer();
 			MakeFriends(a, b);
 			var social = Game.Service<SocialMainPanelSQLService>();
@@ -95,7 +98,12 @@ namespace CardDefense.Tests
 
 			Assert.Equal(ClientResponseProto.Result.Success, given.ResultState);
 			Assert.True(given.NewItemData.HaveAddHeartPoint);
-			Assert.Equal(1, given.NewItemData.ItemHeartPointCount);
+			// The shipped first tier of a's db_heart_gift row (a's guild) takes one heart: its item is earned and the next tier starts.
+			var tiers = DataTable<FriendGatherHeartExchangeTable, FriendGatherHeartExchangeTable.Item>.Instance.GetData(1);
+			Assert.Equal(1, tiers.heartgiftItemAccounts[0]);
+			Assert.Equal(tiers.heartgiftItemIDs[0], given.ExchangeItemId);
+			Assert.Equal(1, given.NewItemData.ExchangeItemIndex);
+			Assert.Equal(0, given.NewItemData.ItemHeartPointCount);
 			Assert.Equal(0, Game.Await<SocialMainPanelSQLService.GetPlayerInfoResult>(done => social.GetPlayerInfo(done)).CurrentHeartPointCount);
 			Assert.Equal(ClientResponseProto.Result.Fail, Game.Await<FriendGatherHeartListItemSQLService.AddHeartPointResult>(done => item.AddHeartPoint(a.Id, done)).ResultState);
 		}
@@ -108,9 +116,11 @@ namespace CardDefense.Tests
 			var random = Game.Await<FriendProto>(done => Game.Service<FriendSQLService>().GetRandomPlayer(done)).FriendItemList.Single().FriendData;
 			Assert.NotEqual(me.Id, random.FriendPlayerId);
 
-			Assert.Equal(ClientResponseProto.Result.Success, AddByCode(random.FriendPlayerId).ResultState);
-			Assert.Equal(0, Game.Await<int>(done => Game.Service<AddFriendByCodeSQLService>().GetRemainAddFriendGiftCount(done)));
-			Assert.Equal(0, Game.Await<int>(done => Game.Service<FacebookInviteFriendSQLService>().GetInvitedFacebookFriendData(done)));
+			var asked = AddByCode(random.FriendPlayerId);
+			Assert.Equal(ClientResponseProto.Result.Success, asked.ResultState);
+			// The ask carried one of the player's new-friend gifts.
+			Assert.Equal(VariableTable.GetSystemValue<int>("add_friend_gift_count") - 1, asked.RemainAddFriendGiftCount);
+			Assert.Equal(asked.RemainAddFriendGiftCount, Game.Await<int>(done => Game.Service<AddFriendByCodeSQLService>().GetRemainAddFriendGiftCount(done)));
 		}
 
 		[Fact]
