@@ -22,11 +22,11 @@ namespace AlbeRex
 		}
 
 		/// <summary>
-		/// The value at the given position among the enum's distinct values (in order of value).
+		/// The number as the enum, as a cast would give it (a number that names no member is kept as is).
 		/// </summary>
-		public static object GetEnumValue(Type enumType, int index)
+		public static object GetEnumValue(Type enumType, int value)
 		{
-			return DistinctValues(enumType)[index];
+			return Enum.ToObject(enumType, value);
 		}
 
 		public static object GetEnumValue(Type enumType, string name)

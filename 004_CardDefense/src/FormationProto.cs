@@ -258,8 +258,11 @@ namespace CardDefense
             return FieldUtils.FindField(GetType(), f => f.Name.Equals(fieldName));
         }
 
-        // Other names share the groups' values, so ToString may not give the field's name.
-        private static string GroupName(FormationGroup group)
+        /// <summary>
+        /// The group's contract name, the one the fields and the server use; other names share the
+        /// groups' values, so ToString may not give it.
+        /// </summary>
+        public static string GroupName(FormationGroup group)
         {
             return group >= FormationGroup.One && group <= FormationGroup.Six ? new[] { "One", "Two", "Three", "Four", "Five", "Six" }[(int)group - 1] : group.ToString();
         }

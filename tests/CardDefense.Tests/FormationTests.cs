@@ -39,18 +39,23 @@ namespace CardDefense.Tests
 			var card = Play.PlayerWithLead();
 			var formation = Game.Collection<FormationCollection>();
 
-			Play.Place(FormationGroup.Team2, 1, card);
+			Play.Place(FormationGroup.Six, 1, card);
 			Play.Place(FormationGroup.Team1, 3, card);
-			Assert.True(Game.Await<bool>(done => { formation.SaveMasterGroup(FormationGroup.Team2, done); return null; }));
+			Assert.True(Game.Await<bool>(done => { formation.SaveMasterGroup(FormationGroup.Six, done); return null; }));
+			// Six prints as one of its other names; the server gets the contract name.
+			var sent = new MemoryStream();
+			Network.lastRequestFrame.requestStream = sent;
+			Network.lastRequestFrame.requestCallback(Network.lastRequestFrame);
+			Assert.Equal("Six", SerialUtils.ProtoBufDeserialize<ClientRequestProto>(new MemoryStream(sent.ToArray())).Parameters["groupName"]);
 			formation.Set(null);
 			formation.Load();
 			Play.Settle();
 
 			Assert.Equal(card.Id, formation.Get().GetPosition(FormationGroup.Team1, 3));
 			Assert.Equal(card.Id, formation.Get().GetPosition(FormationGroup.One, 3));
-			Assert.Equal(FormationGroup.Team2, formation.MasterGroup);
+			Assert.Equal(FormationGroup.Six, formation.MasterGroup);
 			Assert.Equal(card.Id, formation.Leader.Id);
-			Assert.Same(card, formation.GetPosition(FormationGroup.Team2, 1));
+			Assert.Same(card, formation.GetPosition(FormationGroup.Six, 1));
 		}
 
 		[Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using AlbeRex;
 using CardDefense;
 using UnityEngine;
@@ -11,7 +12,7 @@ namespace CardDefense.Tests
 	public class LibraryTests
 	{
 		[Fact]
-		public void AlbeRexMatchesByAlignmentShiftsThePrimaryFirstAndFindsTypesByName()
+		public void AlbeRexMatchesByAlignmentShiftsThePrimaryFirstAndFindsTypesByNameAndEnumsByValue()
 		{
 			string[] sprites = { "icon_a", "Icon_B", "big_icon", "icon" };
 			Assert.Equal(new[] { "icon_a", "Icon_B", "icon" }, StringUtils.MatchAllString(sprites, "ICON"));
@@ -25,6 +26,19 @@ namespace CardDefense.Tests
 			Assert.Equal(typeof(OwnCardProto), ClassUtils.GetType("CardDefense.OwnCardProto"));
 			Assert.Equal(typeof(OwnCardProto), ClassUtils.GetType("carddefense.owncardproto"));
 			Assert.ThrowsAny<Exception>(() => ClassUtils.GetType("CardDefense.NoSuchProto"));
+
+			Assert.Equal(ServerListTable.ServState.Normal, EnumUtils.GetEnumValue(typeof(ServerListTable.ServState), 1));
+		}
+
+		[Fact]
+		public void StreamUtilsSavesAnObjectToAFileAndLoadsItBack()
+		{
+			string file = Path.GetTempFileName();
+			Assert.True(StreamUtils.SerializeOfSave(file, new List<string> { "a", "b" }, null));
+			List<string> back;
+			Assert.True(StreamUtils.DeserializeOfLoad(file, out back, null));
+			Assert.Equal(new List<string> { "a", "b" }, back);
+			File.Delete(file);
 		}
 
 		[Fact]

@@ -38,8 +38,8 @@ namespace CardDefense
 		{
 			ClientRequestProto requestModel = NewRequestModel();
 			requestModel.Command = "save.masterGroup";
-			// The group is sent by its enum name, not its number.
-			requestModel.Parameters["groupName"] = group.ToString();
+			// The group is sent by its contract name, not its number.
+			requestModel.Parameters["groupName"] = FormationProto.GroupName(group);
 			
 			return Send("formation", requestModel, delegate(ClientResponseProto response){
 				bool result = false;

@@ -21,14 +21,12 @@ namespace CardDefense
         {
             get
             {
-                // Looks up the enum value by position, so Index is treated as an ordinal into the
-                // enum's values.
+                // Looks up the enum value by number, so Index is the status's value.
                 return (CommodityStatus)AlbeRex.EnumUtils.GetEnumValue(typeof(CommodityStatus), _Index);
             }
             set
             {
-                // Stores the numeric enum value, so this matches the getter only while the enum
-                // values equal their positions.
+                // Stores the numeric enum value, the number the getter reads.
                 this.Index = (int)value;
             }
         }
