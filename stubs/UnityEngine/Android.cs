@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine): the Android Java bridge. There is no Java VM here: calls do nothing and
-// return default values.
+// Stand-in for the Unity engine (UnityEngine): the Android Java bridge. There is no Java VM here: the device's
+// activity runs a runnable at once and hands out one clipboard service, which keeps the clip set on it; a plain-text
+// clip is its own one item and gives its text. Other calls do nothing and return default values.
 using System;
 
 namespace UnityEngine
@@ -8,13 +9,27 @@ namespace UnityEngine
 
 	public class AndroidJavaObject : IDisposable
 	{
+		internal static readonly AndroidJavaObject activity = new AndroidJavaObject(), clipboard = new AndroidJavaObject();
+		// A clip's text; the clipboard's clip.
+		internal object value;
+
 		public T Call<T>(string methodName, params object[] args)
 		{
+			switch (methodName)
+			{
+				case "getSystemService": return (T)(object)(Equals(args[0], "clipboard") ? clipboard : null);
+				case "getItemCount": return (T)(object)1;
+				case "getItemAt": return (T)(object)this;
+				case "getPrimaryClip":
+				case "getText": return (T)value;
+			}
 			return default(T);
 		}
 
 		public void Call(string methodName, params object[] args)
 		{
+			if (methodName == "runOnUiThread") ((AndroidJavaRunnable)args[0])();
+			else if (methodName == "setPrimaryClip") value = args[0];
 		}
 
 		public void Dispose()
@@ -30,12 +45,13 @@ namespace UnityEngine
 
 		public T CallStatic<T>(string methodName, params object[] args)
 		{
-			return default(T);
+			return methodName == "newPlainText" ? (T)(object)new AndroidJavaObject { value = args[1] } : default(T);
 		}
 
 		public T GetStatic<T>(string fieldName)
 		{
-			return default(T);
+			if (fieldName == "currentActivity") return (T)(object)activity;
+			return fieldName == "CLIPBOARD_SERVICE" ? (T)(object)"clipboard" : default(T);
 		}
 	}
 

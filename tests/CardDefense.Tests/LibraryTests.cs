@@ -69,13 +69,17 @@ namespace CardDefense.Tests
 		}
 
 		[Fact]
-		public void TextClipboardFactoryAddsTheAndroidBindingOnTheAndroidDevice()
+		public void TextClipboardFactoryAddsTheAndroidBindingOnTheAndroidDeviceAndItGetsWhatWasSet()
 		{
 			var go = new GameObject("Clipboard");
 			ITextClipboard clipboard = new TextClipboardBindingFactory().CreateInstance(go);
+			string got = null;
+			clipboard.SetClipboard("invite 1234");
+			clipboard.GetClipboard(text => got = text);
 
 			Assert.IsType<TextClipboardAndroidBinding>(clipboard);
 			Assert.Same(clipboard, go.GetComponent<TextClipboardAndroidBinding>());
+			Assert.Equal("invite 1234", got);
 			UnityEngine.Object.Destroy(go);
 		}
 	}
