@@ -20,9 +20,16 @@ namespace CardDefense
             Green = 3,
             Blue = 4,
             White= 5,
-            // The serializer's names (Yellow and Purple are its Black and White); None is the unset colour it leaves off.
-            None = 0, Yellow = Black, Purple = White,
-            WHITE = White, GREEN = Green, BLUE = Blue, PURPLE = Purple, YELLOW = Yellow
+            // The serializer's names (Yellow and Purple are its Black and White; the upper-case ones
+            // by their wire numbers); None is the unset colour it leaves off.
+            None = 0,
+            Yellow = Black,
+            Purple = White,
+            WHITE = Red,
+            GREEN = Black,
+            BLUE = Green,
+            PURPLE = Blue,
+            YELLOW = White
         }
 
         /// <summary>
@@ -51,9 +58,23 @@ namespace CardDefense
             /// </summary>
             Dead = 4,
             // The serializer's names (by wire number) and the game's names for the same stages.
-            Blue = Seed, White = Young, Purple = Big, Black = Ripe, Gold = Dead,
-            REMAKE_TYPE_10 = Seed, ATTACK_CARD = Young, LIFE_CARD = Big, COST_CARD = Ripe, KEY_CARD = Dead,
-            Immature = Seed, Baby = Young, Construct = Young, Adult = Big, Harvest = Ripe, Dying = Dead, Passive = Dead
+            Blue = Seed,
+            White = Young,
+            Purple = Big,
+            Black = Ripe,
+            Gold = Dead,
+            REMAKE_TYPE_10 = Seed,
+            ATTACK_CARD = Young,
+            LIFE_CARD = Big,
+            COST_CARD = Ripe,
+            KEY_CARD = Dead,
+            Immature = Seed,
+            Baby = Young,
+            Construct = Young,
+            Adult = Big,
+            Harvest = Ripe,
+            Dying = Dead,
+            Passive = Dead
         }
        
 

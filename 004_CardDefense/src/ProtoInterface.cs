@@ -17,12 +17,37 @@ namespace CardDefense
         Five = 5,
         Six = 6,
         // The serializer's and the game's names for the same groups (the serializer's wire numbers).
-        Unknow = None, Unkown = None, Primary = None,
-        Master = One, Partner = Two, Total = Three, MyTotal = Four, Rank = Five, Pvp = Six,
-        Position1 = One, Position2 = Two, Position3 = Three, Position4 = Four, Position5 = Five, Position6 = Six,
-        Support = One, Special = Two, Death = Three, Magic = Four, PrimaryMonster = Five, SupportMonster = Six,
-        Team1 = One, Team2 = Two, Team3 = Three, Team4 = Four, Team5 = Five, Team6 = Six,
-        PlayerTeam1 = Team1, TeamA = Team1, World = Team1, LongBattle = Team6
+        Unknow = None,
+        Unkown = None,
+        Primary = None,
+        Master = One,
+        Partner = Two,
+        Total = Three,
+        MyTotal = Four,
+        Rank = Five,
+        Pvp = Six,
+        Position1 = One,
+        Position2 = Two,
+        Position3 = Three,
+        Position4 = Four,
+        Position5 = Five,
+        Position6 = Six,
+        Support = One,
+        Special = Two,
+        Death = Three,
+        Magic = Four,
+        PrimaryMonster = Five,
+        SupportMonster = Six,
+        Team1 = One,
+        Team2 = Two,
+        Team3 = Three,
+        Team4 = Four,
+        Team5 = Five,
+        Team6 = Six,
+        PlayerTeam1 = Team1,
+        TeamA = Team1,
+        World = Team1,
+        LongBattle = Team6
     }
     /// <summary>
     /// Members have no explicit values, so reordering them changes their stored numbers.
@@ -43,8 +68,16 @@ namespace CardDefense
         /// </summary>
         Solnevan,
         // The serializer's and the game's names: the message writer's wire numbers, else the same name.
-        NOT = None, GAME_CENTER = Facebook, WEIXIN = Google, GPGS = Solnevan,
-        Undefined = None, FaceBook = Facebook, FACEBOOK = Facebook, GOOGLE = Google, TWITTER = 4, YAHOO = 5
+        NOT = None,
+        GAME_CENTER = Facebook,
+        WEIXIN = Google,
+        GPGS = Solnevan,
+        Undefined = None,
+        FaceBook = Facebook,
+        FACEBOOK = Facebook,
+        GOOGLE = Google,
+        TWITTER = 4,
+        YAHOO = 5
     }
 
     /// <summary>
