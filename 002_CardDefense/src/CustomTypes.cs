@@ -391,15 +391,8 @@ public class GameEvents{
 	}
 
 	#region wait
-	public static void AlphaWait(IEnumerator[] handles){
+	public static void AlphaWait(params IEnumerator[] handles){
 		AlphaWait(handles, BetterWaitPanel.ShowType.AlphaBackground, null);
-	}
-	public static void AlphaWait(){
-		AlphaWait((IEnumerator[])null);
-	}
-	// Generic so that AlphaWait(null) still means the IEnumerator[] overload.
-	public static void AlphaWait<T>(T handle) where T : IEnumerator{
-		AlphaWait(new IEnumerator[]{ handle });
 	}
 	public static void AlphaWait(IEnumerator[] handles, EventDelegate.Callback onEnd){
 		AlphaWait(handles, BetterWaitPanel.ShowType.AlphaBackground, onEnd);

@@ -17,20 +17,7 @@ public static class TransformUtils
         {
             return found;
         }
-        for (int i = 0; i < parent.childCount; i++)
-        {
-            Transform child = parent.GetChild(i);
-            if (child.name == name)
-            {
-                return child;
-            }
-            found = FindTransform(child, name);
-            if (found != null)
-            {
-                return found;
-            }
-        }
-        return null;
+        return CardDefense.Utils.FindChildR(parent, name);
     }
 
     /// <summary>

@@ -14,17 +14,5 @@ namespace CardDefense
                 public const int equip = (int)ItemType.Equip;
             }
         }
-
-        public partial class Item
-        {
-            /// <summary>
-            /// Requests the files of the card (stage 0: models, textures, skills, weapon) before
-            /// they are shown.
-            /// </summary>
-            public void Load()
-            {
-                Load(0);
-            }
-        }
     }
 }

@@ -140,7 +140,7 @@ namespace CardDefense
             return new int[0];
         }
 
-        public partial class Item : DataItem, ICard, IResourceItem, IComparable<Item>
+        public class Item : DataItem, ICard, IResourceItem, IComparable<Item>
         {
             public int lv;//lv
             public int rarity;//rarity
@@ -826,7 +826,7 @@ namespace CardDefense
             /// Loads assets for a stage without the fight texture and with the table's default
             /// weapon.
             /// </summary>
-            public void Load(int stage)
+            public void Load(int stage = 0)
             {
                 Load(stage, false, null);
             }

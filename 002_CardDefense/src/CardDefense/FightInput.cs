@@ -7,7 +7,7 @@ using System;
 
 namespace CardDefense
 {
-	public partial class FightInput : Singleton<FightInput>
+	public class FightInput : Singleton<FightInput>
 	{
 		enum Dragging
 		{
@@ -945,7 +945,7 @@ namespace CardDefense
 			selectionSpr.alpha = alpha;
 		}
 
-		public void FadeSelection(Character pChr, bool bIn)
+		public void FadeSelection(Character pChr, bool bIn = true)
 		{
 			if(selectedHero == pChr)
 			{

@@ -204,10 +204,8 @@ namespace CardDefense
                 if (newestVer.Length > 0 && newestVer != buildVerName)
                 {
                     Debug.LogWarning(string.Format("{0}::DownLoadVerChecker - build {1}, newest {2}", this, buildVerName, newestVer));
-                    mVerDialogueWindow = UIDialogueWindow.Create(DialogueWindowTable.FrameType.Message, 1);
-                    mVerDialogueWindow.TitleText = "version";
-                    mVerDialogueWindow.MessageText = string.Format("new version {0}", newestVer);
-                    mVerDialogueWindow.UseMaskScene = true;
+                    mVerDialogueWindow = DialogueWindowTable.ShowDialogue(DialogueWindowTable.Dialogue.VerNotMatch);
+                    mVerDialogueWindow.ReplaceSymbolOfMessageText(newestVer);
                     mVerDialogueWindow.AddEventClick(UIDialogueWindow.EventUsage.Self, () => { Application.Quit(); });
                 }
             });

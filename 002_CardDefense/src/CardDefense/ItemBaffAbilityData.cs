@@ -47,6 +47,7 @@ namespace CardDefense
             }
         }
 
+
         /// <summary>
         /// 增益数值系数
         /// </summary>
@@ -106,6 +107,7 @@ namespace CardDefense
         public override void PostMapping()
         {
         }
+
 
         #region Tools methods.
 

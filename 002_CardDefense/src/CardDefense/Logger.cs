@@ -16,7 +16,10 @@ namespace CardDefense
 
         static List<GameObject> mCameraEventHandlers = new List<GameObject>();
         // Further listeners that OnLog hands each log message on to.
-        public static class LogCallbacks { public static List<Application.LogCallback> value = new List<Application.LogCallback>(); }
+        public static class LogCallbacks
+        {
+            public static List<Application.LogCallback> value = new List<Application.LogCallback>();
+        }
 
         [System.Serializable]
         public class LogEntry

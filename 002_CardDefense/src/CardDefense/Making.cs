@@ -334,7 +334,7 @@ namespace CardDefense
 						}
 					);
 					// Called right after the request is sent, before the reply arrives.
-					GameEvents.AlphaWait(null, null);
+					GameEvents.AlphaWait(null, (EventDelegate.Callback)null);
 				}
 			}
 		}

@@ -12,7 +12,10 @@ using ProtoBuf.Meta;
 namespace CardDefense {
 	public class Network : MonoSingleton<Network>, IWaitProcessor {
 		// HTTP statuses that services compare a frame's statusCode with (AService.Update).
-		public static class ServerStatusCode { public const HttpStatusCode Success = HttpStatusCode.OK, CurentVersionNeedUpdate = HttpStatusCode.UpgradeRequired; }
+		public static class ServerStatusCode {
+			public const HttpStatusCode Success = HttpStatusCode.OK;
+			public const HttpStatusCode CurentVersionNeedUpdate = HttpStatusCode.UpgradeRequired;
+		}
 		public abstract class Frame {
 			const string NetworkFrameTag = "NetworkFrame";
 

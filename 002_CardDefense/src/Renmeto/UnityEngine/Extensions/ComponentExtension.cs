@@ -206,20 +206,7 @@ namespace Renmeto.UnityEngine.Extensions
             {
                 return null;
             }
-            for (int i = 0; i < trans.childCount; i++)
-            {
-                Transform child = trans.GetChild(i);
-                if (child.name == name)
-                {
-                    return child;
-                }
-                child = child.SearchChild(name);
-                if (child != null)
-                {
-                    return child;
-                }
-            }
-            return null;
+            return CardDefense.Utils.FindChildR(trans, name);
         }
 
         /// <summary>
