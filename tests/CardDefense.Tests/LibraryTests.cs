@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using AlbeRex;
 using CardDefense;
 using UnityEngine;
@@ -11,7 +12,7 @@ namespace CardDefense.Tests
 	public class LibraryTests
 	{
 		[Fact]
-		public void AlbeRexMatchesByAlignmentShiftsThePrimaryFirstAndFindsTypesByName()
+		public void AlbeRexMatchesByAlignmentShiftsThePrimaryFirstAndFindsTypesByNameAndEnumsByValue()
 		{
 			string[] sprites = { "icon_a", "Icon_B", "big_icon", "icon" };
 			Assert.Equal(new[] { "icon_a", "Icon_B", "icon" }, StringUtils.MatchAllString(sprites, "ICON"));
@@ -25,6 +26,19 @@ namespace CardDefense.Tests
 			Assert.Equal(typeof(OwnCardProto), ClassUtils.GetType("CardDefense.OwnCardProto"));
 			Assert.Equal(typeof(OwnCardProto), ClassUtils.GetType("carddefense.owncardproto"));
 			Assert.ThrowsAny<Exception>(() => ClassUtils.GetType("CardDefense.NoSuchProto"));
+
+			Assert.Equal(ServerListTable.ServState.Normal, EnumUtils.GetEnumValue(typeof(ServerListTable.ServState), 1));
+		}
+
+		[Fact]
+		public void StreamUtilsSavesAnObjectToAFileAndLoadsItBack()
+		{
+			string file = Path.GetTempFileName();
+			Assert.True(StreamUtils.SerializeOfSave(file, new List<string> { "a", "b" }, null));
+			List<string> back;
+			Assert.True(StreamUtils.DeserializeOfLoad(file, out back, null));
+			Assert.Equal(new List<string> { "a", "b" }, back);
+			File.Delete(file);
 		}
 
 		[Fact]
@@ -55,13 +69,17 @@ namespace CardDefense.Tests
 		}
 
 		[Fact]
-		public void TextClipboardFactoryAddsTheAndroidBindingOnTheAndroidDevice()
+		public void TextClipboardFactoryAddsTheAndroidBindingOnTheAndroidDeviceAndItGetsWhatWasSet()
 		{
 			var go = new GameObject("Clipboard");
 			ITextClipboard clipboard = new TextClipboardBindingFactory().CreateInstance(go);
+			string got = null;
+			clipboard.SetClipboard("invite 1234");
+			clipboard.GetClipboard(text => got = text);
 
 			Assert.IsType<TextClipboardAndroidBinding>(clipboard);
 			Assert.Same(clipboard, go.GetComponent<TextClipboardAndroidBinding>());
+			Assert.Equal("invite 1234", got);
 			UnityEngine.Object.Destroy(go);
 		}
 	}
