@@ -17,6 +17,8 @@ namespace GameServer
 		class PlayerState
 		{
 			public PlayerProto Player;
+			public int Piace;
+			public PlayerState Rival;
 			public readonly Dictionary<Type, List<DataProto>> Records = new Dictionary<Type, List<DataProto>>();
 			public readonly HashSet<string> Receipts = new HashSet<string>();
 
@@ -90,15 +92,22 @@ namespace GameServer
 					data.Add(state.Player);
 					return response;
 				case "player/save.openId":
+					// An open id another player holds is not bound twice: login/openId must find one player.
+					bool taken = players.Values.Any(s => s != state && s.Player.OpenId == Get(p, "openId") && s.Player.OpenIdTypeCode == Int(p, "openIdType"));
+					answer["result"] = taken ? "0" : "1";
+					if (taken) return response;
 					state.Player.OpenId = Get(p, "openId");
 					state.Player.OpenIdTypeCode = Int(p, "openIdType");
-					answer["result"] = "1";
 					return response;
 				case "player/record.guild":
 					var lead = Row("db_maincharacter", Int(p, "mainCharacterId"));
 					if (lead == null) return Fail(response);
+					// The lead card first, kept at (World, 1) as the client's NewGame places it, then the row's add1..add20.
 					data.AddRange(Give(state, Int(lead, "cardid"), 1, true));
-					state.Player.Guild = Int(p, "mainCharacterId");
+					Formation(state).SetPosition(FormationGroup.World, 1, data[0].Id);
+					for (int i = 1; i <= 20; i++)
+						if (Int(lead, "add" + i) > 0) data.AddRange(Give(state, Int(lead, "add" + i), 1, true));
+					state.Player.Guild = Int(lead, "color");
 					return response;
 				case "player/record.passTutorial1":
 					state.Player.HasPassTutorial1 = true;
@@ -145,10 +154,19 @@ namespace GameServer
 					data.Add(formation);
 					return response;
 				case "quest/battle.start":
-					if (!carried.OfType<QuestProto>().Any(q => Row("db_quest", q.questId) != null)) return Fail(response);
-					answer["isSuperBoss"] = "false";
-					answer["ticks"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString(CultureInfo.InvariantCulture);
-					data.AddRange(carried);
+					// The fight of the quest's current step drops from the answered ticks, as the client seeds
+					// DropTreasure with them; the drops are kept until battle.finished.
+					var started = carried.OfType<QuestProto>().FirstOrDefault();
+					var startedRow = started == null ? null : Row("db_quest", started.questId);
+					if (startedRow == null) return Fail(response);
+					long ticks = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+					answer["ticks"] = ticks.ToString(CultureInfo.InvariantCulture);
+					var rnd = new FastRandom(ticks);
+					state.Of(typeof(QuestTreasureProto)).Clear();
+					data.AddRange(Drops(state, rnd, Int(Row("db_fight", Int(startedRow, "battle" + (started.Current + 1))), "dropId"), 1));
+					bool superBoss = rnd.Next(1, 101) <= Int(startedRow, "superbossPercent");
+					answer["isSuperBoss"] = superBoss.ToString();
+					if (superBoss) data.AddRange(Drops(state, rnd, Int(startedRow, "superboss"), 2));
 					return response;
 				case "quest/longbattle.reset":
 					answer["ticks"] = new DateTimeOffset(DateTime.UtcNow.Date.AddDays(1), TimeSpan.Zero).ToUnixTimeMilliseconds().ToString(CultureInfo.InvariantCulture);
@@ -161,21 +179,78 @@ namespace GameServer
 					}
 					return response;
 				case "quest/battle.finished":
-					data.AddRange(carried);
+					// A win gives the kept drops and what db_quest names, and advances the quest as the client's SettingFinishValue does.
+					var finished = carried.OfType<QuestProto>().FirstOrDefault();
+					var finishedRow = finished == null ? null : Row("db_quest", finished.questId);
+					var treasures = state.Of(typeof(QuestTreasureProto)).OfType<QuestTreasureProto>().Select(t => t.itemData).ToList();
+					state.Of(typeof(QuestTreasureProto)).Clear();
+					if (finishedRow == null) return Fail(response);
+					if (Get(p, "victory") != bool.TrueString) return response;
+					treasures.Add(new OwnItemProto { ItemId = 30300004, Count = Int(finishedRow, "gold") });
+					treasures.Add(new OwnItemProto { ItemId = Int(finishedRow, "finishReward"), Count = Int(finishedRow, "rewardCount") });
+					foreach (var reward in treasures.Where(r => r.ItemId > 0 && r.Count > 0))
+						data.AddRange(Give(state, reward.ItemId, reward.Count, false));
+					state.Player.Exp += Int(finishedRow, "exp");
+					for (var rank = Row("db_rankexp", state.Player.Rank); rank != null && state.Player.Exp >= Int(rank, "maxExp"); rank = Row("db_rankexp", ++state.Player.Rank))
+						state.Player.Exp -= Int(rank, "maxExp");
+					int questType = Int(finishedRow, "type"), trigger = Int(p, "TriggerType");
+					if ((trigger == 1 || trigger == 3) && (questType % 10 == 1 || questType == 4 || questType == 8 || questType == 9)) finished.Current++;
+					if ((trigger == 1 || trigger == 3) && questType % 10 == 2) finished.fighted = true;
+					if (trigger == 2) foreach (var walkedRoad in carried.OfType<RoadProto>()) walkedRoad.CurrentDoc++;
 					return response;
 				case "pvp/battle.finished":
+					// A win over a better-ranked rival swaps the two ranks.
 					var fought = state.Of(typeof(BattleRecordProto)).OfType<BattleRecordProto>().LastOrDefault();
-					if (fought != null) fought.IsWin = Get(p, "victory") == bool.TrueString;
+					if (fought == null || state.Rival == null) return Fail(response);
+					fought.IsWin = Get(p, "victory") == bool.TrueString;
+					if (fought.IsWin && Piace(state.Rival) < Piace(state))
+					{
+						fought.rankUp = state.Piace - state.Rival.Piace;
+						state.Piace = state.Rival.Piace;
+						state.Rival.Piace += fought.rankUp;
+					}
+					state.Rival = null;
 					return response;
 				case "quest/update.quest":
-					data.AddRange(state.Of(typeof(QuestProto)));
+					data.AddRange(state.Of(typeof(QuestProto)).OfType<QuestProto>().Where(q => Int(Row("db_quest", q.questId), "mapLocation") == Int(p, "villageId")));
+					return response;
+				case "quest/create.all":
+				case "city/create.all":
+				case "clan/create.all":
+					// The request carries no records: a player with none gets them made from the tables as the client's Create() seeds them.
+					if (state.Of(kind).Count == 0)
+						foreach (var row in Table(path == "quest" ? "db_quest" : path == "city" ? "db_village" : "Db_Clan"))
+							if (path == "quest") Keep(state, new QuestProto { questId = Int(row, "id"), ShowType = Int(row, "showType") });
+							else if (path == "clan") Keep(state, new ClanProto { clanId = Int(row, "id"), name = Get(row, "clanName"), isOpen = Get(row, "clanName").Contains("School") });
+							else if (Get(row, "cityCode") != "0") Keep(state, new CityProto { cityId = Int(row, "id"), name = Get(row, "cityCode"), isOpen = new[] { 1001, 1101, 1201, 2101, 3101, 3201, 4101, 5101 }.Contains(Int(row, "id")) });
+					data.AddRange(state.Of(kind));
+					return response;
+				case "quest/open.all":
+				case "city/open.all":
+				case "clan/open.all":
+					// A closed quest (ShowType 0) opens as 1; a cleared one (2) stays cleared.
+					foreach (var closed in state.Of(kind).OfType<QuestProto>().Where(q => q.ShowType == 0)) closed.ShowType = 1;
+					foreach (var city in state.Of(kind).OfType<CityProto>()) city.isOpen = true;
+					foreach (var clan in state.Of(kind).OfType<ClanProto>()) clan.isOpen = true;
+					data.AddRange(state.Of(kind));
+					return response;
+				case "specialSwitch/get.all":
+					// A new player's switches are db_specialswitch's rows as the table sets them.
+					if (state.Of(kind).Count == 0)
+						foreach (var row in Table("db_specialswitch"))
+							Keep(state, new SpecialSwitchProto { name = Get(row, "name"), isOpen = Int(row, "isOpen") != 0 });
+					data.AddRange(state.Of(kind));
 					return response;
 				case "road/update.value":
 					var walked = carried.OfType<RoadProto>().FirstOrDefault();
 					var road = walked == null ? null : Row("db_road", walked.roadId);
 					int point = walked == null ? 0 : walked.CurrentDoc + 1;
 					if (Get(p, "cmd1") == "GoTreasure" && road != null && Int(road, "point" + point + "Type") == 2)
+					{
+						// The road is kept at the treasure's point, so the treasure is not there to take again.
 						data.AddRange(Give(state, Int(road, "point" + point + "Content"), 1, false));
+						walked.CurrentDoc = point;
+					}
 					data.AddRange(carried);
 					return response;
 				case "pet/get.all":
@@ -285,23 +360,35 @@ namespace GameServer
 					}
 					return response;
 				case "pvp/get.rivals":
-					answer["piace"] = "0";
+					answer["piace"] = Piace(state).ToString(CultureInfo.InvariantCulture);
 					foreach (var rival in players.Values.Where(s => s != state).OrderByDescending(s => s.Player.Id).Take(3))
 					{
-						var team = rival.Of(typeof(FormationProto)).OfType<FormationProto>().FirstOrDefault() ?? new FormationProto();
-						var cards = Enumerable.Range(1, 4).Select(i => Find<OwnCardProto>(rival, team.GetPosition(team.masterGroup, i))).ToArray();
-						data.Add(new PvpProto { rivalPlayer = rival.Player, card1 = cards[0], card2 = cards[1], card3 = cards[2], card4 = cards[3] });
+						var cards = Team(rival);
+						data.Add(new PvpProto { rivalPlayer = rival.Player, piace = Piace(rival), card1 = cards[0], card2 = cards[1], card3 = cards[2], card4 = cards[3] });
 					}
 					return response;
 				case "pvp/battle.start":
+					// The record's leader is the rival's first team card, the one the client makes its leader.
 					PlayerState opponent;
-					players.TryGetValue(Long(p, "rivalId"), out opponent);
-					Keep(state, new BattleRecordProto { Name = opponent != null ? opponent.Player.NickName : null, rank = opponent != null ? opponent.Player.Rank : 0, battleTimeTick = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() });
+					var rivalLead = players.TryGetValue(Long(p, "rivalId"), out opponent) && opponent != state ? Team(opponent).FirstOrDefault(c => c != null) : null;
+					if (rivalLead == null) return Fail(response);
+					state.Rival = opponent;
+					Keep(state, new BattleRecordProto { Name = opponent.Player.NickName, rank = opponent.Player.Rank, leaderId = rivalLead.CardId, battleTimeTick = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() });
 					return response;
 				case "pvp/get.battlerecord":
 					data.AddRange(state.Of(typeof(BattleRecordProto)));
 					return response;
 				case "fight/revive":
+					// u=i: one revive item (30300014); u=g: cost_revive soul gems. The client sets "i" to "r" held.
+					int paid = Get(p, "u") == "i" ? 30300014 : 30300001;
+					var cost = Table("db_variable").FirstOrDefault(r => Get(r, "name") == "cost_revive");
+					if ((Get(p, "u") != "i" && Get(p, "u") != "g") || !Take(state, paid, paid == 30300014 ? 1 : Int(cost, "value"))) return Fail(response);
+					answer["i"] = paid.ToString(CultureInfo.InvariantCulture);
+					answer["r"] = Held(state, paid).ToString(CultureInfo.InvariantCulture);
+					return response;
+				case "FightFriend/SelectFightFriend":
+					if (!players.ContainsKey(Long(p, "FriendPlayerId"))) return Fail(response);
+					return response;
 				case "fight/reset.all":
 				case "longbattle/reset.all":
 					if (cmd.EndsWith("reset.all", StringComparison.Ordinal) && path == "longbattle") state.Of(typeof(LongBattleCharacterProto)).Clear();
@@ -577,6 +664,32 @@ namespace GameServer
 		FormationProto Formation(PlayerState state)
 		{
 			return (FormationProto)Single(state, typeof(FormationProto));
+		}
+
+		/// <summary>The cards at slots 1-4 of the player's master group (null where a slot is empty).</summary>
+		OwnCardProto[] Team(PlayerState state)
+		{
+			var team = state.Of(typeof(FormationProto)).OfType<FormationProto>().FirstOrDefault() ?? new FormationProto();
+			return Enumerable.Range(1, 4).Select(i => Find<OwnCardProto>(state, team.GetPosition(team.masterGroup, i))).ToArray();
+		}
+
+		/// <summary>The player's PvP rank (1 the best): players not yet ranked come in below, in the order they joined.</summary>
+		int Piace(PlayerState state)
+		{
+			foreach (var unranked in players.Values.Where(s => s.Piace == 0).OrderBy(s => s.Player.Id).ToList())
+				unranked.Piace = players.Values.Max(s => s.Piace) + 1;
+			return state.Piace;
+		}
+
+		/// <summary>Rolls each slot of a db_drop row as the client's DropTreasure.GetChances does and keeps each drop as a treasure of that type.</summary>
+		List<DataProto> Drops(PlayerState state, FastRandom rnd, int dropId, int type)
+		{
+			var drops = new List<DataProto>();
+			var drop = Row("db_drop", dropId);
+			for (int i = 1; i <= 5 && drop != null; i++)
+				if (rnd.Next(1, 101) <= Int(drop, "item" + i + "Percentage") && Int(drop, "item" + i + "Id") > 0)
+					drops.Add(Keep(state, new QuestTreasureProto { treasureType = type, index = i - 1, itemData = new OwnItemProto { ItemId = Int(drop, "item" + i + "Id"), Count = Math.Max(1, Int(drop, "item" + i + "Quantity")), PlayerId = state.Player.Id } }));
+			return drops;
 		}
 
 		/// <summary>The player's one calendar record; a new one counts today as the first day, as the client's Create does.</summary>

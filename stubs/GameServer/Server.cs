@@ -10,6 +10,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using CardDefense;
 
@@ -128,8 +129,8 @@ namespace GameServer
 
 		/// <summary>
 		/// The "file" source, under "data/": "tablelist.txt" lists the shipped tables, one name a line;
-		/// "name.gz" is the shipped table "name" (any case) gzipped; other files (appparameters.txt,
-		/// ver.txt) are served as shipped.
+		/// "name.gz" is the shipped table "name" (any case) gzipped, the server list with the stand-in's own
+		/// address; other files (appparameters.txt, ver.txt) are served as shipped.
 		/// </summary>
 		void ServeFile(HttpListenerContext context, string path)
 		{
@@ -155,6 +156,8 @@ namespace GameServer
 				string table = tables.FirstOrDefault(n => string.Equals(n + ".gz", path, StringComparison.OrdinalIgnoreCase));
 				if (table == null) return null;
 				byte[] csv = File.ReadAllBytes(Path.Combine(DataRoot, table + ".csv"));
+				// The server list names the stand-in at its own address, whatever port it listens on.
+				if (table == "db_serverlist") csv = Encoding.UTF8.GetBytes(Regex.Replace(Encoding.UTF8.GetString(csv), @"http://[^,\r\n]*", "http://127.0.0.1:" + Port));
 				using (var output = new MemoryStream())
 				{
 					using (var gzip = new GZipStream(output, CompressionMode.Compress)) gzip.Write(csv, 0, csv.Length);
