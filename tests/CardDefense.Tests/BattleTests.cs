@@ -30,14 +30,23 @@ namespace CardDefense.Tests
 			return quests;
 		}
 
+		static OwnItemCollection LoadedItems()
+		{
+			var items = Game.Collection<OwnItemCollection>();
+			items.Load();
+			Play.Settle();
+			return items;
+		}
+
 		[Fact]
-		public void BattleStartSeedsTheDropsFromTheServerTicksAndFinishKeepsTheQuest()
+		public void BattleStartDropsFromTheServerTicksAndAWonFinishGivesTheRewardsAndAdvancesTheQuest()
 		{
 			Game.NewPlayer();
 			var quests = LoadedQuests();
 			quests.SetQuestCurrent(1, 0);
 			quests.TestNetworkSave();
 			Play.Settle();
+			int gold = LoadedItems().Count(30300004);
 			QuestManager.Instance.IsSuperBoss = true;
 			long before = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 
@@ -45,16 +54,35 @@ namespace CardDefense.Tests
 
 			Assert.InRange(DropTreasure.DropSeed, before, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
 			Assert.False(QuestManager.Instance.IsSuperBoss);
-			Assert.Equal(1, Assert.IsType<QuestProto>(Assert.Single(started)).questId);
+			var drops = started.Cast<QuestTreasureProto>().Select(t => t.itemData).ToList();
+			int dropId = DataTable<FightTable, FightTable.Item>.Instance.GetData(QuestTable.Instance.GetData(1).battle1).dropId;
+			Assert.Equal(DropTreasure.GetDropItems(DropTreasure.DropSeed, dropId, null).Select(d => d.itemId), drops.Select(d => d.ItemId));
 
-			quests.SetQuestCurrent(1, 1);
-			quests.SetQuestFighted(1, true);
+			// The client reports the step it fought (QuestManager.cs:573) and the server advances it.
 			bool finished = false;
 			quests.BattleFinished(1, Quest, true, null, () => finished = true);
 			Assert.True(Game.Run(() => finished));
-			quests = LoadedQuests();
-			Assert.Equal(1, quests.GetQuestCurrent(1));
-			Assert.True(quests.GetQuestFighted(1));
+			int won = gold + drops.Where(d => d.ItemId == 30300004).Sum(d => d.Count) + QuestTable.Instance.GetData(1).gold;
+			Assert.Equal(won, Game.Collection<OwnItemCollection>().Count(30300004));
+			Assert.Equal(won, LoadedItems().Count(30300004));
+			Assert.Equal(1, LoadedQuests().GetQuestCurrent(1));
+		}
+
+		[Fact]
+		public void ASuperBossComesWithItsTreasureAndItsGroupHasTheMonthOfTheTicks()
+		{
+			Game.NewPlayer();
+			var quests = LoadedQuests();
+			quests.SetQuestCurrent(117, 0);
+			quests.TestNetworkSave();
+			Play.Settle();
+
+			var started = Game.Await<List<DataProto>>(done => { quests.BattleStart(117, (int)FormationGroup.Team1, Quest, done); return null; });
+
+			Assert.True(QuestManager.Instance.IsSuperBoss);
+			Assert.Contains(started, d => ((QuestTreasureProto)d).treasureType == 2);
+			int month = new DateTime(621355968000000000 + DropTreasure.DropSeed * 10000).Month;
+			Assert.Contains(month, SuperBossTable.Instance.GetSuperBossByGroup(QuestTable.Instance.GetData(117).superbossGroup).Keys);
 		}
 
 		[Fact]
@@ -74,13 +102,17 @@ namespace CardDefense.Tests
 		}
 
 		[Fact]
-		public void ReviveIsPaidByTheServer()
+		public void ReviveIsPaidWithGemsOnTheServerUntilThePlayerHasTooFew()
 		{
 			Game.NewPlayer();
+			int gems = LoadedItems().Count(30300001);
+			Func<ClientResponseProto> revive = () => Game.Await<ClientResponseProto>(done => { FightService.Instance.Revive(ReviveOption.Gems, done); return null; });
 
-			var answer = Game.Await<ClientResponseProto>(done => { FightService.Instance.Revive(ReviveOption.Gems, done); return null; });
+			for (int left = gems - VariableTable.costRevive; left >= 0; left -= VariableTable.costRevive)
+				Assert.Equal(left.ToString(), revive().GetMissingParameters()["r"]);
 
-			Assert.Equal(ClientResponseProto.Result.Success, answer.CurrentResult);
+			Assert.Equal(ClientResponseProto.Result.Fail, revive().CurrentResult);
+			Assert.Equal(gems % VariableTable.costRevive, LoadedItems().Count(30300001));
 		}
 
 		[Fact]
@@ -145,6 +177,7 @@ namespace CardDefense.Tests
 			bool chosen = false;
 			friends.SelectFightFriendCommand((int)helperId, () => chosen = true);
 			Assert.True(Game.Run(() => chosen));
+			Assert.Equal(0, Game.Await<int>(done => Game.Service<FightFriendService>().SelectFightFriendCommand(helperId + 1000000, done)));
 		}
 	}
 }

@@ -7,12 +7,12 @@ namespace CardDefense.Tests
 {
 	public class CardTests
 	{
-		/// <summary>A new player given n starting cards (the nickname page's record.guild), loaded as the game loads them.</summary>
+		/// <summary>A new player given n starting cards (the nickname page's record.guild of lead 2, one card), loaded as the game loads them.</summary>
 		static List<OwnCardData> NewPlayerWithCards(int n)
 		{
 			Game.NewPlayer();
 			for (int i = 0; i < n; i++)
-				Assert.NotNull(Game.Await<OwnCardData[]>(done => Game.Service<PlayerService>().RecordGuild(1, done)));
+				Assert.NotNull(Game.Await<OwnCardData[]>(done => Game.Service<PlayerService>().RecordGuild(2, done)));
 			return Reload();
 		}
 

@@ -22,22 +22,27 @@ namespace CardDefense.Tests
 		}
 
 		[Fact]
-		public void RecordGuildForANewPlayerGivesTheLeadRoleCardAndItJoinsTheOwnedCards()
+		public void RecordGuildForANewPlayerGivesTheLeadRoleCardsAndTheNextLoginHasThemTheLeaderAndTheGuild()
 		{
-			Game.NewPlayer();
+			var player = Game.NewPlayer();
 			var lead = SelectLeadRoleTable.Instance.GetData(1);
 			var cards = Game.Await<OwnCardData[]>(done => Game.Service<PlayerService>().RecordGuild(lead.id, done));
 
-			var leader = Assert.Single(cards);
-			Assert.Equal(lead.GetLeaderCardItem().id, leader.CardId);
+			Assert.Equal(new[] { lead.GetLeaderCardItem().id }.Concat(lead.GetDeployerBonusCardIdArray()), cards.Select(c => c.CardId));
+			var leader = cards[0];
 			Assert.True(Game.Collection<PlayerCollection>().AddItem(leader));
 			Assert.Contains(leader, Game.Collection<OwnCardCollection>().ToList());
 
-			// The server keeps the card: the owned-cards load at the next login gives it back.
+			// The server keeps the cards, the leader at (World, 1) and the guild: the next login's loads give them back.
 			var owned = Game.Collection<OwnCardCollection>();
-			var frame = owned.Load();
-			Assert.True(Game.Run(() => frame.isDone), "ownCards/get.all got no answer");
+			var formation = Game.Collection<FormationCollection>();
+			owned.Load();
+			formation.Load();
+			Play.Settle();
 			Assert.Contains(owned.ToList(), c => c.Id == leader.Id && c.CardId == leader.CardId);
+			Assert.Equal(leader.Id, formation.Get().GetPosition(FormationGroup.World, 1));
+			var pack = new AccountsProto.Pack { Id = player.Id, Account = player.Account, Salt = player.Salt };
+			Assert.Equal(lead.color, Game.Await<PlayerData>(done => Game.Service<AuthService>().LoginQuick(pack, done)).Guild);
 		}
 	}
 }

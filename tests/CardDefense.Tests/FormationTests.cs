@@ -83,10 +83,11 @@ namespace CardDefense.Tests
 			Assert.Equal(new[] { card }, formation.GetTeamList(FormationGroup.LongBattle));
 			Assert.Same(card, formation.GetTeamDic(FormationGroup.Team6)[3]);
 			Assert.Null(formation.GetTeamDic(FormationGroup.Team6)[1]);
-			Assert.Empty(formation.GetTeamList(FormationGroup.Team1));
+			Assert.Empty(formation.GetTeamList(FormationGroup.Team2));
 			Assert.Null(formation.GetTeamList(FormationGroup.Unkown));
 			Assert.Null(formation.GetTeamDic(FormationGroup.Unkown));
-			Assert.Equal(new[] { FormationGroup.Six }, formation.GetCharacterStayGroups(card.Id));
+			// The lead card also stays where record.guild keeps it, (World, 1).
+			Assert.Equal(new[] { FormationGroup.One, FormationGroup.Six }, formation.GetCharacterStayGroups(card.Id));
 		}
 
 		[Fact]

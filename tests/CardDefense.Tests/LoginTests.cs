@@ -7,8 +7,14 @@ namespace CardDefense.Tests
 	public class LoginTests
 	{
 		[Fact]
-		public void RegisterThenQuickLoginGetsThePlayerBackAndSavesTheAccount()
+		public void RegisterThenQuickLoginThroughTheServerPageGetsThePlayerBackAndSavesTheAccount()
 		{
+			// The server page points Network at the server the downloaded server list names: the stand-in on its free port.
+			Game.Start();
+			var page = new UnityEngine.GameObject("ServerInfo").AddComponent<Welbetia.UIServerInfo>();
+			page.Bind(ServerListTable.Instance.GetNewestItem());
+			page.BindNetwork();
+			Assert.Equal(new Uri(Game.Url).Port, Network.CurrentUriBuilder.Port);
 			var player = Game.NewPlayer();
 			Assert.True(player.Id > 0);
 

@@ -37,6 +37,7 @@ namespace CardDefense.Tests
 
 			Reload(quests, () => { quests.OpenAllQuest(); return null; });
 			Assert.Equal(2, quests.dataCount);
+			Assert.Equal(1, quests.GetQuestShowType(1));
 			quests.SetQuestCurrent(1, 0);
 			bool updated = false;
 			quests.UpdateQuest(1, () => updated = true);
@@ -62,6 +63,7 @@ namespace CardDefense.Tests
 			Assert.Equal(gems + 1, items.Find(i => i.ItemId == 30300001).Count);
 			Reload(roads, roads.Load);
 			Assert.Equal(1, roads.GetRoadShowType(2));
+			Assert.Equal(1, roads.GetRoadCurrentDoc(2));
 		}
 
 		[Fact]
@@ -87,18 +89,20 @@ namespace CardDefense.Tests
 		}
 
 		[Fact]
-		public void SpecialSwitchesAreSavedAndLoadedBack()
+		public void SpecialSwitchesStartAsTheTableSetsThemAndAnOpenedOneIsSavedAndLoadedBack()
 		{
 			Game.NewPlayer();
 			var switches = Game.Collection<SpecialSwitchCollection>();
 			Reload(switches, switches.Load);
-			switches.Add(new SpecialSwitchProto { name = "pet", isOpen = true });
+			Assert.All(SpecialSwitchTable.Instance.Values, row => Assert.Equal(row.isOpen, switches.GetSpSwitch(row.name).isOpen));
+
+			// As OpenSpecialEvent opens it.
+			switches.GetSpSwitch("special_1").isOpen = true;
 			switches.TestNetworkSave();
 			Play.Settle();
 			Reload(switches, switches.Load);
 
-			Assert.True(switches.GetSpSwitch("pet").isOpen);
-			Assert.Null(switches.GetSpSwitch("special_1"));
+			Assert.True(switches.GetSpSwitch("special_1").isOpen);
 		}
 	}
 }

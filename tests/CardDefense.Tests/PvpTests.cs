@@ -27,9 +27,10 @@ namespace CardDefense.Tests
 			var rivals = Game.Await<List<PvpProto>>(done => { Game.Collection<PvpCollection>().GetRivals(done); return null; });
 
 			var found = rivals.Single(r => r.rivalPlayer.Id == rival.Id);
-			Assert.Null(found.card1);
+			Assert.Null(found.card3);
 			Assert.Equal(card.CardId, found.card2.MappingGet<OwnCardData>().CardId);
-			Assert.Equal(0, PanelPVP.piace);
+			// The rival joined first and ranks above the player.
+			Assert.InRange(found.piace, 1, PanelPVP.piace - 1);
 		}
 
 		[Fact]
@@ -38,7 +39,10 @@ namespace CardDefense.Tests
 			OwnCardData card;
 			var rival = Rival(out card);
 			var pvp = Game.Collection<PvpCollection>();
+			int theirs = Game.Await<List<PvpProto>>(done => { pvp.GetRivals(done); return null; }).Single(r => r.rivalPlayer.Id == rival.Id).piace;
+			int mine = (int)PanelPVP.piace;
 
+			Assert.Equal(0, Game.Await<int>(done => { pvp.BattleStart((int)FormationGroup.Team1, -1, done); return null; }));
 			foreach (bool victory in new[] { false, true })
 			{
 				Assert.Equal(1, Game.Await<int>(done => { pvp.BattleStart((int)FormationGroup.Team1, rival.Id, done); return null; }));
@@ -48,6 +52,10 @@ namespace CardDefense.Tests
 
 			Assert.Equal(new[] { false, true }, records.Select(r => r.IsWin));
 			Assert.All(records, r => Assert.Equal(rival.NickName, r.Name));
+			Assert.All(records, r => Assert.Equal(card.CardId, r.leaderId));
+			// The win over the better-ranked rival swapped the two ranks.
+			var after = Game.Await<List<PvpProto>>(done => { pvp.GetRivals(done); return null; });
+			Assert.Equal(new long[] { theirs, mine }, new long[] { PanelPVP.piace, after.Single(r => r.rivalPlayer.Id == rival.Id).piace });
 		}
 	}
 }

@@ -50,6 +50,8 @@ namespace CardDefense.Tests
 			string openId = "fb" + Guid.NewGuid().ToString("N");
 
 			Assert.Equal(1, Game.Await<int>(done => Game.Service<PlayerService>().SaveOpenId(openId, OpenIdType.Facebook, done)));
+			Game.NewPlayer();
+			Assert.Equal(0, Game.Await<int>(done => Game.Service<PlayerService>().SaveOpenId(openId, OpenIdType.Facebook, done)));
 
 			var back = Game.Await<PlayerData>(done => Game.Service<AuthService>().LoginOpenId(openId, OpenIdType.Facebook, done));
 			Assert.Equal(player.Id, back.Id);
