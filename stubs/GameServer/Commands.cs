@@ -195,8 +195,6 @@ namespace GameServer
 						state.Player.Exp -= Int(rank, "maxExp");
 					int questType = Int(finishedRow, "type"), trigger = Int(p, "TriggerType");
 					if ((trigger == 1 || trigger == 3) && (questType % 10 == 1 || questType == 4 || questType == 8 || questType == 9)) finished.Current++;
-					if ((trigger == 1 || trigger == 3) && questType % 10 == 2) finished.fighted = true;
-					if (trigger == 2) foreach (var walkedRoad in carried.OfType<RoadProto>()) walkedRoad.CurrentDoc++;
 					return response;
 				case "pvp/battle.finished":
 					// A win over a better-ranked rival swaps the two ranks.

@@ -41,7 +41,7 @@ namespace CardDefense.Tests
 		[Fact]
 		public void BattleStartDropsFromTheServerTicksAndAWonFinishGivesTheRewardsAndAdvancesTheQuest()
 		{
-			Game.NewPlayer();
+			var player = Game.NewPlayer();
 			var quests = LoadedQuests();
 			quests.SetQuestCurrent(1, 0);
 			quests.TestNetworkSave();
@@ -66,6 +66,8 @@ namespace CardDefense.Tests
 			Assert.Equal(won, Game.Collection<OwnItemCollection>().Count(30300004));
 			Assert.Equal(won, LoadedItems().Count(30300004));
 			Assert.Equal(1, LoadedQuests().GetQuestCurrent(1));
+			var pack = new AccountsProto.Pack { Id = player.Id, Account = player.Account, Salt = player.Salt };
+			Assert.Equal(player.Exp + QuestTable.Instance.GetData(1).exp, Game.Await<PlayerData>(done => Game.Service<AuthService>().LoginQuick(pack, done)).Exp);
 		}
 
 		[Fact]

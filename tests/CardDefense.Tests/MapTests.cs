@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using CardDefense;
 using Xunit;
 
@@ -21,6 +22,7 @@ namespace CardDefense.Tests
 			Reload(quests, quests.Load);
 			quests.SetQuestCurrent(1, 1);
 			quests.SetQuestShowType(2, 1);
+			quests.SetQuestCurrent(117, 1);
 			quests.TestNetworkSave();
 			Play.Settle();
 			var first = quests.Find(q => q.questId == 1);
@@ -36,13 +38,30 @@ namespace CardDefense.Tests
 			Assert.Equal(1, quests.GetQuestShowType(2));
 
 			Reload(quests, () => { quests.OpenAllQuest(); return null; });
-			Assert.Equal(2, quests.dataCount);
+			Assert.Equal(3, quests.dataCount);
 			Assert.Equal(1, quests.GetQuestShowType(1));
+			// update.quest answers the quests of the village asked for (1) alone, not 117's (village 0).
 			quests.SetQuestCurrent(1, 0);
+			quests.SetQuestCurrent(117, 0);
 			bool updated = false;
 			quests.UpdateQuest(1, () => updated = true);
 			Assert.True(Game.Run(() => updated));
 			Assert.Equal(2, quests.GetQuestCurrent(1));
+			Assert.Equal(0, quests.GetQuestCurrent(117));
+		}
+
+		[Fact]
+		public void CreatedQuestsAreOnePerTableRowAndTheServerKeepsThem()
+		{
+			Game.NewPlayer();
+			var quests = Game.Collection<QuestCollection>();
+			Reload(quests, quests.Load);
+
+			quests.Create();
+			Play.Settle();
+			Reload(quests, quests.Load);
+
+			Assert.Equal(QuestTable.Instance.Keys.OrderBy(k => k), quests.ToList().Select(q => q.questId).OrderBy(k => k));
 		}
 
 		[Fact]

@@ -53,6 +53,7 @@ namespace CardDefense.Tests
 			Assert.Equal(new[] { false, true }, records.Select(r => r.IsWin));
 			Assert.All(records, r => Assert.Equal(rival.NickName, r.Name));
 			Assert.All(records, r => Assert.Equal(card.CardId, r.leaderId));
+			Assert.Equal(new[] { 0, mine - theirs }, records.Select(r => r.rankUp));
 			// The win over the better-ranked rival swapped the two ranks.
 			var after = Game.Await<List<PvpProto>>(done => { pvp.GetRivals(done); return null; });
 			Assert.Equal(new long[] { theirs, mine }, new long[] { PanelPVP.piace, after.Single(r => r.rivalPlayer.Id == rival.Id).piace });
