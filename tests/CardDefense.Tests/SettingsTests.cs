@@ -50,8 +50,9 @@ namespace CardDefense.Tests
 			string openId = "fb" + Guid.NewGuid().ToString("N");
 
 			Assert.Equal(1, Game.Await<int>(done => Game.Service<PlayerService>().SaveOpenId(openId, OpenIdType.Facebook, done)));
-			Game.NewPlayer();
+			var other = Game.NewPlayer();
 			Assert.Equal(0, Game.Await<int>(done => Game.Service<PlayerService>().SaveOpenId(openId, OpenIdType.Facebook, done)));
+			Assert.NotEqual(openId, LoginBack(other).OpenId);
 
 			var back = Game.Await<PlayerData>(done => Game.Service<AuthService>().LoginOpenId(openId, OpenIdType.Facebook, done));
 			Assert.Equal(player.Id, back.Id);
