@@ -368,7 +368,7 @@ namespace GameServer
 				case "pvp/battle.start":
 					// The record's leader is the rival's first team card, the one the client makes its leader.
 					PlayerState opponent;
-					var rivalLead = players.TryGetValue(Long(p, "rivalId"), out opponent) && opponent != state ? Team(opponent).FirstOrDefault(c => c != null) : null;
+					var rivalLead = players.TryGetValue(Long(p, "rivalId"), out opponent) ? Team(opponent).FirstOrDefault(c => c != null) : null;
 					if (rivalLead == null) return Fail(response);
 					state.Rival = opponent;
 					Keep(state, new BattleRecordProto { Name = opponent.Player.NickName, rank = opponent.Player.Rank, leaderId = rivalLead.CardId, battleTimeTick = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() });
@@ -377,7 +377,7 @@ namespace GameServer
 					data.AddRange(state.Of(typeof(BattleRecordProto)));
 					return response;
 				case "fight/revive":
-					// u=i: one revive item (30300014); u=g: cost_revive soul gems. The client sets "i" to "r" held.
+					// u=i pays one revive item (30300014), u=g the cost_revive soul gems; the client sets its count of item "i" to "r".
 					int paid = Get(p, "u") == "i" ? 30300014 : 30300001;
 					var cost = Table("db_variable").FirstOrDefault(r => Get(r, "name") == "cost_revive");
 					if ((Get(p, "u") != "i" && Get(p, "u") != "g") || !Take(state, paid, paid == 30300014 ? 1 : Int(cost, "value"))) return Fail(response);
