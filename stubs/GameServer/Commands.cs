@@ -121,6 +121,10 @@ namespace GameServer
 				case "ownItem/use.item":
 					var used = Find<OwnItemProto>(state, Long(p, "item"));
 					if (used == null || used.Count <= 0) return Fail(response);
+					// An AP potion (sub type 1001) gives its value in AP, below real_max_ap_limit only.
+					var potion = Table("db_item").FirstOrDefault(r => Int(r, "id") == used.ItemId && Int(r, "subType") == 1001);
+					if (potion != null && Held(state, 30300010) >= Variable("real_max_ap_limit")) return Fail(response);
+					if (potion != null) Give(state, 30300010, (int)Float(potion, "value"), false);
 					used.Count--;
 					used.LastUseUnixTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 					// A buff item (sub type 20xx) starts its timed boost, the first record of the answer.
@@ -186,18 +190,40 @@ namespace GameServer
 							if (plot % 10 != 0 && plot % 10 != 9) Keep(state, new PetProto { petId = plot });
 					data.AddRange(state.Of(typeof(PetProto)));
 					return response;
+				case "pet/create.pet":
+					// Times in epoch seconds, as Pet.SetPetInfo reads a loaded plot: ripe after the seed's
+					// grow_time minutes, less the background's and container's fractions of it.
+					long planted = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+					foreach (var sown in carried.OfType<PetProto>())
+					{
+						var grown = Row("db_train", sown.ItemId);
+						if (grown == null) return Fail(response);
+						sown.createTimeTicks = planted;
+						sown.CdMatureTime = planted + 10 * 60;
+						sown.CdFoodTime = planted + Variable("happiness_time") * 60;
+						sown.bigTimeTicks = planted + (long)(Float(grown, "growTime") * (1 - Float(Row("db_train", sown.backgroundItem), "growTime") - Float(Row("db_train", sown.containerItem), "growTime")) * 60);
+					}
+					data.AddRange(carried);
+					return response;
 				case "pet/update.feedFood":
 					// The request names only the plot and the food: the plot's kept pet answers.
 					foreach (var fed in carried.OfType<PetProto>())
 					{
 						state.Of(typeof(PetProto)).Remove(fed);
 						var pet = state.Of(typeof(PetProto)).OfType<PetProto>().FirstOrDefault(k => k.petId == fed.petId);
-						if (pet != null) data.Add(pet);
+						if (pet == null) continue;
+						// As Pet.SetTouch: the food's full_happiness up to the pet's more_happiness, then
+						// its more_happiness up to that plus the background's and container's.
+						var food = Row("db_train", fed.ItemId);
+						float most = Float(Row("db_train", pet.ItemId), "moreHappiness");
+						if (pet.happinessCurrent < most + Float(Row("db_train", pet.backgroundItem), "moreHappiness") + Float(Row("db_train", pet.containerItem), "moreHappiness"))
+							pet.happinessCurrent += Float(food, pet.happinessCurrent <= most ? "fullHappiness" : "moreHappiness");
+						data.Add(pet);
 					}
 					return response;
 				case "pet/update.buyPetItem":
 					var seed = Table("db_shop").FirstOrDefault(r => Int(r, "itemId") == Int(p, "seedItemId"));
-					if (seed == null) return Fail(response);
+					if (seed == null || !Take(state, Int(seed, "cashType"), Int(seed, "cashValue"))) return Fail(response);
 					data.AddRange(Give(state, Int(seed, "itemId"), Math.Max(1, Int(seed, "itemCount")), false));
 					return response;
 				case "pet/set.background":
@@ -211,8 +237,10 @@ namespace GameServer
 					data.Add(state.Of(typeof(FarmProto)).FirstOrDefault() ?? Keep(state, new FarmProto()));
 					return response;
 				case "pet/update.harvesting":
-					answer["addAP"] = "0";
-					data.AddRange(carried);
+					// The plots are emptied; addAP is the AP the player holds after (the client takes it as its total).
+					foreach (var harvested in carried.OfType<PetProto>())
+						data.Add(Keep(state, new PetProto { Id = harvested.Id, petId = harvested.petId }));
+					answer["addAP"] = Held(state, 30300010).ToString(CultureInfo.InvariantCulture);
 					return response;
 				case "store/refresh.shop":
 					foreach (var row in Table("db_shop"))
@@ -220,31 +248,41 @@ namespace GameServer
 					return response;
 				case "store/buy.commodity":
 					var shop = Row("db_shop", Int(p, "shopId"));
-					if (shop == null) return Fail(response);
+					if (shop == null || !Take(state, Int(shop, "cashType"), Int(shop, "cashValue"))) return Fail(response);
 					data.AddRange(Give(state, Int(shop, "itemId"), Math.Max(1, Int(shop, "itemCount")), false));
 					return response;
 				case "store/sell":
+					int price = 0;
 					foreach (var id in (Get(p, "sell.materials") ?? "").Split(',').Where(s => s.Length > 0))
 					{
 						var sold = Find<OwnCardProto>(state, long.Parse(id, CultureInfo.InvariantCulture));
 						if (sold == null) return Fail(response);
 						state.Of(typeof(OwnCardProto)).Remove(sold);
+						price += Int(Table("db_item").FirstOrDefault(r => Int(r, "cardId") == sold.CardId), "sellPrice");
 					}
+					data.AddRange(Give(state, 30300004, price, false));
 					return response;
 				case "store/buy.warehouse":
+					if ((Get(p, "type") != "card" && Get(p, "type") != "item") || !Take(state, 30300001, Variable("each_expand_" + Get(p, "type") + "_warehouse_soulgem"))) return Fail(response);
 					if (Get(p, "type") == "card") state.Player.ExpandCardWarehouse++;
-					else if (Get(p, "type") == "item") state.Player.ExpandItemWarehouse++;
-					else return Fail(response);
+					else state.Player.ExpandItemWarehouse++;
 					return response;
 				case "kacha/get.kacha":
-					var sub = Table("db_KachaSub").FirstOrDefault(r => Int(r, "group") == Int(p, "kachaId"));
-					if (sub == null) return Fail(response);
-					for (int i = 0; i < Math.Max(1, Int(p, "count")); i++)
-						data.AddRange(Give(state, Int(sub, "card" + (i % 30 + 1)) > 0 ? Int(sub, "card" + (i % 30 + 1)) : Int(sub, "card1"), 1, true));
+					// Each draw picks a db_KachaSub row of the link's group by the odds of its star, then one of its cards.
+					var kacha = Row("db_Kacha", Int(p, "kachaId"));
+					var pool = Table("db_KachaSub").Where(r => kacha != null && Int(r, "group") == Int(kacha, "linkNumber") && Int(kacha, "star" + Int(r, "star")) > 0).ToList();
+					int draws = Math.Max(1, Int(p, "count"));
+					if (pool.Count == 0 || !Take(state, Int(kacha, "itemId"), Int(kacha, "cost") * draws)) return Fail(response);
+					for (int i = 0; i < draws; i++)
+					{
+						var drawn = Pick(pool, r => Int(kacha, "star" + Int(r, "star")));
+						var cards = Enumerable.Range(1, 50).Select(c => Int(drawn, "card" + c)).Where(c => c > 0).ToList();
+						data.AddRange(Give(state, cards[Random.Shared.Next(cards.Count)], 1, true));
+					}
 					return response;
 				case "kacha/get.exchange":
 					var change = Row("db_change", Int(p, "selectedId"));
-					if (change == null) return Fail(response);
+					if (change == null || !Take(state, Int(change, "itemId"), Int(change, "cost"))) return Fail(response);
 					data.AddRange(Give(state, Int(change, "card1"), 1, true));
 					return response;
 				case "kacha/get.largeGem":
@@ -253,25 +291,29 @@ namespace GameServer
 					data.Add(gems ?? new OwnItemProto { ItemId = 30300001, PlayerId = state.Player.Id });
 					return response;
 				case "alchemy/strengthen.play":
-					answer["seed"] = (Long(p, "main") % 1000).ToString(CultureInfo.InvariantCulture);
+					var strengthened = Find<OwnCardProto>(state, Long(p, "main"));
+					var materials = (Get(p, "materials") ?? "").Split(',').Where(s => s.Length > 0).Select(id => Find<OwnCardProto>(state, long.Parse(id, CultureInfo.InvariantCulture))).ToList();
+					if (strengthened == null || materials.Count == 0 || materials.Contains(null) || materials.Contains(strengthened)) return Fail(response);
+					answer["seed"] = Random.Shared.Next().ToString(CultureInfo.InvariantCulture);
 					// The Strengthen screen commits the result only when "commit" is present.
 					answer["commit"] = "1";
-					foreach (var id in (Get(p, "materials") ?? "").Split(',').Where(s => s.Length > 0))
-					{
-						var material = Find<OwnCardProto>(state, long.Parse(id, CultureInfo.InvariantCulture));
-						if (material != null) state.Of(typeof(OwnCardProto)).Remove(material);
-					}
+					// The materials' db_recycleexp exp raises the main card a level each time it reaches the level's exp (db_cardexp, db_weaponexp for a weapon).
+					string levels = Int(Row("db_card", strengthened.CardId), "cardType") == 20 ? "db_weaponexp" : "db_cardexp";
+					strengthened.Exp += materials.Sum(m => Exp("db_recycleexp", m.Lv, m.CardId));
+					while (Exp(levels, strengthened.Lv + 1, strengthened.CardId) > 0 && strengthened.Exp >= Exp(levels, strengthened.Lv, strengthened.CardId))
+						strengthened.Exp -= Exp(levels, strengthened.Lv++, strengthened.CardId);
+					state.Of(typeof(OwnCardProto)).RemoveAll(materials.Contains);
 					return response;
 				case "alchemy/evolution.play":
 					var evolution = Row("db_alchemy", Int(p, "alchemyId"));
 					var main = Find<OwnCardProto>(state, Long(p, "main"));
-					if (evolution == null || main == null) return Fail(response);
-					main.CardId = Int(evolution, "outcardId");
-					data.Add(main);
+					if (evolution == null || main == null || main.CardId != Int(evolution, "maincardId") || !Pay(state, evolution, main.Id)) return Fail(response);
+					state.Of(typeof(OwnCardProto)).Remove(main);
+					data.AddRange(Give(state, Int(evolution, "outcardId"), 1, true));
 					return response;
 				case "alchemy/making.play":
 					var making = Row("db_alchemy", Int(p, "alchemyId"));
-					if (making == null) return Fail(response);
+					if (making == null || !Pay(state, making, 0)) return Fail(response);
 					data.AddRange(Give(state, Int(making, "outcardId"), 1, true));
 					return response;
 				case "FightFriend/GetFightFriend":
@@ -314,21 +356,20 @@ namespace GameServer
 				case "vip/add.tokentimes":
 				case "vip/add.runetimes":
 				case "vip/add.aptimes":
-					// One more bought chance (or VIP level), and the amount db_variable names for it.
+					// One more bought chance for its db_variable gem price (or a VIP level for its runes), and the amount
+					// db_variable names for it (AP: the rank's max_ap).
 					var vip = (VipProto)Single(state, typeof(VipProto));
-					string bought = cmd == "add.goldtimes" ? "gold" : cmd == "add.tokentimes" ? "token" : cmd == "add.runetimes" ? "rune" : null;
-					if (cmd == "add.viplv")
-					{
-						if (!Table("db_vip").Any(r => Int(r, "vip") == vip.vipLevel + 1)) return Fail(response);
-						vip.vipLevel++;
-					}
-					else if (cmd == "add.aptimes") vip.buyApTimes++;
+					string bought = cmd == "add.goldtimes" ? "gold" : cmd == "add.tokentimes" ? "token" : cmd == "add.runetimes" ? "rune" : cmd == "add.aptimes" ? "en" : null;
+					if (cmd == "add.viplv" && !Table("db_vip").Any(r => Int(r, "vip") == vip.vipLevel + 1)) return Fail(response);
+					if (bought == null ? !Take(state, 30300002, Variable("vipexp_rune_need")) : !Take(state, 30300001, Variable("buy_" + bought + "_gem"))) return Fail(response);
+					if (cmd == "add.viplv") vip.vipLevel++;
+					else if (bought == "en") vip.buyApTimes++;
 					else if (bought == "gold") vip.buyGoldTimes++;
 					else if (bought == "token") vip.buyTokenTimes++;
 					else vip.buyRuneTimes++;
 					data.Add(vip);
-					var amount = Table("db_variable").FirstOrDefault(r => Get(r, "name") == "buy_" + bought + "_amount");
-					if (amount != null) data.AddRange(Give(state, bought == "gold" ? 30300004 : bought == "token" ? 30300003 : 30300002, Int(amount, "value"), false));
+					if (bought == "en") data.AddRange(Give(state, 30300010, Int(Row("db_rankexp", Math.Max(1, state.Player.Rank)), "maxAp"), false));
+					else if (bought != null) data.AddRange(Give(state, bought == "gold" ? 30300004 : bought == "token" ? 30300003 : 30300002, Variable("buy_" + bought + "_amount"), false));
 					return response;
 				case "awardsCalendar/get.all":
 					data.Add(Calendar(state));
@@ -475,7 +516,13 @@ namespace GameServer
 					var granted = new List<DataProto>();
 					for (int i = 1; i <= 3; i++)
 						if (Int(charge, "item" + i + "Id") > 0) granted.AddRange(Give(state, Int(charge, "item" + i + "Id"), Int(charge, "item" + i + "Quantity"), false));
-					data.Add(new IABItemPurchaseResultProto { Sku = purchase.Sku, IncrementResourceList = granted, CurrentPlayerInfo = state.Player });
+					// A monthly product (billing_type 2) adds a month, as VipModel counts a bought class, to the payment its sub_type names.
+					var iab = (IABPlayerInfoProto)Single(state, typeof(IABPlayerInfoProto));
+					string paymentType = ((PanelDeposit.MonthlyPayment)Int(charge, "subType")).ToString();
+					var monthly = iab.MonthlyPaymentList.FirstOrDefault(m => m.PaymentType == paymentType);
+					if (Int(charge, "billingType") == 2 && monthly == null) iab.MonthlyPaymentList.Add(monthly = new IABPlayerInfoProto.MonthlyPayment { PaymentType = paymentType });
+					if (Int(charge, "billingType") == 2) monthly.PaymentDays += 30;
+					data.Add(new IABItemPurchaseResultProto { Sku = purchase.Sku, IncrementResourceList = granted, CurrentPlayerInfo = iab });
 					return response;
 				case "chat/add.chat":
 				case "chat/get.chat":
@@ -659,6 +706,62 @@ namespace GameServer
 			if (Held(state, itemId) < count) return false;
 			state.Of(typeof(OwnItemProto)).OfType<OwnItemProto>().First(r => r.ItemId == itemId).Count -= count;
 			return true;
+		}
+
+		/// <summary>
+		/// Takes an alchemy row's price and materials (mixobj1-8: items by count, owned cards other
+		/// than the main one); false, taking nothing, when the player lacks any.
+		/// </summary>
+		bool Pay(PlayerState state, Dictionary<string, string> row, long main)
+		{
+			var items = new Dictionary<int, int> { { Int(row, "priceItemid"), Int(row, "price") } };
+			var cards = new List<DataProto>();
+			for (int i = 1; i <= 8; i++)
+			{
+				int id = Int(row, "mixobj" + i + "Idcode"), count = Int(row, "mixobj" + i + "Number"), held;
+				if (id <= 0 || count <= 0) continue;
+				if (Get(row, "mixobj" + i + "Type") != "card")
+				{
+					items.TryGetValue(id, out held);
+					items[id] = held + count;
+					continue;
+				}
+				var owned = state.Of(typeof(OwnCardProto)).OfType<OwnCardProto>().Where(c => c.CardId == id && c.Id != main && !cards.Contains(c)).Take(count).ToList();
+				if (owned.Count < count) return false;
+				cards.AddRange(owned);
+			}
+			if (items.Any(c => Held(state, c.Key) < c.Value)) return false;
+			foreach (var cost in items) Take(state, cost.Key, cost.Value);
+			state.Of(typeof(OwnCardProto)).RemoveAll(cards.Contains);
+			return true;
+		}
+
+		/// <summary>The exp a level row of an exp table (db_cardexp, db_weaponexp, db_recycleexp) names for a rarity; 0 past the table.</summary>
+		int Exp(string table, int lv, int cardId)
+		{
+			var row = Table(table).FirstOrDefault(r => Int(r, "lv") == lv);
+			return row == null ? 0 : Int(row, "star" + Math.Min(7, Int(Row("db_card", cardId), "rarity")));
+		}
+
+		/// <summary>The value db_variable names, 0 when it names none.</summary>
+		int Variable(string name)
+		{
+			var row = Table("db_variable").FirstOrDefault(r => Get(r, "name") == name);
+			return row == null ? 0 : Int(row, "value");
+		}
+
+		/// <summary>One of the entries, drawn by its weight (the weights' sum must be above 0).</summary>
+		static T Pick<T>(List<T> entries, Func<T, int> weight)
+		{
+			int roll = Random.Shared.Next(entries.Sum(weight));
+			return entries.First(e => (roll -= weight(e)) < 0);
+		}
+
+		static float Float(Dictionary<string, string> p, string key)
+		{
+			float value;
+			float.TryParse(Get(p, key), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+			return value;
 		}
 
 		PlayerState Named(Dictionary<string, string> p, string key)
