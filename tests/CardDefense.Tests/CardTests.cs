@@ -25,59 +25,76 @@ namespace CardDefense.Tests
 			return cards.ToList();
 		}
 
+		/// <summary>Buys the alchemy row's first material from the shop row that sells it.</summary>
+		static void BuyMaterial(AlchemyTable.Item row)
+		{
+			var shop = DataTable<ShopTable, ShopTable.Item>.Instance.GetValueList().First(r => r.CommodityId == row.mixobj1Idcode);
+			Assert.NotNull(Game.Await<IPlayerResource[]>(done => Game.Service<StoreService>().BuyCommodity(shop.id, done)));
+		}
+
 		[Fact]
-		public void StrengthenUsesUpTheMaterialsAndAnswersTheSeed()
+		public void StrengthenUsesUpTheMaterialsAndKeepsTheMainCardsExpAndLevel()
 		{
 			var cards = NewPlayerWithCards(3);
-			var main = cards[0];
+			var main = cards[0].CardItem;
+			var exps = DataTable<CardExpTable, CardExpTable.Item>.Instance;
+			int remain, levels = exps.GetGainingLevels(main, cards.Skip(1).Sum(m => DataTable<RecycleExpTable, RecycleExpTable.Item>.Instance.GetAdditionExpFollowVarTableRule(m.CardItem, main)), out remain);
+			int lv = main.lv, exp = exps.GetTargetExp(main.lv + levels, main.rarity) - remain;
 
-			bool committed = false;
-			int seed = -1;
-			bool done = false;
-			Game.Service<AlchemyService>().PlayStrengthen(main, cards.Skip(1).ToArray(), (r, s) => { committed = r; seed = s; done = true; });
+			bool committed = false, done = false;
+			Game.Service<AlchemyService>().PlayStrengthen(cards[0], cards.Skip(1).ToArray(), (r, s) => { committed = r; done = true; });
 			Assert.True(Game.Run(() => done));
 
 			Assert.True(committed);
-			Assert.Equal((int)(main.Id % 1000), seed);
-			Assert.Equal(new[] { main.Id }, Reload().Select(c => c.Id));
+			var kept = Reload().Single();
+			Assert.Equal(cards[0].Id, kept.Id);
+			Assert.Equal(lv + levels, kept.Lv);
+			Assert.Equal(exp, kept.Exp);
 		}
 
 		[Fact]
-		public void EvolveTurnsTheMainCardIntoTheAlchemyRowsOutCard()
+		public void EvolveTakesTheRowsMaterialsAndPriceAndGivesTheOutCardForTheMainCard()
 		{
 			var main = NewPlayerWithCards(1)[0];
 			var row = DataTable<AlchemyTable, AlchemyTable.Item>.Instance.GetData(2);
+			BuyMaterial(row);
+			int price = Game.Items().Count(row.priceItemid);
 
 			var evolved = Game.Await<OwnCardData>(done => Game.Service<AlchemyService>().PlayEvolution(row.id, main, done));
 
-			Assert.Equal(main.Id, evolved.Id);
 			Assert.Equal(row.outcardId, evolved.CardId);
-			Assert.Equal(row.outcardId, Reload().Single().CardId);
+			Assert.Equal(new[] { evolved.Id }, Reload().Select(c => c.Id));
+			Assert.Equal(0, Game.Items().Count(row.mixobj1Idcode));
+			Assert.Equal(price - row.price, Game.Items().Count(row.priceItemid));
 		}
 
 		[Fact]
-		public void MakingGivesTheAlchemyRowsOutCard()
+		public void MakingTakesTheMaterialsAndGivesTheAlchemyRowsOutCard()
 		{
-			var cards = NewPlayerWithCards(1);
+			NewPlayerWithCards(1);
 			var row = DataTable<AlchemyTable, AlchemyTable.Item>.Instance.GetData(1);
+			BuyMaterial(row);
 
 			var made = Game.Await<IPlayerResource>(done => Game.Service<AlchemyService>().PlayMaking(row.id, done));
 
 			var card = Assert.IsType<OwnCardData>(made);
 			Assert.Equal(row.outcardId, card.CardId);
 			Assert.Contains(Reload(), c => c.Id == card.Id && c.CardId == row.outcardId);
+			Assert.Equal(0, Game.Items().Count(row.mixobj1Idcode));
 		}
 
 		[Fact]
-		public void SoldCardsAreGoneFromTheServer()
+		public void SoldCardsAreGoneFromTheServerAndPayTheirSellPrice()
 		{
 			var cards = NewPlayerWithCards(2);
 
 			bool sold = false, done = false;
-			Game.Service<StoreService>().Sell(new[] { cards[1].Id }, (r, res) => { sold = r; done = true; });
+			IPlayerResource[] paid = null;
+			Game.Service<StoreService>().Sell(new[] { cards[1].Id }, (r, res) => { sold = r; paid = res; done = true; });
 			Assert.True(Game.Run(() => done));
 
 			Assert.True(sold);
+			Assert.Equal(ItemTable.GetSellPrice(cards[1].CardItem.GetRelateItem().id), Assert.IsType<OwnItemData>(paid.Single()).Count);
 			Assert.Equal(new[] { cards[0].Id }, Reload().Select(c => c.Id));
 		}
 
@@ -95,6 +112,7 @@ namespace CardDefense.Tests
 		public void EquippedWeaponIsLinkedToTheCharacterOnLoad()
 		{
 			var character = NewPlayerWithCards(1)[0];
+			BuyMaterial(DataTable<AlchemyTable, AlchemyTable.Item>.Instance.GetData(1));
 			var weapon = (OwnCardData)Game.Await<IPlayerResource>(done => Game.Service<AlchemyService>().PlayMaking(1, done));
 
 			Assert.True(Game.Await<bool>(done => Game.Service<OwnCardService>().SaveCharacterEquip(character.Id, weapon.Id, CharacterEquip.Weapon, done)));
@@ -110,6 +128,7 @@ namespace CardDefense.Tests
 			var card = NewPlayerWithCards(1)[0];
 
 			Assert.Null(Game.Await<OwnCardData>(done => Game.Service<AlchemyService>().PlayEvolution(999, card, done)));
+			Assert.Null(Game.Await<IPlayerResource>(done => Game.Service<AlchemyService>().PlayMaking(1, done)));
 			bool? sold = null;
 			Game.Service<StoreService>().Sell(new[] { card.Id + 1 }, (r, res) => sold = r);
 			Assert.True(Game.Run(() => sold != null));

@@ -122,14 +122,25 @@ namespace CardDefense.Tests
 		}
 
 		[Fact]
-		public void PlayerIABInfoHasNoMonthlyPaymentsForANewPlayer()
+		public void PaidMonthlyProductAddsItsDaysToTheKeptIABInfo()
 		{
-			Game.NewPlayer();
-
+			var service = OpenBilling();
+			var charge = DataTable<IABItemsTable, IABItemsTable.Item>.Instance.GetItem("monthly_silver");
 			var info = Game.Await<IABPlayerInfoProto>(done => Game.Service<IABMainPanelSQLService>().GetPlayerIABInfo(done));
-
-			Assert.NotNull(info);
 			Assert.Empty(info.MonthlyPaymentList ?? new List<IABPlayerInfoProto.MonthlyPayment>());
+			IABItemPurchaseResultProto credited = null;
+			service.OnPurchaseItemSucceedCallback += result => credited = result;
+
+			OpenIAB.TestOnlyReportPurchase(Paid(charge.billingId));
+			Assert.True(Game.Run(() => credited != null));
+
+			// The deposit screen reads the answer's player info and the kept one alike.
+			var paid = Assert.IsType<IABPlayerInfoProto>(credited.CurrentPlayerInfo).MonthlyPaymentList.Single();
+			var kept = Game.Await<IABPlayerInfoProto>(done => Game.Service<IABMainPanelSQLService>().GetPlayerIABInfo(done)).MonthlyPaymentList.Single();
+			Assert.Equal(PanelDeposit.MonthlyPayment.Silver.ToString(), kept.PaymentType);
+			Assert.True(kept.PaymentDays > 0);
+			Assert.Equal(paid.PaymentDays, kept.PaymentDays);
+			UnityEngine.Object.Destroy(service.gameObject);
 		}
 	}
 }

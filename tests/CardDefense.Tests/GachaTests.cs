@@ -17,16 +17,19 @@ namespace CardDefense.Tests
 		}
 
 		[Fact]
-		public void KachaGivesTheSubTablesCardsAndSeedsTheDropsFromTheServerTicks()
+		public void KachaTakesItsCostGivesTheSubTablesCardsAndSeedsTheDropsFromTheServerTicks()
 		{
 			var cards = FreshPlayer();
-			var sub = DataTable<KachaSubTable, KachaSubTable.Item>.Instance.GetValueList().First(r => r.group == 1);
+			var kacha = DataTable<KachaTable, KachaTable.Item>.Instance.GetData(99);
+			var sub = DataTable<KachaSubTable, KachaSubTable.Item>.Instance.GetValueList().First(r => r.group == kacha.linkNumber);
+			int held = Game.Items().Count(kacha.itemId);
 			long before = DateTime.Now.Ticks;
 
-			var list = Game.Await<List<DataProto>>(done => { Game.Collection<KachaCollection>().getKacha(1, 2, done); return null; });
+			var list = Game.Await<List<DataProto>>(done => { Game.Collection<KachaCollection>().getKacha(kacha.id, 2, done); return null; });
 
 			Assert.Equal(2, list.Count);
-			Assert.Equal(new[] { sub.card1, sub.card2 }, cards.ToList().Select(c => c.CardId));
+			Assert.All(cards.ToList(), c => Assert.Contains(c.CardId, new[] { sub.card1, sub.card2 }));
+			Assert.Equal(held - 2 * kacha.cost, Game.Items().Count(kacha.itemId));
 			Assert.InRange(DropTreasure.DropSeed, before, DateTime.Now.Ticks);
 			var load = cards.Load();
 			Assert.True(Game.Run(() => load.state == Network.Frame.State.Done));
@@ -34,15 +37,19 @@ namespace CardDefense.Tests
 		}
 
 		[Fact]
-		public void ExchangeGivesTheChangeRowsCard()
+		public void ExchangeTakesItsCostAndGivesTheChangeRowsCard()
 		{
 			var cards = FreshPlayer();
 			var row = DataTable<ChangeTable, ChangeTable.Item>.Instance.GetData(1);
+			// The runes it costs, bought with gems as the VIP screen does.
+			Assert.NotNull(Game.Await<List<DataProto>>(done => { Game.Collection<VipCollection>().addRuneTimes(1, done); return null; }));
+			int held = Game.Items().Count(row.itemId);
 
 			var list = Game.Await<List<DataProto>>(done => { Game.Collection<KachaCollection>().getExchange(row.id, done); return null; });
 
 			Assert.Single(list);
 			Assert.Equal(row.card1, cards.ToList().Single().CardId);
+			Assert.Equal(held - row.cost, Game.Items().Count(row.itemId));
 		}
 
 		[Fact]

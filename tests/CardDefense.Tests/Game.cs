@@ -79,5 +79,15 @@ namespace CardDefense.Tests
 			DataCollectionFactory.CurrentPlayerData = player;
 			return player;
 		}
+
+		/// <summary>The owned items as the server keeps them, loaded afresh by the collection's own load.</summary>
+		public static OwnItemCollection Items()
+		{
+			var items = Collection<OwnItemCollection>();
+			items.ResetAll(new System.Collections.Generic.List<OwnItemData>());
+			var load = items.Load();
+			Assert.True(Run(() => load.state == Network.Frame.State.Done));
+			return items;
+		}
 	}
 }

@@ -51,9 +51,9 @@ namespace CardDefense.Tests
 
 			Assert.Equal(0, items.Count(potion.id));
 			Assert.Equal(ap + (int)potion.value, player.ActionPoint);
-			var load = items.Load();
-			Assert.True(Game.Run(() => load.state == Network.Frame.State.Done));
+			items = Game.Items();
 			Assert.Equal(0, items.Count(potion.id));
+			Assert.Equal(ap + (int)potion.value, player.ActionPoint);
 		}
 
 		[Fact]

@@ -35,6 +35,7 @@ namespace CardDefense.Tests
 			var food = DataTable<TrainTable, TrainTable.Item>.Instance.GetData(30700001);
 
 			// The seeding screen fills the plot's record with the seed and sends it.
+			long before = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			var plot = pets.GetPetData(1);
 			plot.petColor = (PetProto.PetColor)seed.color;
 			plot.petType = PetProto.PetType.Immature;
@@ -44,19 +45,24 @@ namespace CardDefense.Tests
 			var kept = Kept(pets).Single(p => p.petId == 1);
 			Assert.Equal(seed.id, kept.ItemId);
 			Assert.Equal(PetProto.PetColor.Red, kept.petColor);
+			// Pet.SetPetInfo reads a loaded plot's times as epoch seconds.
+			Assert.InRange(kept.createTimeTicks, before, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+			Assert.Equal(kept.createTimeTicks + (long)(seed.growTime * 60), kept.bigTimeTicks);
 
 			// Feeding names only the plot and the food.
 			var fed = Game.Await<List<int>>(done => { pets.FeedFood(new List<PetProto> { new PetProto { petId = 1, ItemId = food.id } }, done); return null; });
 			Assert.Equal(new[] { 1 }, fed);
 			Assert.Equal(seed.id, pets.GetPetData(1).ItemId);
+			Assert.Equal(kept.happinessCurrent + food.fullHappiness, pets.GetPetData(1).happinessCurrent);
 			Assert.Equal(pets.dataCount, Kept(pets).Count);
 
+			int ap = Game.Items().GetActionPoint();
 			var player = DataCollectionFactory.CurrentPlayerData;
-			player.ActionPoint = 5;
+			player.ActionPoint = ap + 5;
 			var harvested = Game.Await<List<int>>(done => { pets.Harvesting(new List<PetProto> { pets.GetPetData(1) }, done); return null; });
 			Assert.Equal(new[] { 1 }, harvested);
-			// "addAP" is the player's new total as the server keeps it (the stand-in keeps none).
-			Assert.Equal(0, player.ActionPoint);
+			// "addAP" is the player's new total as the server keeps it.
+			Assert.Equal(ap, player.ActionPoint);
 		}
 
 		[Fact]
@@ -64,6 +70,7 @@ namespace CardDefense.Tests
 		{
 			var pets = NewFarm();
 			var seedShop = DataTable<ShopTable, ShopTable.Item>.Instance.GetData(3);
+			int cash = Game.Items().Count(seedShop.costId);
 			long before = DateTime.Now.Ticks;
 
 			Assert.Equal(1, Game.Await<int>(done => { pets.SetBackground(30700004, done); return null; }));
@@ -74,10 +81,9 @@ namespace CardDefense.Tests
 			Assert.Equal(30700004, farm.currentBackground);
 			Assert.Equal(30700002, farm.currentContainer);
 			Assert.InRange(DropTreasure.DropSeed, before, DateTime.Now.Ticks);
-			var items = Game.Collection<OwnItemCollection>();
-			var load = items.Load();
-			Assert.True(Game.Run(() => load.state == Network.Frame.State.Done));
+			var items = Game.Items();
 			Assert.Equal(seedShop.stackPerPackage, items.Count(seedShop.CommodityId));
+			Assert.Equal(cash - seedShop.costAmount, items.Count(seedShop.costId));
 		}
 
 		[Fact]

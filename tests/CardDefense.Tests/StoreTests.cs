@@ -28,10 +28,9 @@ namespace CardDefense.Tests
 		public void BuyingThroughTheHandlerGrantsTheCommodityAndTakesTheCost()
 		{
 			Game.NewPlayer();
-			var items = Game.Collection<OwnItemCollection>();
+			var items = Game.Items();
 			var row = DataTable<ShopTable, ShopTable.Item>.Instance.GetData(1);
-			items.Set(row.costId, row.costAmount + 4);
-			items.Set(row.CommodityId, 0);
+			int cash = items.Count(row.costId), held = items.Count(row.CommodityId);
 			bool bought = false, failed = false;
 
 			Messenger.Broadcast<EventArgs>("BuyCommodityHandler", new BuyCommodityParameter { ShopItem = row, onSuccess = () => bought = true, onFail = r => failed = true });
@@ -40,8 +39,9 @@ namespace CardDefense.Tests
 			Game.Run(() => bought || failed);
 
 			Assert.True(bought);
-			Assert.Equal(4, items.Count(row.costId));
-			Assert.Equal(row.stackPerPackage, items.Count(row.CommodityId));
+			items = Game.Items();
+			Assert.Equal(cash - row.costAmount, items.Count(row.costId));
+			Assert.Equal(held + row.stackPerPackage, items.Count(row.CommodityId));
 		}
 
 		/// <summary>The player's tap on the buying dialogue's Confirm button: the delegate the handler gave it.</summary>
@@ -63,15 +63,20 @@ namespace CardDefense.Tests
 		}
 
 		[Fact]
-		public void CardWarehouseExpansionIsKeptOnThePlayer()
+		public void CardWarehouseExpansionTakesItsGemsAndIsKeptOnThePlayer()
 		{
 			var player = Game.NewPlayer();
+			int cost = VariableTable.EachExpandCardWarehouseRequireSoulGemAmount, gems = Game.Items().GetSoulGem();
 
-			Assert.True(Game.Await<bool>(done => Game.Service<StoreService>().BuyWarehouse(Warehouse.Card, done)));
+			// Each expansion takes its gems: one the gems left can't pay is refused.
+			for (int i = 0; i < gems / cost; i++)
+				Assert.True(Game.Await<bool>(done => Game.Service<StoreService>().BuyWarehouse(Warehouse.Card, done)));
+			Assert.False(Game.Await<bool>(done => Game.Service<StoreService>().BuyWarehouse(Warehouse.Card, done)));
+			Assert.Equal(gems % cost, Game.Items().GetSoulGem());
 
 			var pack = new AccountsProto.Pack { Id = player.Id, Account = player.Account, Salt = player.Salt };
 			var back = Game.Await<PlayerData>(done => Game.Service<AuthService>().LoginQuick(pack, done));
-			Assert.Equal(player.ExpandCardWarehouse + 1, back.ExpandCardWarehouse);
+			Assert.Equal(player.ExpandCardWarehouse + gems / cost, back.ExpandCardWarehouse);
 			Assert.Equal(player.ExpandItemWarehouse, back.ExpandItemWarehouse);
 		}
 

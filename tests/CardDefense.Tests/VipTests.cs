@@ -29,7 +29,7 @@ namespace CardDefense.Tests
 			Wait(items.Load());
 			var vip = LoadVip();
 			Assert.Equal(5, vip.GetGoldTimes());
-			int gold = items.Count(30300004);
+			int gold = items.Count(30300004), gems = items.GetSoulGem();
 
 			var list = Game.Await<List<DataProto>>(done => { vip.addGoldTimes(1, done); return null; });
 
@@ -38,6 +38,7 @@ namespace CardDefense.Tests
 			Assert.Equal(5, vip.GetRuneTimes());
 			Assert.Equal(gold + 1000, items.Count(30300004));
 			Assert.Equal(1, LoadVip().Get().buyGoldTimes);
+			Assert.Equal(gems - VariableTable.GetSystemValue<int>("buy_gold_gem"), Game.Items().GetSoulGem());
 		}
 
 		[Fact]
@@ -46,6 +47,9 @@ namespace CardDefense.Tests
 			Game.NewPlayer();
 			var vip = LoadVip();
 			Assert.Equal(0, vip.GetVipLevel());
+			// The runes it takes, bought with gems.
+			Assert.NotNull(Game.Await<List<DataProto>>(done => { vip.addRuneTimes(1, done); return null; }));
+			int runes = Game.Items().Count(30300002);
 
 			bool done = false;
 			vip.AddVipLv(() => done = true);
@@ -54,6 +58,7 @@ namespace CardDefense.Tests
 			Assert.Equal(1, vip.GetVipLevel());
 			Assert.Equal(6, vip.GetApTimes());
 			Assert.Equal(1, LoadVip().GetVipLevel());
+			Assert.Equal(runes - VariableTable.GetSystemValue<int>("vipexp_rune_need"), Game.Items().Count(30300002));
 		}
 	}
 }
