@@ -275,7 +275,8 @@ namespace GameServer
 					if (pool.Count == 0 || !Take(state, Int(kacha, "itemId"), Int(kacha, "cost") * draws)) return Fail(response);
 					for (int i = 0; i < draws; i++)
 					{
-						var drawn = Pick(pool, r => Int(kacha, "star" + Int(r, "star")));
+						int roll = Random.Shared.Next(pool.Sum(r => Int(kacha, "star" + Int(r, "star"))));
+						var drawn = pool.First(r => (roll -= Int(kacha, "star" + Int(r, "star"))) < 0);
 						var cards = Enumerable.Range(1, 50).Select(c => Int(drawn, "card" + c)).Where(c => c > 0).ToList();
 						data.AddRange(Give(state, cards[Random.Shared.Next(cards.Count)], 1, true));
 					}
@@ -368,7 +369,7 @@ namespace GameServer
 					else if (bought == "token") vip.buyTokenTimes++;
 					else vip.buyRuneTimes++;
 					data.Add(vip);
-					if (bought == "en") data.AddRange(Give(state, 30300010, Int(Row("db_rankexp", Math.Max(1, state.Player.Rank)), "maxAp"), false));
+					if (bought == "en") data.AddRange(Give(state, 30300010, Int(Row("db_rankexp", state.Player.Rank), "maxAp"), false));
 					else if (bought != null) data.AddRange(Give(state, bought == "gold" ? 30300004 : bought == "token" ? 30300003 : 30300002, Variable("buy_" + bought + "_amount"), false));
 					return response;
 				case "awardsCalendar/get.all":
@@ -518,10 +519,13 @@ namespace GameServer
 						if (Int(charge, "item" + i + "Id") > 0) granted.AddRange(Give(state, Int(charge, "item" + i + "Id"), Int(charge, "item" + i + "Quantity"), false));
 					// A monthly product (billing_type 2) adds a month, as VipModel counts a bought class, to the payment its sub_type names.
 					var iab = (IABPlayerInfoProto)Single(state, typeof(IABPlayerInfoProto));
-					string paymentType = ((PanelDeposit.MonthlyPayment)Int(charge, "subType")).ToString();
-					var monthly = iab.MonthlyPaymentList.FirstOrDefault(m => m.PaymentType == paymentType);
-					if (Int(charge, "billingType") == 2 && monthly == null) iab.MonthlyPaymentList.Add(monthly = new IABPlayerInfoProto.MonthlyPayment { PaymentType = paymentType });
-					if (Int(charge, "billingType") == 2) monthly.PaymentDays += 30;
+					if (Int(charge, "billingType") == 2)
+					{
+						string paymentType = ((PanelDeposit.MonthlyPayment)Int(charge, "subType")).ToString();
+						var monthly = iab.MonthlyPaymentList.FirstOrDefault(m => m.PaymentType == paymentType);
+						if (monthly == null) iab.MonthlyPaymentList.Add(monthly = new IABPlayerInfoProto.MonthlyPayment { PaymentType = paymentType });
+						monthly.PaymentDays += 30;
+					}
 					data.Add(new IABItemPurchaseResultProto { Sku = purchase.Sku, IncrementResourceList = granted, CurrentPlayerInfo = iab });
 					return response;
 				case "chat/add.chat":
@@ -748,13 +752,6 @@ namespace GameServer
 		{
 			var row = Table("db_variable").FirstOrDefault(r => Get(r, "name") == name);
 			return row == null ? 0 : Int(row, "value");
-		}
-
-		/// <summary>One of the entries, drawn by its weight (the weights' sum must be above 0).</summary>
-		static T Pick<T>(List<T> entries, Func<T, int> weight)
-		{
-			int roll = Random.Shared.Next(entries.Sum(weight));
-			return entries.First(e => (roll -= weight(e)) < 0);
 		}
 
 		static float Float(Dictionary<string, string> p, string key)

@@ -60,5 +60,19 @@ namespace CardDefense.Tests
 			Assert.Equal(1, LoadVip().GetVipLevel());
 			Assert.Equal(runes - VariableTable.GetSystemValue<int>("vipexp_rune_need"), Game.Items().Count(30300002));
 		}
+
+		[Fact]
+		public void BuyingApTakesItsGemsAndGivesTheMaxApTheScreenShows()
+		{
+			var player = Game.NewPlayer();
+			var items = Game.Items();
+			int ap = items.GetActionPoint(), gems = items.GetSoulGem(), price = VariableTable.GetSystemValue<int>("buy_en_gem");
+
+			Assert.NotNull(Game.Await<List<DataProto>>(done => { LoadVip().addApTimes(price, done); return null; }));
+
+			items = Game.Items();
+			Assert.Equal(ap + player.MaxActionPoint, items.GetActionPoint());
+			Assert.Equal(gems - price, items.GetSoulGem());
+		}
 	}
 }
