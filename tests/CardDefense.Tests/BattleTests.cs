@@ -125,7 +125,8 @@ namespace CardDefense.Tests
 			var cards = Game.Collection<OwnCardCollection>();
 			cards.Load();
 			Play.Settle();
-			OwnCardData card = cards.ElementAt(0), copy = cards.ElementAt(1);
+			var copies = cards.ToList().GroupBy(c => c.CardId).First(g => g.Count() > 1).ToArray();
+			OwnCardData card = copies[0], copy = copies[1];
 			Play.Place(FormationGroup.LongBattle, 1, card);
 			Play.Place(FormationGroup.LongBattle, 2, copy);
 			var go = new GameObject("hero");

@@ -48,7 +48,7 @@ namespace CardDefense.Tests
 		public void AcceptingAllItemMailGivesTheHeartTiersItemWithTheOthers()
 		{
 			var a = Game.NewPlayer();
-			Game.Await<OwnCardData[]>(done => Game.Service<PlayerService>().RecordGuild(1, done));
+			Game.Await<OwnCardData[]>(done => Game.Service<PlayerService>().RecordGuild(2, done));
 			var b = Game.NewPlayer();
 			SocialTests.MakeFriends(a, b);
 			var earned = Game.Await<FriendGatherHeartListItemSQLService.AddHeartPointResult>(done => Game.Service<FriendGatherHeartListItemSQLService>().AddHeartPoint(a.Id, done)).ExchangeItemId;

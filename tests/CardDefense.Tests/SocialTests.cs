@@ -85,7 +85,7 @@ namespace CardDefense.Tests
 		public void AHeartGoesOncePerFriendSpendsTheHeartCountAndReachesTheFriendsGiftTier()
 		{
 			var a = Game.NewPlayer();
-			Game.Await<OwnCardData[]>(done => Game.Service<PlayerService>().RecordGuild(1, done));
+			Game.Await<OwnCardData[]>(done => Game.Service<PlayerService>().RecordGuild(2, done));
 			var b = Game.NewPlayer();
 			MakeFriends(a, b);
 			var social = Game.Service<SocialMainPanelSQLService>();
