@@ -47,14 +47,14 @@ namespace GameServer
 			{ "pet", typeof(PetProto) }, { "chat", typeof(ChatProto) }, { "FightFriend", typeof(FightFriendProto) },
 			{ "pvp", typeof(PvpProto) }, { "store", typeof(ShopCommodityProto) }, { "Friend", typeof(FriendProto) },
 			{ "FriendGatherHeart", typeof(FriendGatherHeartProto) }, { "FriendNotification", typeof(FriendNotificationProto) },
-			{ "Mail", typeof(MailProto) }, { "Announcement", typeof(AnnouncementProto) }, { "IAB", typeof(IABPlayerInfoProto) },
+			{ "Mail", typeof(MailProto) }, { "IAB", typeof(IABPlayerInfoProto) },
 		};
 
 		/// <summary>Kinds the client reads as one record holding a list: a get answers an empty one when none is kept.</summary>
 		static readonly HashSet<Type> Containers = new HashSet<Type>
 		{
 			typeof(FormationProto), typeof(FriendProto), typeof(FriendGatherHeartProto), typeof(FriendNotificationProto),
-			typeof(MailProto), typeof(AnnouncementProto), typeof(IABPlayerInfoProto), typeof(FarmProto),
+			typeof(MailProto), typeof(IABPlayerInfoProto), typeof(FarmProto),
 		};
 
 		ClientResponseProto Answer(string path, ClientRequestProto request, ref string session)

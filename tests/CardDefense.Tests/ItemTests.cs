@@ -60,6 +60,20 @@ namespace CardDefense.Tests
 		}
 
 		[Fact]
+		public void AnItemWithALimitIsCappedAtTheLimitByTheCountAfterAdding()
+		{
+			Game.NewPlayer();
+			var items = Game.Items();
+			int ap = (int)CommonItems.ActionPoint;
+			int limit = (int)VariableTable.GetCommonItemLimitAmount(ap);
+
+			items.Increment(ap, limit - 1 - items.Count(ap));
+			items.Increment(ap, 2);
+
+			Assert.Equal(limit, items.Count(ap));
+		}
+
+		[Fact]
 		public void UsedBuffIsListedByTheBuffLoad()
 		{
 			PlayerWithItemFromShop(4);
