@@ -24,6 +24,7 @@ namespace GameServer
 			public int FriendGifts;
 			public DateTime HeartDay;
 			public readonly HashSet<string> TakenQuests = new HashSet<string>();
+			public int TeamId;
 
 			public List<DataProto> Of(Type type)
 			{
@@ -170,6 +171,7 @@ namespace GameServer
 					answer["ticks"] = ticks.ToString(CultureInfo.InvariantCulture);
 					var rnd = new FastRandom(ticks);
 					state.Of(typeof(QuestTreasureProto)).Clear();
+					state.TeamId = Int(p, "teamId");
 					data.AddRange(Drops(state, rnd, Int(Row("db_fight", Int(startedRow, "battle" + (started.Current + 1))), "dropId"), 1));
 					bool superBoss = rnd.Next(1, 101) <= Int(startedRow, "superbossPercent");
 					answer["isSuperBoss"] = superBoss.ToString();
@@ -186,22 +188,37 @@ namespace GameServer
 					}
 					return response;
 				case "quest/battle.finished":
-					// A win gives the kept drops and what db_quest names, and advances the quest as the client's SettingFinishValue does.
+					// A win gives the kept drops and the quest's gold, and advances the quest as the client's SettingFinishValue does.
 					var finished = carried.OfType<QuestProto>().FirstOrDefault();
 					var finishedRow = finished == null ? null : Row("db_quest", finished.questId);
 					var treasures = state.Of(typeof(QuestTreasureProto)).OfType<QuestTreasureProto>().Select(t => t.itemData).ToList();
 					state.Of(typeof(QuestTreasureProto)).Clear();
+					// The team battle.start named fought; a finish with no start (a no-battle quest) has no team.
+					int teamId = state.TeamId;
+					state.TeamId = 0;
 					if (finishedRow == null) return Fail(response);
 					if (Get(p, "victory") != bool.TrueString) return response;
 					treasures.Add(new OwnItemProto { ItemId = 30300004, Count = Int(finishedRow, "gold") });
-					treasures.Add(new OwnItemProto { ItemId = Int(finishedRow, "finishReward"), Count = Int(finishedRow, "rewardCount") });
 					foreach (var reward in treasures.Where(r => r.ItemId > 0 && r.Count > 0))
 						data.AddRange(Give(state, reward.ItemId, reward.Count, false));
-					state.Player.Exp += Int(finishedRow, "exp");
+					// The exp, scaled by a running Battle_Experience buff (2001) as PanelVictory and PanelRankExp scale it,
+					// goes to the player and to each card of the team that fought (UIVictoryExpInfo).
+					int exp = Int(finishedRow, "exp");
+					if (state.Of(typeof(ItemBaffAbilityProto)).OfType<ItemBaffAbilityProto>().Any(b => b.Ability == 2001 && DateTimeOffset.FromUnixTimeSeconds(b.CreateDateUnixTime).AddHours(b.Interval) > DateTimeOffset.UtcNow))
+						exp = Convert.ToInt32(Convert.ToSingle(exp) * Float(Row("db_item_buff", 2001), "value"));
+					state.Player.Exp += exp;
 					for (var rank = Row("db_rankexp", state.Player.Rank); rank != null && state.Player.Exp >= Int(rank, "maxExp"); rank = Row("db_rankexp", ++state.Player.Rank))
 						state.Player.Exp -= Int(rank, "maxExp");
+					foreach (var fighter in Enumerable.Range(1, 4).Select(i => Find<OwnCardProto>(state, Formation(state).GetPosition((FormationGroup)teamId, i))).Where(c => c != null))
+						Raise(fighter, exp);
 					int questType = Int(finishedRow, "type"), trigger = Int(p, "TriggerType");
-					if ((trigger == 1 || trigger == 3) && (questType % 10 == 1 || questType == 4 || questType == 8 || questType == 9)) finished.Current++;
+					// The finish reward is given once, as the step reaches flag_count: the client reads it as the treasure
+					// of type 3 (QuestCollection.BattleFinished) and pays it out as the quest clears (PanelQuest).
+					if ((trigger == 1 || trigger == 3) && (questType % 10 == 1 || questType == 4 || questType == 8 || questType == 9) && ++finished.Current == Int(finishedRow, "flagCount") && Int(finishedRow, "finishReward") > 0)
+					{
+						Give(state, Int(finishedRow, "finishReward"), Int(finishedRow, "rewardCount"), false);
+						data.Add(new QuestTreasureProto { treasureType = 3, itemData = new OwnItemProto { ItemId = Int(finishedRow, "finishReward"), Count = Int(finishedRow, "rewardCount"), PlayerId = state.Player.Id } });
+					}
 					return response;
 				case "pvp/battle.finished":
 					// A win over a better-ranked rival swaps the two ranks.
@@ -219,10 +236,14 @@ namespace GameServer
 				case "quest/update.quest":
 					data.AddRange(state.Of(typeof(QuestProto)).OfType<QuestProto>().Where(q => Int(Row("db_quest", q.questId), "mapLocation") == Int(p, "villageId")));
 					return response;
+				case "quest/get.all":
+				case "city/get.all":
+				case "clan/get.all":
 				case "quest/create.all":
 				case "city/create.all":
 				case "clan/create.all":
 					// The request carries no records: a player with none gets them made from the tables as the client's Create() seeds them.
+					// get.all too, as no client code calls Create() and QuestManager.TriggerQuest needs the quest's record.
 					if (state.Of(kind).Count == 0)
 						foreach (var row in Table(path == "quest" ? "db_quest" : path == "city" ? "db_village" : "Db_Clan"))
 							if (path == "quest") Keep(state, new QuestProto { questId = Int(row, "id"), ShowType = Int(row, "showType") });
@@ -374,11 +395,8 @@ namespace GameServer
 					answer["seed"] = Random.Shared.Next().ToString(CultureInfo.InvariantCulture);
 					// The Strengthen screen commits the result only when "commit" is present.
 					answer["commit"] = "1";
-					// The materials' db_recycleexp exp raises the main card a level each time it reaches the level's exp (db_cardexp, db_weaponexp for a weapon).
-					string levels = Int(Row("db_card", strengthened.CardId), "cardType") == 20 ? "db_weaponexp" : "db_cardexp";
-					strengthened.Exp += materials.Sum(m => Exp("db_recycleexp", m.Lv, m.CardId));
-					while (Exp(levels, strengthened.Lv + 1, strengthened.CardId) > 0 && strengthened.Exp >= Exp(levels, strengthened.Lv, strengthened.CardId))
-						strengthened.Exp -= Exp(levels, strengthened.Lv++, strengthened.CardId);
+					// The materials' db_recycleexp exp raises the main card.
+					Raise(strengthened, materials.Sum(m => Exp("db_recycleexp", m.Lv, m.CardId)));
 					state.Of(typeof(OwnCardProto)).RemoveAll(materials.Contains);
 					return response;
 				case "alchemy/evolution.play":
@@ -718,8 +736,11 @@ namespace GameServer
 		/// <summary>Stores a record for the player, giving it an id when it has none; an equal id replaces the kept one.</summary>
 		DataProto Keep(PlayerState state, DataProto record)
 		{
-			if (record.Id == 0) record.Id = ++nextId;
 			var list = state.Of(record.GetType());
+			// Quests and roads the game makes itself (OpenCloseQuestEvent, OpenRoadEvent) never learn their id: one sent
+			// without it is the kept record of its questId / roadId.
+			if (record.Id == 0) record.Id = list.Where(r => record is QuestProto ? ((QuestProto)r).questId == ((QuestProto)record).questId : record is RoadProto && ((RoadProto)r).roadId == ((RoadProto)record).roadId).Select(r => r.Id).FirstOrDefault();
+			if (record.Id == 0) record.Id = ++nextId;
 			int index = list.FindIndex(r => r.Id == record.Id);
 			if (index >= 0) list[index] = record;
 			else list.Add(record);
@@ -900,6 +921,15 @@ namespace GameServer
 			foreach (var cost in items) Take(state, cost.Key, cost.Value);
 			state.Of(typeof(OwnCardProto)).RemoveAll(cards.Contains);
 			return true;
+		}
+
+		/// <summary>Adds exp to an owned card, raising it a level each time it reaches the level's exp (db_cardexp, db_weaponexp for a weapon).</summary>
+		void Raise(OwnCardProto card, int exp)
+		{
+			string levels = Int(Row("db_card", card.CardId), "cardType") == 20 ? "db_weaponexp" : "db_cardexp";
+			card.Exp += exp;
+			while (Exp(levels, card.Lv + 1, card.CardId) > 0 && card.Exp >= Exp(levels, card.Lv, card.CardId))
+				card.Exp -= Exp(levels, card.Lv++, card.CardId);
 		}
 
 		/// <summary>The exp a level row of an exp table (db_cardexp, db_weaponexp, db_recycleexp) names for a rarity; 0 past the table.</summary>

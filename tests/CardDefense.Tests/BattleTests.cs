@@ -41,12 +41,20 @@ namespace CardDefense.Tests
 		[Fact]
 		public void BattleStartDropsFromTheServerTicksAndAWonFinishGivesTheRewardsAndAdvancesTheQuest()
 		{
-			var player = Game.NewPlayer();
-			var quests = LoadedQuests();
+			var lead = Play.PlayerWithLead();
+			var player = DataCollectionFactory.CurrentPlayerData;
+			// A running Battle_Experience buff, used as the props screen uses it.
+			Game.Await<IPlayerResource[]>(done => Game.Service<StoreService>().BuyCommodity(4, done));
+			long buffItem = LoadedItems().Find(i => i.ItemId == DataTable<ShopTable, ShopTable.Item>.Instance.GetData(4).Commodity.id).Id;
+			Assert.True(Game.Await<bool>(done => { Game.Service<OwnItemService>().UseItem(buffItem, (used, list) => done(used)); return null; }));
+			Game.Collection<ItemBaffAbilityCollection>().Load();
+			// The quest as the game makes it itself (SetQuestCurrent on a list without it): no id.
+			var quests = Game.Collection<QuestCollection>();
+			quests.ResetAll(new List<QuestProto>());
 			quests.SetQuestCurrent(1, 0);
-			quests.TestNetworkSave();
 			Play.Settle();
-			int gold = LoadedItems().Count(30300004);
+			var quest = QuestTable.Instance.GetData(1);
+			int gold = LoadedItems().Count(30300004), prizes = LoadedItems().Count(quest.finishReward);
 			QuestManager.Instance.IsSuperBoss = true;
 			long before = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 
@@ -66,8 +74,31 @@ namespace CardDefense.Tests
 			Assert.Equal(won, Game.Collection<OwnItemCollection>().Count(30300004));
 			Assert.Equal(won, LoadedItems().Count(30300004));
 			Assert.Equal(1, LoadedQuests().GetQuestCurrent(1));
+			// The exp as PanelVictory scales it goes to the player and to the team that fought (the lead alone).
+			int exp = Convert.ToInt32(Convert.ToSingle(quest.exp) * ItemBaffAbilityCollection.GetBaffFactor(ItemBaffType.Battle_Experience).Value);
 			var pack = new AccountsProto.Pack { Id = player.Id, Account = player.Account, Salt = player.Salt };
-			Assert.Equal(player.Exp + QuestTable.Instance.GetData(1).exp, Game.Await<PlayerData>(done => Game.Service<AuthService>().LoginQuick(pack, done)).Exp);
+			Assert.Equal(player.Exp + exp, Game.Await<PlayerData>(done => Game.Service<AuthService>().LoginQuick(pack, done)).Exp);
+			var cards = Game.Collection<OwnCardCollection>();
+			cards.Load();
+			Play.Settle();
+			int left = exp - CardExpTable.Instance.GetTargetExp(1, lead.CardItem.rarity);
+			Assert.Equal(new[] { 2, left }, new[] { cards.Find(c => c.Id == lead.Id).Lv, cards.Find(c => c.Id == lead.Id).Exp });
+			Assert.All(cards.ToList().Where(c => c.Id != lead.Id), c => Assert.Equal(0, c.Exp));
+
+			// The step reached flag_count: the finish reward came as the treasure of type 3 and was given; a second win
+			// (no battle.start, no team) gives it and the cards nothing more.
+			var reward = QuestManager.Instance.FinishTreasureInfo;
+			Assert.Equal(new[] { quest.finishReward, quest.rewardCount }, new[] { reward.itemId, reward.count });
+			Assert.Equal(prizes + quest.rewardCount, LoadedItems().Count(quest.finishReward));
+			QuestManager.Instance.FinishTreasureInfo = null;
+			finished = false;
+			quests.BattleFinished(1, Quest, true, null, () => finished = true);
+			Assert.True(Game.Run(() => finished));
+			Assert.Null(QuestManager.Instance.FinishTreasureInfo);
+			Assert.Equal(prizes + quest.rewardCount, LoadedItems().Count(quest.finishReward));
+			cards.Load();
+			Play.Settle();
+			Assert.Equal(left, cards.Find(c => c.Id == lead.Id).Exp);
 		}
 
 		[Fact]

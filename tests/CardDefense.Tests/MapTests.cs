@@ -38,7 +38,7 @@ namespace CardDefense.Tests
 			Assert.Equal(1, quests.GetQuestShowType(2));
 
 			Reload(quests, () => { quests.OpenAllQuest(); return null; });
-			Assert.Equal(3, quests.dataCount);
+			Assert.Equal(QuestTable.Instance.Keys.Count, quests.dataCount);
 			Assert.Equal(1, quests.GetQuestShowType(1));
 			// update.quest answers the quests of the village asked for (1) alone, not 117's (village 0).
 			quests.SetQuestCurrent(1, 0);
@@ -56,6 +56,11 @@ namespace CardDefense.Tests
 			Game.NewPlayer();
 			var quests = Game.Collection<QuestCollection>();
 			Reload(quests, quests.Load);
+			// A new player's load answers them already, as no client code calls Create(); cities and clans alike.
+			Assert.Equal(QuestTable.Instance.Keys.OrderBy(k => k), quests.ToList().Select(q => q.questId).OrderBy(k => k));
+			var cities = Game.Collection<CityCollection>();
+			Reload(cities, cities.Load);
+			Assert.Equal(VillageTable.Instance.Values.Where(v => v.cityCode != "0").Select(v => v.cityCode), cities.ToList().Select(c => c.name));
 
 			quests.Create();
 			Play.Settle();
@@ -80,7 +85,11 @@ namespace CardDefense.Tests
 
 			Assert.Contains(got, d => d is RoadProto);
 			Assert.Equal(gems + 1, items.Find(i => i.ItemId == 30300001).Count);
+			// The road the game opened itself (OpenRoadEvent) has no id: sent again at its next point, it is still the one road.
+			roads.SetRoadCurrentDoc(2, 1);
+			Game.Await<List<DataProto>>(done => { roads.GoTreasure(2, done); return null; });
 			Reload(roads, roads.Load);
+			Assert.Equal(1, roads.dataCount);
 			Assert.Equal(1, roads.GetRoadShowType(2));
 			Assert.Equal(1, roads.GetRoadCurrentDoc(2));
 		}
@@ -90,10 +99,8 @@ namespace CardDefense.Tests
 		{
 			Game.NewPlayer();
 			var clans = Game.Collection<ClanCollection>();
+			// A new player's clans are Db_Clan's rows, named after the countries the clan code looks them up by.
 			Reload(clans, clans.Load);
-			clans.Add(new ClanProto { clanId = 1, name = PanelCountries.Countries.body01.ToString(), isOpen = true });
-			clans.TestNetworkSave();
-			Play.Settle();
 
 			Assert.Equal("City_N1", clans.GetDollPos(PanelCountries.Countries.body01));
 			clans.SetDollPos(PanelCountries.Countries.body01, "road_1Dot1");
@@ -104,7 +111,7 @@ namespace CardDefense.Tests
 
 			Assert.Equal(1, clans.dataCount);
 			Assert.Equal("road_1Dot1", clans.GetDollPos(PanelCountries.Countries.body01));
-			Assert.True(clans.GetClanSwitch("body01"));
+			Assert.False(clans.GetClanSwitch("body01"));
 		}
 
 		[Fact]
