@@ -58,19 +58,11 @@ public class MersenneTwister : IRandom
 
     public int NextInt(int upperBound)
     {
-        if (upperBound < 0)
-        {
-            throw new ArgumentOutOfRangeException("upperBound", upperBound, "upperBound must be >= 0");
-        }
         return (int)(NextDouble() * upperBound);
     }
 
     public int NextInt(int lowerBound, int upperBound)
     {
-        if (lowerBound > upperBound)
-        {
-            throw new ArgumentOutOfRangeException("upperBound", upperBound, "upperBound must be >= lowerBound");
-        }
         long range = (long)upperBound - lowerBound;
         return lowerBound + (int)(NextDouble() * range);
     }

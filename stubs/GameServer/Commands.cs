@@ -123,7 +123,8 @@ namespace GameServer
 					return response;
 				case "ownCards/save.characterEquip":
 					var character = Find<OwnCardProto>(state, Long(p, "ownCardCharacterId"));
-					if (character == null) return Fail(response);
+					// The weapon is 0 (taken off, as PanelCardInfo.SaveEquip sends it) or a card the player holds.
+					if (character == null || (Long(p, "ownCardEquipId") != 0 && Find<OwnCardProto>(state, Long(p, "ownCardEquipId")) == null)) return Fail(response);
 					character.Equip1RefId = Long(p, "ownCardEquipId");
 					data.Add(character);
 					return response;
@@ -299,7 +300,7 @@ namespace GameServer
 					return response;
 				case "pet/update.buyPetItem":
 					var seed = Table("db_shop").FirstOrDefault(r => Int(r, "itemId") == Int(p, "seedItemId"));
-					if (seed == null || !Take(state, Int(seed, "cashType"), Int(seed, "cashValue"))) return Fail(response);
+					if (seed == null || !Take(state, Int(seed, "cashType"), Price(seed))) return Fail(response);
 					data.AddRange(Give(state, Int(seed, "itemId"), Math.Max(1, Int(seed, "itemCount")), false));
 					return response;
 				case "pet/set.background":
@@ -324,7 +325,7 @@ namespace GameServer
 					return response;
 				case "store/buy.commodity":
 					var shop = Row("db_shop", Int(p, "shopId"));
-					if (shop == null || !Take(state, Int(shop, "cashType"), Int(shop, "cashValue"))) return Fail(response);
+					if (shop == null || !Take(state, Int(shop, "cashType"), Price(shop))) return Fail(response);
 					data.AddRange(Give(state, Int(shop, "itemId"), Math.Max(1, Int(shop, "itemCount")), false));
 					return response;
 				case "store/sell":
@@ -339,9 +340,13 @@ namespace GameServer
 					data.AddRange(Give(state, 30300004, price, false));
 					return response;
 				case "store/buy.warehouse":
-					if ((Get(p, "type") != "card" && Get(p, "type") != "item") || !Take(state, 30300001, Variable("each_expand_" + Get(p, "type") + "_warehouse_soulgem"))) return Fail(response);
-					if (Get(p, "type") == "card") state.Player.ExpandCardWarehouse++;
-					else state.Player.ExpandItemWarehouse++;
+					// Kept in slots, each_expand_*_warehouse a purchase, as the client adds them to default_*_warehouse;
+					// one that would pass max_*_warehouse is refused, as PurchaseWarehouseHandler's forecast is.
+					string space = Get(p, "type");
+					int slots = Variable("each_expand_" + space + "_warehouse");
+					if ((space != "card" && space != "item") || Variable("default_" + space + "_warehouse") + (space == "card" ? state.Player.ExpandCardWarehouse : state.Player.ExpandItemWarehouse) + slots > Variable("max_" + space + "_warehouse") || !Take(state, 30300001, Variable("each_expand_" + space + "_warehouse_soulgem"))) return Fail(response);
+					if (space == "card") state.Player.ExpandCardWarehouse += slots;
+					else state.Player.ExpandItemWarehouse += slots;
 					return response;
 				case "kacha/get.kacha":
 					// Each draw picks a db_KachaSub row of the link's group by the odds of its star, then one of its cards.
@@ -370,7 +375,8 @@ namespace GameServer
 				case "alchemy/strengthen.play":
 					var strengthened = Find<OwnCardProto>(state, Long(p, "main"));
 					var materials = (Get(p, "materials") ?? "").Split(',').Where(s => s.Length > 0).Select(id => Find<OwnCardProto>(state, long.Parse(id, CultureInfo.InvariantCulture))).ToList();
-					if (strengthened == null || materials.Count == 0 || materials.Contains(null) || materials.Contains(strengthened)) return Fail(response);
+					// The gold the Strengthen screen charges: the main card's level times the materials times alchemy_material_per_cost (Strengthen.cs:1119).
+					if (strengthened == null || materials.Count == 0 || materials.Contains(null) || materials.Contains(strengthened) || !Take(state, 30300004, strengthened.Lv * materials.Count * Variable("alchemy_material_per_cost"))) return Fail(response);
 					answer["seed"] = Random.Shared.Next().ToString(CultureInfo.InvariantCulture);
 					// The Strengthen screen commits the result only when "commit" is present.
 					answer["commit"] = "1";
@@ -405,7 +411,8 @@ namespace GameServer
 					return response;
 				case "pvp/get.rivals":
 					answer["piace"] = Piace(state).ToString(CultureInfo.InvariantCulture);
-					foreach (var rival in players.Values.Where(s => s != state).OrderByDescending(s => s.Player.Id).Take(3))
+					// Only players with a team: PanelPVP makes a rival's first card its leader.
+					foreach (var rival in players.Values.Where(s => s != state && Team(s).Any(c => c != null)).OrderByDescending(s => s.Player.Id).Take(3))
 					{
 						var cards = Team(rival);
 						data.Add(new PvpProto { rivalPlayer = rival.Player, piace = Piace(rival), card1 = cards[0], card2 = cards[1], card3 = cards[2], card4 = cards[3] });
@@ -900,6 +907,12 @@ namespace GameServer
 			foreach (var cost in items) Take(state, cost.Key, cost.Value);
 			state.Of(typeof(OwnCardProto)).RemoveAll(cards.Contains);
 			return true;
+		}
+
+		/// <summary>A db_shop row's price as ShopTable.Item.costAmount: cash_value times on_sale, rounded down, when on_sale is above 0.</summary>
+		static int Price(Dictionary<string, string> shop)
+		{
+			return Float(shop, "onSale") > 0 ? (int)Math.Floor(Int(shop, "cashValue") * Float(shop, "onSale")) : Int(shop, "cashValue");
 		}
 
 		/// <summary>The exp a level row of an exp table (db_cardexp, db_weaponexp, db_recycleexp) names for a rarity; 0 past the table.</summary>

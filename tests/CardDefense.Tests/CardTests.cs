@@ -39,7 +39,7 @@ namespace CardDefense.Tests
 			var main = cards[0].CardItem;
 			var exps = DataTable<CardExpTable, CardExpTable.Item>.Instance;
 			int remain, levels = exps.GetGainingLevels(main, cards.Skip(1).Sum(m => DataTable<RecycleExpTable, RecycleExpTable.Item>.Instance.GetAdditionExpFollowVarTableRule(m.CardItem, main)), out remain);
-			int lv = main.lv, exp = exps.GetTargetExp(main.lv + levels, main.rarity) - remain;
+			int lv = main.lv, exp = exps.GetTargetExp(main.lv + levels, main.rarity) - remain, gold = Game.Items().Count(30300004);
 
 			bool committed = false, done = false;
 			Game.Service<AlchemyService>().PlayStrengthen(cards[0], cards.Skip(1).ToArray(), (r, s) => { committed = r; done = true; });
@@ -50,6 +50,8 @@ namespace CardDefense.Tests
 			Assert.Equal(cards[0].Id, kept.Id);
 			Assert.Equal(lv + levels, kept.Lv);
 			Assert.Equal(exp, kept.Exp);
+			// The gold the screen charges: the main card's level times the materials times alchemy_material_per_cost.
+			Assert.Equal(gold - lv * 2 * VariableTable.AlchemyMaterialPerCost, Game.Items().Count(30300004));
 		}
 
 		[Fact]
@@ -116,6 +118,8 @@ namespace CardDefense.Tests
 			var weapon = (OwnCardData)Game.Await<IPlayerResource>(done => Game.Service<AlchemyService>().PlayMaking(1, done));
 
 			Assert.True(Game.Await<bool>(done => Game.Service<OwnCardService>().SaveCharacterEquip(character.Id, weapon.Id, CharacterEquip.Weapon, done)));
+			// A weapon the player doesn't hold is refused.
+			Assert.False(Game.Await<bool>(done => Game.Service<OwnCardService>().SaveCharacterEquip(character.Id, 424242, CharacterEquip.Weapon, done)));
 
 			var loaded = Reload().Single(c => c.Id == character.Id);
 			Assert.Equal(weapon.Id, loaded.Equip1RefId);

@@ -22,10 +22,14 @@ namespace CardDefense.Tests
 		{
 			OwnCardData card;
 			var rival = Rival(out card);
+			// A player with no team (no lead chosen) is not offered.
+			var teamless = DataCollectionFactory.CurrentPlayerData;
+			Game.NewPlayer();
 			PanelPVP.piace = -1;
 
 			var rivals = Game.Await<List<PvpProto>>(done => { Game.Collection<PvpCollection>().GetRivals(done); return null; });
 
+			Assert.DoesNotContain(rivals, r => r.rivalPlayer.Id == teamless.Id);
 			var found = rivals.Single(r => r.rivalPlayer.Id == rival.Id);
 			Assert.Null(found.card3);
 			Assert.Equal(card.CardId, found.card2.MappingGet<OwnCardData>().CardId);

@@ -29,7 +29,8 @@ namespace CardDefense.Tests
 		{
 			Game.NewPlayer();
 			var items = Game.Items();
-			var row = DataTable<ShopTable, ShopTable.Item>.Instance.GetData(1);
+			// Row 5 is on sale: its price is costAmount, cash_value times on_sale rounded down.
+			var row = DataTable<ShopTable, ShopTable.Item>.Instance.GetData(5);
 			int cash = items.Count(row.costId), held = items.Count(row.CommodityId);
 			bool bought = false, failed = false;
 
@@ -67,16 +68,23 @@ namespace CardDefense.Tests
 		{
 			var player = Game.NewPlayer();
 			int cost = VariableTable.EachExpandCardWarehouseRequireSoulGemAmount, gems = Game.Items().GetSoulGem();
+			int buys = (VariableTable.MaxCardWarehouse - VariableTable.DefaultCardWarehouse) / VariableTable.EachExpandCardWarehouse;
 
 			// Each expansion takes its gems: one the gems left can't pay is refused.
 			for (int i = 0; i < gems / cost; i++)
 				Assert.True(Game.Await<bool>(done => Game.Service<StoreService>().BuyWarehouse(Warehouse.Card, done)));
 			Assert.False(Game.Await<bool>(done => Game.Service<StoreService>().BuyWarehouse(Warehouse.Card, done)));
 			Assert.Equal(gems % cost, Game.Items().GetSoulGem());
+			// With gems bought for one more, the expansions go up to max_card_warehouse and the one past it is refused.
+			while (Game.Items().GetSoulGem() < (buys - gems / cost + 1) * cost)
+				Game.Await<IABItemPurchaseResultProto>(done => Game.Service<IABSQLService>().BuyGem(new IABItemPurchaseProto { Sku = "gem_pack_2", OrderId = Guid.NewGuid().ToString("N") }, (e, r) => done(r)));
+			for (int i = gems / cost; i < buys; i++)
+				Assert.True(Game.Await<bool>(done => Game.Service<StoreService>().BuyWarehouse(Warehouse.Card, done)));
+			Assert.False(Game.Await<bool>(done => Game.Service<StoreService>().BuyWarehouse(Warehouse.Card, done)));
 
 			var pack = new AccountsProto.Pack { Id = player.Id, Account = player.Account, Salt = player.Salt };
 			var back = Game.Await<PlayerData>(done => Game.Service<AuthService>().LoginQuick(pack, done));
-			Assert.Equal(player.ExpandCardWarehouse + gems / cost, back.ExpandCardWarehouse);
+			Assert.Equal(player.ExpandCardWarehouse + buys * VariableTable.EachExpandCardWarehouse, back.ExpandCardWarehouse);
 			Assert.Equal(player.ExpandItemWarehouse, back.ExpandItemWarehouse);
 		}
 
