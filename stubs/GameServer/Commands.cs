@@ -268,12 +268,19 @@ namespace GameServer
 					return response;
 				case "pet/create.pet":
 					// Times in epoch seconds, as Pet.SetPetInfo reads a loaded plot: ripe after the seed's
-					// grow_time minutes, less the background's and container's fractions of it.
+					// grow_time minutes, less the background's and container's fractions of it. One seed is taken
+					// per plot, as the screen takes it (PanelTrain.cs:762); short of seeds, the plots stay empty.
 					long planted = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+					var seeds = carried.OfType<PetProto>().GroupBy(s => s.ItemId).ToList();
+					if (seeds.Any(s => Row("db_train", s.Key) == null || Held(state, s.Key) < s.Count()))
+					{
+						foreach (var empty in carried.OfType<PetProto>()) Keep(state, new PetProto { Id = empty.Id, petId = empty.petId });
+						return Fail(response);
+					}
+					seeds.ForEach(s => Take(state, s.Key, s.Count()));
 					foreach (var sown in carried.OfType<PetProto>())
 					{
 						var grown = Row("db_train", sown.ItemId);
-						if (grown == null) return Fail(response);
 						sown.createTimeTicks = planted;
 						sown.CdMatureTime = planted + 10 * 60;
 						sown.CdFoodTime = planted + Variable("happiness_time") * 60;
@@ -282,12 +289,15 @@ namespace GameServer
 					data.AddRange(carried);
 					return response;
 				case "pet/update.feedFood":
-					// The request names only the plot and the food: the plot's kept pet answers.
+					// The request names only the plot and the food: the plot's kept pet answers. One food is taken
+					// per entry, as the screen takes it (PanelTrain.cs:837); short of food, none is fed.
+					state.Of(typeof(PetProto)).RemoveAll(carried.Contains);
+					if (carried.OfType<PetProto>().GroupBy(f => f.ItemId).Any(f => Held(state, f.Key) < f.Count())) return Fail(response);
 					foreach (var fed in carried.OfType<PetProto>())
 					{
-						state.Of(typeof(PetProto)).Remove(fed);
 						var pet = state.Of(typeof(PetProto)).OfType<PetProto>().FirstOrDefault(k => k.petId == fed.petId);
 						if (pet == null) continue;
+						Take(state, fed.ItemId, 1);
 						// As Pet.SetTouch: the food's full_happiness up to the pet's more_happiness, then
 						// its more_happiness up to that plus the background's and container's.
 						var food = Row("db_train", fed.ItemId);
@@ -304,13 +314,13 @@ namespace GameServer
 					return response;
 				case "pet/set.background":
 				case "pet/set.containerId":
-					var farm = (FarmProto)Single(state, typeof(FarmProto));
-					if (cmd == "set.background") farm.currentBackground = Int(p, "backgroundId");
-					else farm.currentContainer = Int(p, "containerId");
-					data.Add(farm);
-					return response;
 				case "pet/get.farm":
-					data.Add(state.Of(typeof(FarmProto)).FirstOrDefault() ?? Keep(state, new FarmProto()));
+					// A new farm is at level 1, db_trainexp's first row, which PanelTrain.InitSceneLvExp looks up.
+					var farm = (FarmProto)Single(state, typeof(FarmProto));
+					farm.SceneLevel = Math.Max(1, farm.SceneLevel);
+					if (cmd == "set.background") farm.currentBackground = Int(p, "backgroundId");
+					else if (cmd == "set.containerId") farm.currentContainer = Int(p, "containerId");
+					data.Add(farm);
 					return response;
 				case "pet/update.harvesting":
 					// The plots are emptied; addAP is the AP the player holds after (the client takes it as its total).
@@ -444,17 +454,23 @@ namespace GameServer
 				case "vip/add.tokentimes":
 				case "vip/add.runetimes":
 				case "vip/add.aptimes":
-					// One more bought chance for its db_variable gem price (or a VIP level for its runes), and the amount
-					// db_variable names for it (AP: the rank's max_ap).
+					// One more bought chance for its db_variable gem price, while the times bought are below the limit
+					// the level's db_vip row names as VipCollection.GetGoldTimes and the like read it (gem_ap_limit for
+					// AP, gem_gold_limit for the rest), and the amount db_variable names for it (AP: the rank's max_ap).
+					// A VIP level click pays its runes as exp, which levels up as VipModel.AddRune counts it.
 					var vip = (VipProto)Single(state, typeof(VipProto));
+					Func<int, Dictionary<string, string>> level = lv => Table("db_vip").FirstOrDefault(r => Int(r, "vip") == lv);
 					string bought = cmd == "add.goldtimes" ? "gold" : cmd == "add.tokentimes" ? "token" : cmd == "add.runetimes" ? "rune" : cmd == "add.aptimes" ? "en" : null;
-					if (cmd == "add.viplv" && !Table("db_vip").Any(r => Int(r, "vip") == vip.vipLevel + 1)) return Fail(response);
+					int times = bought == "en" ? vip.buyApTimes : bought == "gold" ? vip.buyGoldTimes : bought == "token" ? vip.buyTokenTimes : vip.buyRuneTimes;
+					if (cmd == "add.viplv" ? level(vip.vipLevel + 1) == null : times >= Int(level(vip.vipLevel), bought == "en" ? "gemApLimit" : "gemGoldLimit")) return Fail(response);
 					if (bought == null ? !Take(state, 30300002, Variable("vipexp_rune_need")) : !Take(state, 30300001, Variable("buy_" + bought + "_gem"))) return Fail(response);
-					if (cmd == "add.viplv") vip.vipLevel++;
+					if (cmd == "add.viplv") vip.vipExp += Variable("vipexp_rune_need");
 					else if (bought == "en") vip.buyApTimes++;
 					else if (bought == "gold") vip.buyGoldTimes++;
 					else if (bought == "token") vip.buyTokenTimes++;
 					else vip.buyRuneTimes++;
+					for (var next = level(vip.vipLevel + 1); next != null && vip.vipExp >= Int(next, "runeExp"); next = level(++vip.vipLevel + 1))
+						vip.vipExp -= Int(next, "runeExp");
 					data.Add(vip);
 					if (bought == "en") data.AddRange(Give(state, 30300010, Int(Row("db_rankexp", state.Player.Rank), "maxAp"), false));
 					else if (bought != null) data.AddRange(Give(state, bought == "gold" ? 30300004 : bought == "token" ? 30300003 : 30300002, Variable("buy_" + bought + "_amount"), false));
@@ -464,7 +480,6 @@ namespace GameServer
 					return response;
 				case "awardsCalendar/update.getMonth":
 					answer["month"] = DateTime.Now.Month.ToString(CultureInfo.InvariantCulture);
-					Calendar(state).lastMonth = DateTime.Now.Month;
 					data.Add(Calendar(state));
 					return response;
 				case "awardsCalendar/update.getReward":
@@ -521,8 +536,9 @@ namespace GameServer
 					answer["FriendCount"] = Friends(state).Count.ToString(CultureInfo.InvariantCulture);
 					return response;
 				case "Friend/LikeFriend":
+					// A friend is liked once, as FriendListItem.OnLikeButtonClick refuses a second like.
 					var liked = Befriended(state, Long(p, "FriendPlayerId"));
-					if (liked == null) return Fail(response);
+					if (liked == null || liked.HaveDoLike) return Fail(response);
 					liked.LikeCount++;
 					liked.HaveDoLike = true;
 					answer["LikeCount"] = liked.LikeCount.ToString(CultureInfo.InvariantCulture);
@@ -776,7 +792,16 @@ namespace GameServer
 		AwardsCalendarProto Calendar(PlayerState state)
 		{
 			var calendar = state.Of(typeof(AwardsCalendarProto)).OfType<AwardsCalendarProto>().FirstOrDefault();
-			return calendar ?? (AwardsCalendarProto)Keep(state, new AwardsCalendarProto { consecutiveDays = 1, lastMonth = DateTime.Now.Month });
+			calendar = calendar ?? (AwardsCalendarProto)Keep(state, new AwardsCalendarProto { consecutiveDays = 1, lastMonth = DateTime.Now.Month });
+			// A new month starts it again: what AwardsCalendarCollection.Reset resets, and this month is kept.
+			if (calendar.lastMonth != DateTime.Now.Month)
+			{
+				calendar.rewardStep = calendar.lastDay = 0;
+				calendar.consecutiveDays = 1;
+				calendar.isGotGift0 = calendar.isGotGift1 = calendar.isGotGift2 = false;
+				calendar.lastMonth = DateTime.Now.Month;
+			}
+			return calendar;
 		}
 
 		List<FriendProto.FriendListItemData> Friends(PlayerState state)

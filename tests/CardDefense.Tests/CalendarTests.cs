@@ -68,6 +68,18 @@ namespace CardDefense.Tests
 			Assert.Equal(month.consecutiveItemQuantity1, streak.Count);
 			Assert.Empty(Claim(calendar, 1));
 			Assert.True(LoadCalendar().GetIsGotGift(0));
+
+			// Kept from last month, as the client's saved record tells it: this month's calendar starts
+			// again as AwardsCalendarCollection.Reset leaves it, and today's gift comes again.
+			calendar.Get().lastMonth = DateTime.Now.AddMonths(-1).Month;
+			calendar.TestNetworkSave();
+			Assert.True(Game.Run(() => Network.Instance.IsDone), "requests still unanswered");
+			Assert.Equal(DateTime.Now.Month, Game.Await<int>(done => { calendar.getMonth(done); return null; }));
+			Assert.Equal(0, calendar.GetRewardStep());
+			Assert.Equal(1, calendar.GetConsecutiveDays());
+			Assert.False(calendar.GetIsGotGift(0));
+			Assert.NotEmpty(Claim(calendar, 0));
+			Assert.Equal(1, LoadCalendar().GetRewardStep());
 		}
 
 		[Fact]

@@ -33,15 +33,21 @@ namespace CardDefense.Tests
 			var pets = NewFarm();
 			var seed = DataTable<TrainTable, TrainTable.Item>.Instance.GetData(30700003);
 			var food = DataTable<TrainTable, TrainTable.Item>.Instance.GetData(30700001);
+			int start = VariableTable.GetSystemValue<int>("happiness_start");
 
-			// The seeding screen fills the plot's record with the seed and sends it.
-			long before = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			// The seeding screen fills the plot's record with the seed and sends it: a seed not held plants nothing.
 			var plot = pets.GetPetData(1);
+			plot.happinessCurrent = start;
 			plot.petColor = (PetProto.PetColor)seed.color;
 			plot.petType = PetProto.PetType.Immature;
 			plot.ItemId = seed.id;
+			Assert.Equal(new[] { 1 }, Game.Await<List<int>>(done => { pets.CreatePet(new List<PetProto> { plot }, done); return null; }));
+			Assert.Equal(0, Kept(pets).Single(p => p.petId == 1).ItemId);
+			Assert.Equal(1, Game.Await<int>(done => { pets.BuyPetItem(seed.id, done); return null; }));
+			long before = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			var notCreated = Game.Await<List<int>>(done => { pets.CreatePet(new List<PetProto> { plot }, done); return null; });
 			Assert.Empty(notCreated);
+			Assert.Equal(0, Game.Items().Count(seed.id));
 			var kept = Kept(pets).Single(p => p.petId == 1);
 			Assert.Equal(seed.id, kept.ItemId);
 			Assert.Equal(PetProto.PetColor.Red, kept.petColor);
@@ -49,11 +55,17 @@ namespace CardDefense.Tests
 			Assert.InRange(kept.createTimeTicks, before, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 			Assert.Equal(kept.createTimeTicks + (long)(seed.growTime * 60), kept.bigTimeTicks);
 
-			// Feeding names only the plot and the food.
-			var fed = Game.Await<List<int>>(done => { pets.FeedFood(new List<PetProto> { new PetProto { petId = 1, ItemId = food.id } }, done); return null; });
-			Assert.Equal(new[] { 1 }, fed);
+			// Feeding names only the plot and the food, one entry a feed, and takes the food: none held feeds nothing.
+			var feeds = Enumerable.Range(0, (180 - start) / (int)food.fullHappiness).Select(i => new PetProto { petId = 1, ItemId = food.id }).ToList();
+			Assert.Empty(Game.Await<List<int>>(done => { pets.FeedFood(feeds, done); return null; }));
+			feeds.ForEach(f => Assert.Equal(1, Game.Await<int>(done => { pets.BuyPetItem(food.id, done); return null; })));
+			var fed = Game.Await<List<int>>(done => { pets.FeedFood(feeds, done); return null; });
+			Assert.Equal(feeds.Select(f => 1), fed);
+			Assert.Equal(0, Game.Items().Count(food.id));
 			Assert.Equal(seed.id, pets.GetPetData(1).ItemId);
-			Assert.Equal(kept.happinessCurrent + food.fullHappiness, pets.GetPetData(1).happinessCurrent);
+			// Fed from happiness_start, the pet reaches the top harvest band (180, PanelTrain.cs:1199).
+			Assert.Equal(start + feeds.Count * food.fullHappiness, pets.GetPetData(1).happinessCurrent);
+			Assert.True(pets.GetPetData(1).happinessCurrent >= 180);
 			Assert.Equal(pets.dataCount, Kept(pets).Count);
 
 			int ap = Game.Items().GetActionPoint();
@@ -77,6 +89,8 @@ namespace CardDefense.Tests
 			Assert.Equal(1, Game.Await<int>(done => { pets.SetContainner(30700002, done); return null; }));
 			Assert.Equal(1, Game.Await<int>(done => { pets.BuyPetItem(seedShop.CommodityId, done); return null; }));
 			var farm = Game.Await<FarmProto>(done => { pets.GetFarm(done); return null; });
+			// PanelTrain.InitSceneLvExp looks the farm's level up in db_trainexp.
+			Assert.NotNull(DataTable<TrainExpTable, TrainExpTable.Item>.Instance.GetData(farm.SceneLevel));
 
 			Assert.Equal(30700004, farm.currentBackground);
 			Assert.Equal(30700002, farm.currentContainer);

@@ -73,6 +73,8 @@ namespace CardDefense.Tests
 			var like = Game.Await<FriendListItemSQLService.LikeFriendResult>(done => item.LikeFriend(a.Id, done));
 			Assert.Equal(ClientResponseProto.Result.Success, like.ResultState);
 			Assert.Equal(1, like.LikeCount);
+			// A second like of the same friend is refused, as the screen refuses it.
+			Assert.Equal(ClientResponseProto.Result.Fail, Game.Await<FriendListItemSQLService.LikeFriendResult>(done => item.LikeFriend(a.Id, done)).ResultState);
 
 			Assert.Equal(0, Game.Await<int>(done => item.DeleteFriend(a.Id, done)));
 			Assert.Empty(FriendIds());
@@ -85,7 +87,10 @@ namespace CardDefense.Tests
 		public void AHeartGoesOncePerFriendSpendsTheHeartCountAndReachesTheFriendsGiftTier()
 		{
 			var a = Game.NewPlayer();
-			Game.Await<OwnCardData[]>(done => Game.Service<PlayerService>().RecordGuild(2, done));
+			// The default lead, db_maincharacter row 1, as the client's NewGame records it.
+			Game.Await<OwnCardData[]>(done => Game.Service<PlayerService>().RecordGuild(1, done));
+			int guild = DataTable<SelectLeadRoleTable, SelectLeadRoleTable.Item>.Instance.GetData(1).color;
+			Assert.NotNull(DataTable<FacebookInviteExchangeTable, FacebookInviteExchangeTable.Item>.Instance.GetData(guild));
 			var b = Game.NewPlayer();
 			MakeFriends(a, b);
 			var social = Game.Service<SocialMainPanelSQLService>();
@@ -99,7 +104,7 @@ namespace CardDefense.Tests
 			Assert.Equal(ClientResponseProto.Result.Success, given.ResultState);
 			Assert.True(given.NewItemData.HaveAddHeartPoint);
 			// The shipped first tier of a's db_heart_gift row (a's guild) takes one heart: its item is earned and the next tier starts.
-			var tiers = DataTable<FriendGatherHeartExchangeTable, FriendGatherHeartExchangeTable.Item>.Instance.GetData(1);
+			var tiers = DataTable<FriendGatherHeartExchangeTable, FriendGatherHeartExchangeTable.Item>.Instance.GetData(guild);
 			Assert.Equal(1, tiers.heartgiftItemAccounts[0]);
 			Assert.Equal(tiers.heartgiftItemIDs[0], given.ExchangeItemId);
 			Assert.Equal(1, given.NewItemData.ExchangeItemIndex);

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using CardDefense;
 using Xunit;
@@ -39,26 +40,42 @@ namespace CardDefense.Tests
 			Assert.Equal(gold + 1000, items.Count(30300004));
 			Assert.Equal(1, LoadVip().Get().buyGoldTimes);
 			Assert.Equal(gems - VariableTable.GetSystemValue<int>("buy_gold_gem"), Game.Items().GetSoulGem());
+
+			// The screen sends a purchase whatever is left: past the level's gem_gold_limit the server refuses it.
+			while (vip.GetGoldTimes() > 0) Assert.NotNull(Game.Await<List<DataProto>>(done => { vip.addGoldTimes(1, done); return null; }));
+			Assert.Null(Game.Await<List<DataProto>>(done => { vip.addGoldTimes(1, done); return null; }));
+			Assert.Equal(gems - 5 * VariableTable.GetSystemValue<int>("buy_gold_gem"), Game.Items().GetSoulGem());
 		}
 
 		[Fact]
-		public void RaisingTheVipLevelTakesTheLimitsFromTheNextLevelsRow()
+		public void VipRunesCountAsExpAndSpillOverLevelsTakingTheLimitsFromTheNewLevelsRow()
 		{
 			Game.NewPlayer();
 			var vip = LoadVip();
 			Assert.Equal(0, vip.GetVipLevel());
 			// The runes it takes, bought with gems.
 			Assert.NotNull(Game.Await<List<DataProto>>(done => { vip.addRuneTimes(1, done); return null; }));
-			int runes = Game.Items().Count(30300002);
+			Assert.NotNull(Game.Await<List<DataProto>>(done => { vip.addRuneTimes(1, done); return null; }));
+			int runes = Game.Items().Count(30300002), need = VariableTable.GetSystemValue<int>("vipexp_rune_need");
+			Action click = () => { bool done = false; vip.AddVipLv(() => done = true); Assert.True(Game.Run(() => done)); };
 
-			bool done = false;
-			vip.AddVipLv(() => done = true);
-			Assert.True(Game.Run(() => done));
+			// A click's runes are exp, shown against the next level's rune_exp.
+			click();
+			Assert.Equal(0, vip.GetVipLevel());
+			Assert.Equal(need, vip.GetVipExp());
 
-			Assert.Equal(1, vip.GetVipLevel());
-			Assert.Equal(6, vip.GetApTimes());
-			Assert.Equal(1, LoadVip().GetVipLevel());
-			Assert.Equal(runes - VariableTable.GetSystemValue<int>("vipexp_rune_need"), Game.Items().Count(30300002));
+			// One click short of two levels' rune_exp, as the client's saved record tells it: the click spills over both, as VipModel.AddRune.
+			var rows = DataTable<VipTable, VipTable.Item>.Instance;
+			vip.Get().vipExp = rows.GetItemByVip(1).runeExp + rows.GetItemByVip(2).runeExp - need;
+			vip.TestNetworkSave();
+			Assert.True(Game.Run(() => Network.Instance.IsDone), "requests still unanswered");
+			click();
+
+			Assert.Equal(2, vip.GetVipLevel());
+			Assert.Equal(0, vip.GetVipExp());
+			Assert.Equal(rows.GetItemByVip(2).gemApLimit, vip.GetApTimes());
+			Assert.Equal(2, LoadVip().GetVipLevel());
+			Assert.Equal(runes - 2 * need, Game.Items().Count(30300002));
 		}
 
 		[Fact]
@@ -73,6 +90,11 @@ namespace CardDefense.Tests
 			items = Game.Items();
 			Assert.Equal(ap + player.MaxActionPoint, items.GetActionPoint());
 			Assert.Equal(gems - price, items.GetSoulGem());
+
+			// VipExchangeDailog.ApNotEnough sends the purchase whatever is left: past gem_ap_limit the server refuses it.
+			var vip = LoadVip();
+			while (vip.GetApTimes() > 0) Assert.NotNull(Game.Await<List<DataProto>>(done => { vip.addApTimes(price, done); return null; }));
+			Assert.Null(Game.Await<List<DataProto>>(done => { vip.addApTimes(price, done); return null; }));
 		}
 	}
 }
