@@ -44,7 +44,7 @@ namespace CardDefense.Tests
 			// The screen sends a purchase whatever is left: past the level's gem_gold_limit the server refuses it.
 			while (vip.GetGoldTimes() > 0) Assert.NotNull(Game.Await<List<DataProto>>(done => { vip.addGoldTimes(1, done); return null; }));
 			Assert.Null(Game.Await<List<DataProto>>(done => { vip.addGoldTimes(1, done); return null; }));
-			Assert.Equal(gems - 5 * VariableTable.GetSystemValue<int>("buy_gold_gem"), Game.Items().GetSoulGem());
+			Assert.Equal(gems - DataTable<VipTable, VipTable.Item>.Instance.GetItemByVip(0).gemGoldLimit * VariableTable.GetSystemValue<int>("buy_gold_gem"), Game.Items().GetSoulGem());
 		}
 
 		[Fact]
