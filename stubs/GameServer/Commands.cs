@@ -210,7 +210,7 @@ namespace GameServer
 					state.Player.Exp += exp;
 					for (var rank = Row("db_rankexp", state.Player.Rank); rank != null && state.Player.Exp >= Int(rank, "maxExp"); rank = Row("db_rankexp", ++state.Player.Rank))
 						state.Player.Exp -= Int(rank, "maxExp");
-					foreach (var fighter in Enumerable.Range(1, 4).Select(i => Find<OwnCardProto>(state, Formation(state).GetPosition((FormationGroup)teamId, i))).Where(c => c != null))
+					foreach (var fighter in Team(state, (FormationGroup)teamId).Where(c => c != null))
 						Raise(fighter, exp);
 					int questType = Int(finishedRow, "type"), trigger = Int(p, "TriggerType");
 					// The finish reward is given once, as the step reaches flag_count: the client reads it as the treasure
@@ -790,11 +790,11 @@ namespace GameServer
 			return (FormationProto)Single(state, typeof(FormationProto));
 		}
 
-		/// <summary>The cards at slots 1-4 of the player's master group (null where a slot is empty).</summary>
-		OwnCardProto[] Team(PlayerState state)
+		/// <summary>The cards at slots 1-4 of a group, the player's master group by default (null where a slot is empty).</summary>
+		OwnCardProto[] Team(PlayerState state, FormationGroup? group = null)
 		{
 			var team = state.Of(typeof(FormationProto)).OfType<FormationProto>().FirstOrDefault() ?? new FormationProto();
-			return Enumerable.Range(1, 4).Select(i => Find<OwnCardProto>(state, team.GetPosition(team.masterGroup, i))).ToArray();
+			return Enumerable.Range(1, 4).Select(i => Find<OwnCardProto>(state, team.GetPosition(group ?? team.masterGroup, i))).ToArray();
 		}
 
 		/// <summary>The player's PvP rank (1 the best): players not yet ranked come in below, in the order they joined.</summary>
