@@ -23,6 +23,7 @@ namespace GameServer
 			public readonly HashSet<string> Receipts = new HashSet<string>();
 			public int FriendGifts;
 			public DateTime HeartDay;
+			public DateTime VipDay;
 			public readonly HashSet<string> TakenQuests = new HashSet<string>();
 			public int TeamId;
 
@@ -213,11 +214,11 @@ namespace GameServer
 					foreach (var fighter in Team(state, (FormationGroup)teamId).Where(c => c != null))
 						Raise(fighter, exp);
 					int questType = Int(finishedRow, "type"), trigger = Int(p, "TriggerType");
-					// The finish reward is given once, as the step reaches flag_count: the client reads it as the treasure
-					// of type 3 (QuestCollection.BattleFinished) and pays it out as the quest clears (PanelQuest).
+					// The finish reward is given once, as the step reaches flag_count: answered as the item given, which the
+					// client adds as it adds the drops, and as the treasure of type 3 that PanelQuest shows as the quest clears.
 					if ((trigger == 1 || trigger == 3) && (questType % 10 == 1 || questType == 4 || questType == 8 || questType == 9) && ++finished.Current == Int(finishedRow, "flagCount") && Int(finishedRow, "finishReward") > 0)
 					{
-						Give(state, Int(finishedRow, "finishReward"), Int(finishedRow, "rewardCount"), false);
+						data.AddRange(Give(state, Int(finishedRow, "finishReward"), Int(finishedRow, "rewardCount"), false));
 						data.Add(new QuestTreasureProto { treasureType = 3, itemData = new OwnItemProto { ItemId = Int(finishedRow, "finishReward"), Count = Int(finishedRow, "rewardCount"), PlayerId = state.Player.Id } });
 					}
 					return response;
@@ -472,7 +473,7 @@ namespace GameServer
 					if (cmd.EndsWith("reset.all", StringComparison.Ordinal) && path == "longbattle") state.Of(typeof(LongBattleCharacterProto)).Clear();
 					return response;
 				case "vip/get.all":
-					data.Add(Single(state, typeof(VipProto)));
+					data.Add(Vip(state));
 					return response;
 				case "vip/add.viplv":
 				case "vip/add.goldtimes":
@@ -483,7 +484,7 @@ namespace GameServer
 					// the level's db_vip row names as VipCollection.GetGoldTimes and the like read it (gem_ap_limit for
 					// AP, gem_gold_limit for the rest), and the amount db_variable names for it (AP: the rank's max_ap).
 					// A VIP level click pays its runes as exp, which levels up as VipModel.AddRune counts it.
-					var vip = (VipProto)Single(state, typeof(VipProto));
+					var vip = Vip(state);
 					Func<int, Dictionary<string, string>> level = lv => Table("db_vip").FirstOrDefault(r => Int(r, "vip") == lv);
 					string bought = cmd == "add.goldtimes" ? "gold" : cmd == "add.tokentimes" ? "token" : cmd == "add.runetimes" ? "rune" : cmd == "add.aptimes" ? "en" : null;
 					int times = bought == "en" ? vip.buyApTimes : bought == "gold" ? vip.buyGoldTimes : bought == "token" ? vip.buyTokenTimes : vip.buyRuneTimes;
@@ -865,6 +866,15 @@ namespace GameServer
 		FriendProto.FriendListItemData Befriended(PlayerState state, long playerId)
 		{
 			return Friends(state).FirstOrDefault(f => f.FriendData.FriendPlayerId == playerId);
+		}
+
+		/// <summary>The VIP record: the times bought start again each day, as the daily purchase dialogs (VipExchangeDailog) sell them.</summary>
+		VipProto Vip(PlayerState state)
+		{
+			var vip = (VipProto)Single(state, typeof(VipProto));
+			if (state.VipDay != DateTime.Today) vip.buyApTimes = vip.buyGoldTimes = vip.buyTokenTimes = vip.buyRuneTimes = 0;
+			state.VipDay = DateTime.Today;
+			return vip;
 		}
 
 		/// <summary>The heart rows, one per friend (kept across calls, made for new friends, dropped for parted ones).</summary>

@@ -72,6 +72,9 @@ namespace CardDefense.Tests
 			Assert.True(Game.Run(() => finished));
 			int won = gold + drops.Where(d => d.ItemId == 30300004).Sum(d => d.Count) + QuestTable.Instance.GetData(1).gold;
 			Assert.Equal(won, Game.Collection<OwnItemCollection>().Count(30300004));
+			// The step reached flag_count: the client's bag has the finish reward at once, as it has the drops.
+			prizes += drops.Where(d => d.ItemId == quest.finishReward).Sum(d => d.Count);
+			Assert.Equal(prizes + quest.rewardCount, Game.Collection<OwnItemCollection>().Count(quest.finishReward));
 			Assert.Equal(won, LoadedItems().Count(30300004));
 			Assert.Equal(1, LoadedQuests().GetQuestCurrent(1));
 			// The exp as PanelVictory scales it goes to the player and to the team that fought (the lead alone).
@@ -85,7 +88,7 @@ namespace CardDefense.Tests
 			Assert.Equal(new[] { 2, left }, new[] { cards.Find(c => c.Id == lead.Id).Lv, cards.Find(c => c.Id == lead.Id).Exp });
 			Assert.All(cards.ToList().Where(c => c.Id != lead.Id), c => Assert.Equal(0, c.Exp));
 
-			// The step reached flag_count: the finish reward came as the treasure of type 3 and was given; a second win
+			// The finish reward also came as the treasure of type 3 and was given; a second win
 			// (no battle.start, no team) gives it and the cards nothing more.
 			var reward = QuestManager.Instance.FinishTreasureInfo;
 			Assert.Equal(new[] { quest.finishReward, quest.rewardCount }, new[] { reward.itemId, reward.count });
@@ -184,6 +187,27 @@ namespace CardDefense.Tests
 			Assert.True(Game.Run(() => loaded));
 			Assert.Empty(service.characters);
 			UnityEngine.Object.Destroy(go);
+		}
+
+		[Fact]
+		public void AWonLongBattleRaisesTheLongBattleTeamQuestManagerSends()
+		{
+			var lead = Play.PlayerWithLead();
+			Play.Place(FormationGroup.LongBattle, 1, lead);
+			var quests = LoadedQuests();
+
+			// QuestManager.QuestBattle's team for a long battle.
+			Assert.NotNull(Game.Await<List<DataProto>>(done => { quests.BattleStart(118, (int)BattleGroup.Super, Quest, done); return null; }));
+			bool finished = false;
+			quests.BattleFinished(118, Quest, true, null, () => finished = true);
+			Assert.True(Game.Run(() => finished));
+
+			var cards = Game.Collection<OwnCardCollection>();
+			cards.Load();
+			Play.Settle();
+			var raised = cards.Find(c => c.Id == lead.Id);
+			int left = QuestTable.Instance.GetData(118).exp - CardExpTable.Instance.GetTargetExp(1, lead.CardItem.rarity);
+			Assert.Equal(new[] { 2, left }, new[] { raised.Lv, raised.Exp });
 		}
 
 		[Fact]

@@ -1,11 +1,10 @@
 namespace CardDefense
 {
 	/// <summary>
-	/// Team numbers sent with quest/battle.start besides the formation groups (1..6); long battles
-	/// always fight with the Super group.
+	/// The team sent with quest/battle.start for a long battle: the long battle's formation group.
 	/// </summary>
 	public enum BattleGroup
 	{
-		Super = 7,
+		Super = (int)FormationGroup.LongBattle,
 	}
 }
