@@ -249,7 +249,7 @@ namespace AlbeRex
 
 				if (findIndex > 0) {
 					newList = newList.GetRange(findIndex, source.Length - findIndex);
-					newList.InsertRange(newList.Count, source.Except(newList));
+					newList.InsertRange(newList.Count, new List<T>(source).GetRange(0, findIndex));
 					source = newList.ToArray();
 				}
 				return source;
@@ -263,12 +263,12 @@ namespace AlbeRex
 				int findIndex = source.IndexOf(find);
 				if (findIndex > 0) {
 					List<T> newLst = source.GetRange(findIndex, source.Count - findIndex);
-					newLst.InsertRange(newLst.Count, source.Except(newLst));
+					newLst.InsertRange(newLst.Count, source.GetRange(0, findIndex));
 					source = newLst;
 				}
 				return source;
 			}
-			return null;
+			return source;
 		}
 
 		public static int RemoveQueueElement<T>(Queue<T> queue, T element)
@@ -779,7 +779,7 @@ namespace AlbeRex
 			if (!string.IsNullOrEmpty(v) && finds.Length > 0) {
 				for (int i = 0; i < finds.Length; i++) {
 					string find = finds[i];
-					if (v.IndexOf(find, 0, find.Length) > -1) return true;
+					if (find.Length <= v.Length && v.IndexOf(find, 0, find.Length) > -1) return true;
 				}
 				return false;
 			}
@@ -799,7 +799,7 @@ namespace AlbeRex
 			if (!string.IsNullOrEmpty(v) && finds.Length > 0) {
 				for (int i = 0; i < finds.Length; i++) {
 					string find = finds[i];
-					if (v.IndexOf(find, v.Length - find.Length, find.Length) > -1) return true;
+					if (find.Length <= v.Length && v.IndexOf(find, v.Length - find.Length, find.Length) > -1) return true;
 				}
 				return false;
 			}
@@ -901,7 +901,7 @@ namespace AlbeRex
 					if (!uriString.StartsWith(Uri.SchemeDelimiter)) {
 
 						int outLength = 0;
-						if (StartsWithScheme(uriString, false, out outLength)) {
+						if (StartsWithScheme(uriString, false, out outLength) && uriString.Length > outLength && uriString[outLength] == ':') {
 							uriString = uriString.Substring(outLength);
 						}
 
