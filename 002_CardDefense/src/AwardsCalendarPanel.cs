@@ -95,7 +95,7 @@ public class AwardsCalendarPanel : BaseGamePanel<AwardsCalendarPanel>, IGamePane
 				// Today, by the device clock, is unclaimed, so the next box becomes claimable. For
 				// rewardStep 3 that is BoxBg4, whose gift sits at index 3. Type 0 marks a daily
 				// claim.
-				if(lastDay != DateTime.Now.Day)
+				if(lastDay != DateTime.Now.Day && rewardStep < data.totalDay)
 				{
 					Transform CurrentBoxBg = transform.Find("Content/Scroll View/BoxBgList/BoxBg" + (rewardStep+1));
 					CurrentBoxBg.Find("Frame").gameObject.SetActive(true);
@@ -173,6 +173,10 @@ public class AwardsCalendarPanel : BaseGamePanel<AwardsCalendarPanel>, IGamePane
 	{
 		int month = DateTime.Now.Month;
 		GiftTable.Item data = DataTable<GiftTable, GiftTable.Item>.Instance.GetData(month);
+		if (data == null)
+		{
+			return false;
+		}
 		int[] conItemDays = new int[3]{data.consecutiveItemDay1,data.consecutiveItemDay2,data.consecutiveItemDay3};
 		bool needStar = false;
 		AwardsCalendarCollection awardsCalColl = DataCollectionFactory.Instance.GetDataCollection <AwardsCalendarCollection> ();
@@ -210,7 +214,8 @@ public class AwardsCalendarPanel : BaseGamePanel<AwardsCalendarPanel>, IGamePane
 				if (itemIds[i] != 0 && !loadedIcons.Contains(itemIds[i])) 
 				{
 					ItemTable.Item itemData = DataTable<ItemTable, ItemTable.Item>.Instance.GetData(itemIds[i]);
-					FileLoader.CheckAndRequest("Textures/Icons/" + itemData.smallFile, LoadType.FromCache);
+					if (itemData != null)
+						FileLoader.CheckAndRequest("Textures/Icons/" + itemData.smallFile, LoadType.FromCache);
 					loadedIcons.Add(itemIds[i]);
 				}
 			}
@@ -221,7 +226,8 @@ public class AwardsCalendarPanel : BaseGamePanel<AwardsCalendarPanel>, IGamePane
 				if (id != 0 && !loadedIcons.Contains(id)) 
 				{
 					ItemTable.Item itemData = DataTable<ItemTable, ItemTable.Item>.Instance.GetData(id);
-					FileLoader.CheckAndRequest("Textures/Icons/" + itemData.smallFile, LoadType.FromCache);
+					if (itemData != null)
+						FileLoader.CheckAndRequest("Textures/Icons/" + itemData.smallFile, LoadType.FromCache);
 					loadedIcons.Add(id);
 				}
 			}
