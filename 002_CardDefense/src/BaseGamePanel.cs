@@ -430,7 +430,10 @@ public abstract class BaseGamePanel<TMono> : AMonoSingleton<TMono> where TMono :
 		{
 			// Clears the loading flag so a coroutine that was stopped, such as by OnDisable, can
 			// start again.
-			mIsResourceLoading = false;
+			if (gameObject.activeInHierarchy == false)
+			{
+				mIsResourceLoading = false;
+			}
 			Init();
 		}
 		// False while the coroutine is still running; true only after the whole load sequence has
