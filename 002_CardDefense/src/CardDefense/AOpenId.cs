@@ -94,7 +94,7 @@ namespace CardDefense
                 // root.
                 this.MaskObj.transform.parent = this.transform.parent;
             }
-            else NGUITools.SetActive(this.MaskObj, true);
+            NGUITools.SetActive(this.MaskObj, true);
 
             yield return base.StartCoroutine(this.Work());
 
