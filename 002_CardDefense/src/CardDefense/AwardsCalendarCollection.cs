@@ -75,9 +75,11 @@ namespace CardDefense
                             ResetAll(list);
                         }
 
-                        // Indexes dataList[0] even when the list was null, so this throws if
-                        // nothing was created or loaded before.
-                        Debug.Log(string.Format("AwardsCalendar Load : data id : {0}", dataList[0].Id));
+                        // Logs dataList[0] only when a record exists.
+                        if (dataList.Count > 0)
+                        {
+                            Debug.Log(string.Format("AwardsCalendar Load : data id : {0}", dataList[0].Id));
+                        }
                     });
             }
 
