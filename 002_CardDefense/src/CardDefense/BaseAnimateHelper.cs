@@ -152,6 +152,7 @@ namespace CardDefense
             if (onFinishList != null)
             {
                 onFinishList.Clear();
+                onFinishList.Add(new EventDelegate(this.EventFinish));
             }
         }
 
