@@ -685,8 +685,10 @@ public class UICardIcon : ExampleBaseComponent, IAddon, IAmountTipAddon {
         // after a request through the cache finishes; with no loader it is loaded directly.
         if (!CardDefense.MonoSingleton<CardDefense.FileLoader>.IsNull() && !CardDefense.FileLoader.HasFile(fileName))
         {
+            var bound = Parameter;
             CardDefense.FileLoader.CheckAndRequest(fileName, (www) => 
                 {
+                    if (Parameter != bound) return;
                     var tex = LoadTexture(fileName);
                     uitexture.Display(tex);
                 }, 

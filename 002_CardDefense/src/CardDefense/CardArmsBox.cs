@@ -69,7 +69,12 @@ namespace CardDefense
                     if(!MonoSingleton<FileLoader>.IsNull() && 
                        !FileLoader.HasFile(filename))
                     {
+                        this.Parameter = card;
                         FileLoader.CheckAndRequest(filename, (www) =>{
+                            if(this.Parameter != card)
+                            {
+                                return;
+                            }
                             this.Icon.Display(LoadTexture(filename), false);
                         },LoadType.FromCache);
                     }
