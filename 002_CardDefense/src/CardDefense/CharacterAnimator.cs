@@ -150,6 +150,10 @@ namespace CardDefense
 			{
 				CharacterAnim nextAnim;
 				mAnims.TryGetValue(nextInfo.nameHash, out nextAnim);
+				if (lastNextAnim != null && lastNextAnim != lastCurrentAnim)
+				{
+					lastNextAnim.state = CharacterAnimState.Null;
+				}
 				lastNextAnim = nextAnim;
 				if (nextAnim != null)
 				{
