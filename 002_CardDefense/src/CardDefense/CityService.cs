@@ -116,7 +116,7 @@ namespace CardDefense
 							{
 								var data = response.DataList.ElementAtOrDefault(i);
 								if (data != null)
-									Debug.Log(string.Format("CityProto - DataList : clanId - {0} , isOpen - {1}", ((ClanProto)data).clanId, ((CityProto)data).isOpen));
+									Debug.Log(string.Format("CityProto - DataList : cityId - {0} , isOpen - {1}", ((CityProto)data).cityId, ((CityProto)data).isOpen));
 							}
 						}
 					}
