@@ -278,11 +278,11 @@ namespace CardDefense
                 // stays 25f.
                 if (strValue.EndsWith("%", StringComparison.Ordinal))
                 {
-                    var num = float.Parse(strValue.Substring(0, strValue.Length - 1));
+                    var num = float.Parse(strValue.Substring(0, strValue.Length - 1), CultureInfo.InvariantCulture);
                     value = num * 0.01f;
                 }
                 else
-                    value = float.Parse(strValue);
+                    value = float.Parse(strValue, CultureInfo.InvariantCulture);
                 pField.SetValue(pItem, value);
             }
             else if (pField.FieldType == typeof(int))

@@ -75,7 +75,7 @@ namespace CardDefense
 					break;
 				string[] strCols = strRow.Split(","[0]);
 				Incoming inc = new Incoming{
-					fTime = float.Parse(strCols[0]), 
+					fTime = float.Parse(strCols[0], System.Globalization.CultureInfo.InvariantCulture), 
 					iRow = int.Parse(strCols[1]),
 					iChr = int.Parse(strCols[2]),
 				};

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Reflection;
+using System.Globalization;
 using LinqTools;
 
 namespace CardDefense
@@ -65,7 +66,7 @@ namespace CardDefense
 				if(variableTable.NameValuesDic.ContainsKey(varName)) {
 					float v = 0;
 					var item = variableTable.NameValuesDic[varName];
-					if(float.TryParse(item.value, out v)) {
+					if(float.TryParse(item.value, NumberStyles.Float, CultureInfo.InvariantCulture, out v)) {
 						// Rounds up, e.g. 100 exp with a rate of 0.75 gives 75, and with 0.333
 						// gives 34.
 						return (int)Mathf.Ceil((float)targetExp * v);

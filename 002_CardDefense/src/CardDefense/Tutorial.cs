@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace CardDefense
@@ -426,15 +427,15 @@ namespace CardDefense
       // from the named object. If that object is not found, its position counts as zero.
       if (String.IsNullOrEmpty(pItem.p6))
       {
-        p2 = float.Parse(pItem.p2);
-        p3 = float.Parse(pItem.p3);
+        p2 = float.Parse(pItem.p2, CultureInfo.InvariantCulture);
+        p3 = float.Parse(pItem.p3, CultureInfo.InvariantCulture);
       }
       else
       {
         Transform Target = Utils.FindR(uiRoot, pItem.p6);
         Vector3 TargetCurVec = (Target == null) ? Vector3.zero : uiRoot.InverseTransformPoint(Target.position);
-        p2 = TargetCurVec.x + float.Parse(pItem.p2);
-        p3 = TargetCurVec.y + float.Parse(pItem.p3);
+        p2 = TargetCurVec.x + float.Parse(pItem.p2, CultureInfo.InvariantCulture);
+        p3 = TargetCurVec.y + float.Parse(pItem.p3, CultureInfo.InvariantCulture);
 
         if (Renmeto.UnityEngine.AMonoSingleton<PanelWorld>.IsAwake && Target != null)
         {
@@ -446,8 +447,8 @@ namespace CardDefense
             Transform newTarget = Utils.FindR(uiRoot, pItem.p6);
             Transform MapTrans = Renmeto.UnityEngine.AMonoSingleton<PanelWorld>.Instance.GetCameraTransform();
             Vector3 newTargetCurVec = (newTarget == null) ? Vector3.zero : MapTrans.InverseTransformPoint(newTarget.position);
-            p2 = newTargetCurVec.x + float.Parse(pItem.p2);
-            p3 = newTargetCurVec.y + float.Parse(pItem.p3);
+            p2 = newTargetCurVec.x + float.Parse(pItem.p2, CultureInfo.InvariantCulture);
+            p3 = newTargetCurVec.y + float.Parse(pItem.p3, CultureInfo.InvariantCulture);
             BoxCollider CamBox = MapTrans.GetComponent<BoxCollider>();
             CamBox.enabled = false;                                                             //剝奪世界地圖的點同作權
           }
@@ -464,16 +465,16 @@ namespace CardDefense
               Transform newTarget = Utils.FindR(uiRoot, pItem.p6);
               Transform MapTrans = Renmeto.UnityEngine.AMonoSingleton<PanelCountries>.Instance.GetCameraTransform();
               Vector3 newTargetCurVec = (newTarget == null) ? Vector3.zero : MapTrans.InverseTransformPoint(newTarget.position);
-              p2 = newTargetCurVec.x + float.Parse(pItem.p2);
-              p3 = newTargetCurVec.y + float.Parse(pItem.p3);
+              p2 = newTargetCurVec.x + float.Parse(pItem.p2, CultureInfo.InvariantCulture);
+              p3 = newTargetCurVec.y + float.Parse(pItem.p3, CultureInfo.InvariantCulture);
               arrow.transform.localPosition = new Vector3(p2, p3, 0f);
               Utils.AddChild(uiRoot, arrow);
 
               DestroyBlock(ref fullscreenBlock);
               if (!String.IsNullOrEmpty(pItem.p4) && !String.IsNullOrEmpty(pItem.p5))
               {
-                float width = float.Parse(pItem.p4);
-                float height = float.Parse(pItem.p5);
+                float width = float.Parse(pItem.p4, CultureInfo.InvariantCulture);
+                float height = float.Parse(pItem.p5, CultureInfo.InvariantCulture);
                 CreateFullscreenBlock(p2, p3, width, height);
               }
 
@@ -491,8 +492,8 @@ namespace CardDefense
       DestroyBlock(ref fullscreenBlock);
       if (!String.IsNullOrEmpty(pItem.p4) && !String.IsNullOrEmpty(pItem.p5))
       {
-        float width = float.Parse(pItem.p4);
-        float height = float.Parse(pItem.p5);
+        float width = float.Parse(pItem.p4, CultureInfo.InvariantCulture);
+        float height = float.Parse(pItem.p5, CultureInfo.InvariantCulture);
         CreateFullscreenBlock(p2, p3, width, height);
       }
     }
@@ -771,7 +772,7 @@ namespace CardDefense
 
     void WaitSeconds(TutorialTable.Item pItem)
     {
-      float seconds = float.Parse(pItem.p1);
+      float seconds = float.Parse(pItem.p1, CultureInfo.InvariantCulture);
       // A nonzero p2 waits in real time, which is not affected by Time.timeScale.
       if (!String.IsNullOrEmpty(pItem.p2) && int.Parse(pItem.p2) != 0)
       {
