@@ -22,10 +22,10 @@ namespace CardDefense
 
         string[] stateNames = Enum.GetNames(typeof(State));
         /// <summary>
-        /// Index is the state number: InScene 0 means no timeout, InEnergyBar 1 second. States
-        /// without an entry advance only when set from outside.
+        /// Index is the state number; 0 means no timeout. InScene ends on landing and InEnergyBar
+        /// on a pull; FadingOut lasts 1 second, then the orb is hidden.
         /// </summary>
-        public float[] stateTimes = new float[] { 0, 1 };
+        public float[] stateTimes = new float[] { 0, 0, 0, 1 };
 
         EnergyBar energyBar;
 
