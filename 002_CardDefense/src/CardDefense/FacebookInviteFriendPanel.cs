@@ -309,11 +309,11 @@ namespace CardDefense
             for (int i = 0; i < randomAmount; i++)
             {
                 // Next(i + 1, Count) returns Count when i is the last index. The bounds check
-                // skips that swap, which leaves the last element selected where it is.
+                // turns that into a self-swap, so the last element stays where it is and is selected.
                 var randomIndex = randomGenerator.Next(i + 1, AllIconDataList.Count);
                 if (randomIndex >= AllIconDataList.Count)
                 {
-                    continue;
+                    randomIndex = i;
                 }
                 // The GameObject names are swapped along with the list entries, so the grid's name
                 // sort moves the chosen rows to the top.
