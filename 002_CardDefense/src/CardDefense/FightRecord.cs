@@ -15,6 +15,7 @@ namespace CardDefense
 
         public FightRecord()
         {
+            fightCl = new ProtobufNetProto.FightCl();
         }
 
         public void Send()
