@@ -165,8 +165,8 @@ namespace CardDefense
 
         void AfterHit()
         {
-            // Disabling the component stops Update, so AfterHit runs only once from the landing
-            // path. A non-piercing trigger hit can still call it again.
+            // Disabling the component stops Update and further trigger hits, so AfterHit runs
+            // only once.
             enabled = false;
 
             mEnteredObjects.Clear();
@@ -202,7 +202,7 @@ namespace CardDefense
 
         void OnTriggerEnter2D( Collider2D pColl )
         {
-            if ( pColl == null ) return;
+            if ( pColl == null || !enabled ) return;
             // An object already inside the trigger is ignored until it leaves, so a piercing shot
             // hits each object at most once per entry.
             if ( mEnteredObjects.IndexOf( pColl.gameObject ) != -1 ) return;
