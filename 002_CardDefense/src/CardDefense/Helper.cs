@@ -328,9 +328,9 @@ public class ExpHelper
                     if(expItem != null)
                     {
                         treatCurrentExp = lastSurplusExp = subtraction;  // 產生出來的多餘經驗值(理論上可以用在下一次的等級)
-                        // Unlike GetTargetExp, rarity is used here without clamping, so a rarity
-                        // above 7 finds no field and fails the calculation.
-                        string targetExpPropertyName = "star" + cardData.rarity;
+                        // As in GetTargetExp, rarity is clamped to 7, so a rarity above 7 reads
+                        // field "star7".
+                        string targetExpPropertyName = "star" + Mathf.Min(cardData.rarity, 7);
                         FieldInfo expTypeField = expItem.GetType().GetField(targetExpPropertyName);
                         if (expTypeField != null)
                         {
