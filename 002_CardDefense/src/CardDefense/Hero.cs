@@ -620,8 +620,10 @@ namespace CardDefense
 
 			// pvp stage reset next skill
 			if ( mFight.autoFight && castingSkill.data.id == basicSkill.data.id) {
-				if ( !Fight.pvp )
-					SetNextSkill(skill1, false, true);
+				if ( !Fight.pvp ) {
+					if ( skill1 != null )
+						SetNextSkill(skill1, false, true);
+				}
 				// pvp ultimate cycle
 				else {
 					SkillResult result = SkillResult.AlreadyCast;
@@ -643,7 +645,7 @@ namespace CardDefense
 
 		protected override void GoCasting(Targets pTargets, Skill pSkill)
 		{
-			if ( pSkill.data != null && pSkill.data.id == skill1.data.id )
+			if ( pSkill.data != null && skill1 != null && pSkill.data.id == skill1.data.id )
 				mFight.PlaySkillAnim(this, pSkill.data.name);
 			
 			// summon
