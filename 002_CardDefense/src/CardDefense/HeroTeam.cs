@@ -32,8 +32,8 @@ namespace CardDefense
         }
 
         /// <summary>
-        /// Fills the prepared list from the saved formation, one entry per card in formation order,
-        /// with pos counting up from 0. Nothing is added when the player is not awake.
+        /// Fills the prepared list from the saved formation, one entry per card with a card item in
+        /// formation order, with pos counting up from 0. Nothing is added when the player is not awake.
         /// </summary>
         public void Prepare(LongBattleService longBattle)
         {
@@ -58,11 +58,11 @@ namespace CardDefense
                 OwnCardData ownData = e.Current;
                 OwnCardData ownEquip = ownData.Equip(CharacterEquip.Weapon);
                 CardTable.Item item = ownData.CardItem;
-                // A missing card item is only logged. The weapon lookup below still reads item, so
-                // the loop goes on with a null item.
+                // A missing card item is logged and the card is left out of the team.
                 if (item == null)
                 {
                     Debug.LogError(string.Format("{0} - own card '{1}' missing card item '{2}'", ToString(), ownData.Id, ownData.CardId));
+                    continue;
                 }
                 // realWeapon tells an equipped weapon apart from the card's default weapon, which
                 // is looked up by weaponCardid.
@@ -257,9 +257,10 @@ namespace CardDefense
                                 break;
                             default:
                                 Debug.LogError(string.Format("{0}: invalid classType {1}", this, hpd.chrData.classType));
-                                // An unknown class ends the whole method, so later heroes are not
-                                // created and enteringHeroCount is never increased.
-                                return;
+                                // An unknown class leaves the hero where it stands, so it is not
+                                // counted as entering.
+                                enteringHeroCount--;
+                                goto NextHero;
                         }
                     } while (tileOccupied[startPosition.y, startPosition.x]);
                 }
@@ -293,6 +294,7 @@ namespace CardDefense
                 {
                     hero.MoveTo(ft);
                 }
+            NextHero: ;
             }
 
             enteringHeroCount += mHeroes.Count;
@@ -373,8 +375,8 @@ namespace CardDefense
                 Vector2 v2Dir = Vector2.zero;
 
                 // Only heroes after index i are searched, so each pair is looked at once, from its
-                // earlier member. Two heroes on the same spot give m = 0, and the division below
-                // then produces NaN.
+                // earlier member. Two heroes on the same spot give m = 0 and are pushed apart along
+                // the x axis.
                 for (int j = i + 1; j < mHeroes.Count; j++)
                 {
                     Hero heroB = mHeroes[j];
@@ -392,7 +394,7 @@ namespace CardDefense
                     if (dist != null && dist.Value <= m) continue;
                     dist = m;
                     heroNear = heroB;
-                    v2Dir = v2B2A / m;
+                    v2Dir = m > 0f ? v2B2A / m : Vector2.right;
                 }
 
                 if (dist != null)
