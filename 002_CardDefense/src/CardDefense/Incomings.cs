@@ -64,6 +64,11 @@ namespace CardDefense
 
 			string strCSV = textAsset.text;
 			this.Clear();
+			for (int i = 0; i < waves.Count; i++) {
+				if ( waves[i].go != null )
+					GameObject.Destroy(waves[i].go);
+			}
+			waves.Clear();
 			lastTime = 0f;
 			lastWaveTime = 0f;
 			// Each line is time,row,character[,flag]. Reading stops at the first empty line, so
