@@ -57,6 +57,8 @@ public class NetworkFrame : Network.Frame {
 
 		if (string.IsNullOrEmpty(networkUrl)) {
 			Debug.LogError(string.Format("{0} - request url is null", ToString()));
+			HandleException(new ArgumentException("request url is null or empty"));
+			return;
 		}
 
 		WebRequest request = WebRequest.Create(networkUrl);
