@@ -378,7 +378,7 @@ namespace CardDefense
 									OwnCardData owner = refOwner[pos];
 									if (owner != null && owner != this)
 									{
-										owner.Equip1RefId = 0;
+										owner.Equip(CharacterEquip.Weapon, null);
 									}
                                 }
                             }
