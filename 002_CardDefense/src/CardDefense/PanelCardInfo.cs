@@ -678,12 +678,12 @@ namespace CardDefense
 						UIIcon icon = selectUICard.GetComponent<UIIcon>();
 						if (icon != null)
 						{ 
-							equipData = (CardTable.Item) icon.Parameter;	
+							equipData = ParseCardItem(icon.Parameter);	
 						}
 					}
 					else
 					{
-						equipData = (CardTable.Item) equipIcon.Parameter;
+						equipData = ParseCardItem(equipIcon.Parameter);
 					}
 					return equipData;
 				}
