@@ -591,6 +591,7 @@ namespace CardDefense {
                 // The table item is mapped back to the owned card before the same branching as the
                 // OwnCardData overload.
                 var __cardData = DataCollectionFactory.Instance.GetDataCollection<OwnCardCollection>().Find(oc => oc.CardItem == cardItem);
+                if (__cardData == null) return;
                 var __p = this._PartDic[CurrentPart];
                 var __target = __p.Target;
                 var __panelTarget = __target.gameObject;
