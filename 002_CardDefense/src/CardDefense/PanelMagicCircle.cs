@@ -266,6 +266,7 @@ namespace CardDefense
             // Because placement stops at the first empty item, any bound items after an empty one
             // are never placed.
             if ( !heroItem.icon.HasParameter ) return;
+            if ( cell.icon != null ) return;
 
             Transform t = ( Transform ) GameObject.Instantiate( heroItem.transform, Vector3.zero, Quaternion.identity );
             Utils.AddChild( cell.transform, t );
@@ -403,11 +404,12 @@ namespace CardDefense
             string[] parts = loginPack.MagicCircle.Split( ',' );
             if ( parts.Length == 0 ) return false;
 
+            SetFirstCircle();
+
             int id;
             if ( int.TryParse( parts[ 0 ], out id ) )
             {
-                // If the saved circle id matches no circle, no circle is selected. Cell presses
-                // then fail on a null currentColor.
+                // If the saved circle id matches no circle, the first circle stays selected.
                 foreach ( KeyValuePair<string, Circle> kv in circleDict )
                 {
                     Circle circle = kv.Value;
