@@ -545,7 +545,7 @@ namespace GameServer
 				case "SocialMainPanel/GetPlayerInfo":
 					// One heart to give to each friend not yet given one.
 					answer["CurrentHeartPointCount"] = Hearts(state).Count(h => !h.HaveAddHeartPoint).ToString(CultureInfo.InvariantCulture);
-					answer[" CurrentFriendCount"] = Friends(state).Count.ToString(CultureInfo.InvariantCulture);
+					answer["CurrentFriendCount"] = Friends(state).Count.ToString(CultureInfo.InvariantCulture);
 					answer["MaxFriendCount"] = Variable("friend_max").ToString(CultureInfo.InvariantCulture);
 					return response;
 				case "Friend/GetRandomPlayer":

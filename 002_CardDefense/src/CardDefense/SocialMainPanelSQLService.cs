@@ -8,7 +8,7 @@ namespace CardDefense
         private const string FilterInServer = "SocialMainPanel";
         private const string GetPlayerInfoCommand = "GetPlayerInfo";
         private const string CurrentHeartPointCountName = "CurrentHeartPointCount";
-        private const string CurrentFriendCountName = " CurrentFriendCount";
+        private const string CurrentFriendCountName = "CurrentFriendCount";
         private const string MaxFriendCountName = "MaxFriendCount";
         public class GetPlayerInfoResult
         {
