@@ -162,8 +162,13 @@ namespace CardDefense
                        if (code >= 0)
                        {
                                var queryUri = new Uri(webViewUrl);
-                               // Every query pair must contain '=', otherwise indexing [1] throws.
-                               var queryStringDictionary = queryUri.Query.TrimStart('?').Split('&').ToDictionary(c => c.Split('=')[0], c => Uri.UnescapeDataString(c.Split('=')[1]));
+                               // A pair without '=' gets an empty value; a repeated key keeps its last value.
+                               var queryStringDictionary = new Dictionary<string, string>();
+                               foreach (var c in queryUri.Query.TrimStart('?').Split('&'))
+                               {
+                                   var kv = c.Split('=');
+                                   queryStringDictionary[kv[0]] = kv.Length > 1 ? Uri.UnescapeDataString(kv[1]) : "";
+                               }
                                string id;
                                if (queryStringDictionary.TryGetValue("id", out id))
                                {
