@@ -17,9 +17,13 @@ namespace CardDefense
 
         public Item CheckMapRank(int rank)
         {
+            if (this.openMapRank.Count == 0)
+            {
+                this.SetupItem();
+            }
             if (this.openMapRank.ContainsKey(rank))
             {
-                // Only maps added by SetupItem can be found; openMapRank stays empty until then.
+                // openMapRank is filled by SetupItem on the first check.
                 return this.openMapRank[rank];
             }
             return null;
