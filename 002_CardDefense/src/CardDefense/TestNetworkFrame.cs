@@ -26,6 +26,10 @@ public class TestNetworkFrame : Network.Frame {
 	WebClient client = new WebClient();
 
 	protected TestNetworkFrame() {
+		PickByType();
+	}
+
+	void PickByType() {
 		switch (type) {
 		// Any type other than 1 to 3 uses the WWW path.
 		default:
@@ -36,9 +40,9 @@ public class TestNetworkFrame : Network.Frame {
 		}
 	}
 
-	public TestNetworkFrame(byte[] bytes) : base(bytes) {}
+	public TestNetworkFrame(byte[] bytes) : base(bytes) { PickByType(); }
 	public TestNetworkFrame(Action<NetworkFrame> requestCallback, Action<NetworkFrame> responseCallback)
-		: base(requestCallback, responseCallback) {}
+		: base(requestCallback, responseCallback) { PickByType(); }
 
 	public override void Send() {
 		this.send();
@@ -144,7 +148,7 @@ public class TestNetworkFrame : Network.Frame {
 
 		isDone = true;
 
-		if(received != null) {
+		if(received != null && inStream != null) {
 			BinaryReader reader = new BinaryReader(inStream);
 			received(reader);
 
