@@ -41,9 +41,10 @@ namespace CardDefense
 				list =>
 				{
 					if (list != null) ResetAll(list);
-					// This log reads dataList[0] even when list was null, so it throws if nothing
-					// has ever been loaded.
-					UnityEngine.Debug.Log(string.Format("Vip Load : data id : {0}", dataList[0].Id  ));
+					// This log reads dataList[0] even when list was null, and is skipped while no
+					// record is held.
+					if (dataList != null && dataList.Count > 0)
+						UnityEngine.Debug.Log(string.Format("Vip Load : data id : {0}", dataList[0].Id  ));
 				});
 			}
 
