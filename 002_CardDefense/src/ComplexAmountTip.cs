@@ -41,6 +41,7 @@ public class ComplexAmountTip : SimpleAmountTip
                     value = 0;
                 }
                 
+                this.MaxValueLabel.text = value.ToString();
                 this.Amount = value;
             }
             this.MaxValueLabel.text = value.ToString();
