@@ -280,7 +280,8 @@ public class GameEvents{
 					
 				},
 				onEnd = ()=>{
-					GameEvents.playerSwitch(Player.Instance, false, false);
+					if(!backToSquareOne) GameEvents.playerSwitch(Player.Instance, false, false);
+					else Player.Instance.Hide();
 					var panelPropslibrary = PanelPropslibrary.Instance;
 					panelPropslibrary.BackToSquareOne = backToSquareOne;
 					panelPropslibrary.OnBack = ()=>{
