@@ -43,6 +43,9 @@ public abstract class ExampleBaseComponent : MonoBehaviour
             // Reading this adds a UISprite to the background unless a UITexture is already there,
             // in which case it returns null. BGUITexture follows the same rule the other way
             // round.
+            if (Background == null)
+                return null;
+
             var _background_UIexture = Background.GetComponent<UITexture>();
             
             if(_background_UIexture == null)
@@ -56,6 +59,9 @@ public abstract class ExampleBaseComponent : MonoBehaviour
     {
         get
         {
+            if (Background == null)
+                return null;
+
             var _background_UISprite = Background.GetComponent<UISprite>();
             
             if(_background_UISprite == null)
@@ -75,7 +81,7 @@ public abstract class ExampleBaseComponent : MonoBehaviour
             {
                 // Reading Background here may create the "Background" child as a side effect when
                 // it does not exist yet.
-                if (this.gameObject == Background)
+                if (Background != null)
                 {
                     _depth = Background.ComponentDepth();
                 }
