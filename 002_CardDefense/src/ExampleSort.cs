@@ -137,10 +137,10 @@ public class ExampleSort : MonoBehaviour
                     }
                 }
 
-                // When both are filtered, the negation also reversed their relative order;
+                // When both are filtered at the same level, the negation also reversed their relative order;
                 // swapping restores it so the raw values within a level stay ascending.
                 if (direction == SortDirection.Ascending && 
-                    targetLev_FiltA > 0 && targetLev_FiltB > 0)
+                    targetLev_FiltA > 0 && targetLev_FiltA == targetLev_FiltB)
                 {
                     //swap value
                     int tmp = valFromB;
