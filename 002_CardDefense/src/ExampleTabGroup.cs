@@ -190,6 +190,7 @@ public class ExampleTabGroup : ExampleBaseComponent
         else
         {
             // Deferred reposition happens in the grid's next update.
+            Grid.enabled = true;
             Grid.repositionNow = true;
         }
     }
