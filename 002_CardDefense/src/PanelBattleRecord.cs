@@ -152,7 +152,7 @@ public class PanelBattleRecord : BaseGamePanel<PanelBattleRecord>
 		// Multiplying by 10000 turns milliseconds into 100 ns DateTime ticks before the fixed
 		// offset is added. For example, 60000 ms becomes 600,000,000 ticks, which is 60 seconds.
 		long beginTime=621355968000000000+System.Convert.ToInt64(battleRecordData.battleTimeTick)*10000;
-		long currentTicks=System.DateTime.Now.Ticks-beginTime;
+		long currentTicks=System.DateTime.UtcNow.Ticks-beginTime;
 		System.TimeSpan ts=new System.TimeSpan(currentTicks);
 		
 		// Under a day, anything below a minute shows seconds and anything else shows whole
