@@ -125,7 +125,8 @@ public class PanelChat : BaseGamePanel<PanelChat>, IGamePanel
                     for(int i=0;i<list.Count;i++){
                         CreateTextObject(list[i].text);
                     }
-                    newistTextId = list[list.Count-1].Id;
+                    if(list.Count>0)
+                        newistTextId = list[list.Count-1].Id;
                 }          
                 scrollViewBox.Refresh(true);
                 var bound = scrollview.bounds;
