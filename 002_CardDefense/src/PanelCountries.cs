@@ -1366,7 +1366,7 @@ public class PanelCountries : BaseGamePanel<PanelCountries>, IGamePanel
                         string dotName = roadItem.roadCode + "Dot" + (data.pt + 1);
                         int currentDoc = roadColl.GetRoadCurrentDoc(roadItem.id);
                         roadColl.SetRoadCurrentDoc(roadItem.id, currentDoc + 1);
-                        CardDefense.VillageTable.Item villItem = CardDefense.DataTable<CardDefense.VillageTable, CardDefense.VillageTable.Item>.Instance.GetData(roadItem.id);
+                        CardDefense.VillageTable.Item villItem = CardDefense.DataTable<CardDefense.VillageTable, CardDefense.VillageTable.Item>.Instance.GetData(roadItem.from);
                         clanCollection.SetDollPos(QuestManager.GetCountry(villItem.clanId), dotName);
 
                         List<int> rewardItems = new List<int>();

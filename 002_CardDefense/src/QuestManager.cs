@@ -785,9 +785,7 @@ public class QuestManager : ASingleton<QuestManager>
                     return;
                 collection.SetRoadCurrentDoc(currenStreetItem.id, currentDoc + 1);
 
-                VillageTable.Item villageData = DataTable<VillageTable, VillageTable.Item>.Instance.GetData(currenStreetItem.id);
-                // The road id is also used as the village id to find the clan; GetData returning
-                // null here throws.
+                VillageTable.Item villageData = DataTable<VillageTable, VillageTable.Item>.Instance.GetData(currenStreetItem.from);
                 Player.Instance.SetDollPos(GetCountry(villageData.clanId), mOrginPos);
 
                 SuccessQuest();
