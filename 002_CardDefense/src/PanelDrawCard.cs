@@ -483,7 +483,7 @@ public class PanelDrawCard : AMonoSingleton<PanelDrawCard> , IGamePanel
 
     /// <summary>
     /// Where the draw ends. A lone card of cardType 10 opens its details, exactly 10 cards open the
-    /// summary, and anything else goes back to PanelKacha.
+    /// summary, and anything else goes back to the panel the draw started from.
     /// </summary>
     public void ShowCardInfo()
     {
@@ -584,8 +584,17 @@ public class PanelDrawCard : AMonoSingleton<PanelDrawCard> , IGamePanel
             }
             else
             {
-                PanelKacha.Instance.Show();
-                PanelKacha.Instance.UpdateCardInfo();
+                if (_panel == 1)
+                {
+                    PanelCombine.Instance.BackgroundShow();
+                    PanelExchange.Instance.Show();
+                    PanelExchange.Instance.UpdateCardListShow();
+                }
+                else
+                {
+                    PanelKacha.Instance.Show();
+                    PanelKacha.Instance.UpdateCardInfo();
+                }
 
                 PanelDrawCard.Quit();
             }
