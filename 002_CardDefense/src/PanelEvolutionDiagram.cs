@@ -46,7 +46,7 @@ public class PanelEvolutionDiagram : BaseGamePanel<PanelEvolutionDiagram>, IGame
                                       __EvoTable.icon2,
                                       __EvoTable.icon3,
                                       __EvoTable.icon4,
-                                      __EvoTable.icon4};
+                                      __EvoTable.icon5};
             // The slot number follows the icon's position, not the count of filled icons. For
             // example, icon1=0 and icon2=500 store 500 under slot 1.
             var tmpNumber = 0;
