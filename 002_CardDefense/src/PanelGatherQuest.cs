@@ -499,7 +499,7 @@ public class PanelGatherQuest : BaseGamePanel<PanelGatherQuest>, IGamePanel
                 if (type != 4 && type % 10 != 4)
                 {
                     ItemTable.Item itemID = DataTable<ItemTable, ItemTable.Item>.Instance.GetData(item.finishReward);
-                    if (!itemID.smallFile.Equals("0"))
+                    if (itemID != null && !itemID.smallFile.Equals("0"))
                     {
                         Texture temp = FileLoader.Load<Texture>("Textures/Icons/" + itemID.smallFile);
                         if (temp != null)
