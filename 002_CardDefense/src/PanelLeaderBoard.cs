@@ -69,7 +69,7 @@ public class PanelLeaderBoard : BaseGamePanel<PanelLeaderBoard>
 
 
 			// Seat -1 is skipped and seat 0 counts as seat 1. The portrait set above is
-			// overwritten by the seat-1 card, and the last such seat visited wins.
+			// only refreshed from the leader's own card.
 			formationCollection.Foreach( (party, seatNo, oc) => {
             if (seatNo != -1)
             {
@@ -78,7 +78,7 @@ public class PanelLeaderBoard : BaseGamePanel<PanelLeaderBoard>
 				}
 
                 CardTable.Item item = oc.CardItem;
-                if(seatNo == 1){
+                if(seatNo == 1 && item == leaderIem){
 			    myLeaderTexture.mainTexture = FileLoader.Load<Texture2D>("Textures/Icons/" + item.smallFile);
 				}
 
