@@ -285,7 +285,7 @@ public class PanelMenuPage : BaseGamePanel<PanelMenuPage>, IGamePanel
         if (this.charactersItem.Count > 1)
         {
             int temp = Convert.ToInt32(this.pos) + Convert.ToInt32(this.movingOffer);
-            while (!this.charactersItem.ContainsKey(4 - temp))
+            while (temp < 4 && !this.charactersItem.ContainsKey(4 - temp))
             {
                 this.movingOffer++;
                 temp = Convert.ToInt32(this.pos) + Convert.ToInt32(this.movingOffer);
@@ -336,13 +336,13 @@ public class PanelMenuPage : BaseGamePanel<PanelMenuPage>, IGamePanel
         this.movingOffer = 1;
         if (this.charactersItem.Count > 1)
         {
-            // temp 0 is treated as 4, so the slot checked is 4 - 4 = 0 instead of 4.
+            // temp 0 is treated as 4, that is slot 0, where the search stops.
             int temp = Convert.ToInt32(this.pos) - Convert.ToInt32(this.movingOffer);
             if (temp == 0)
             {
                 temp = 4;
             }
-            while (!this.charactersItem.ContainsKey(4 - temp))
+            while (temp < 4 && !this.charactersItem.ContainsKey(4 - temp))
             {
                 this.movingOffer++;
                 temp = Convert.ToInt32(this.pos) - Convert.ToInt32(this.movingOffer);
