@@ -79,6 +79,8 @@ public class PanelParty : BaseGamePanel<PanelParty>, IGamePanel
 
     int BackToPanel = 0;
 
+    UICenterOnChildPlus.RecenterEvent recenterAction;
+
     #region ActionName
 
     State mState;
@@ -218,6 +220,9 @@ public class PanelParty : BaseGamePanel<PanelParty>, IGamePanel
 
         });
 
+        if (recenterAction != null)
+            UICenterOnChildPlus.OnRecenterAdded -= recenterAction;
+        recenterAction = action;
         UICenterOnChildPlus.OnRecenterAdded += action;
 
         selectPartyObj.SetActive(true);
@@ -654,7 +659,7 @@ public class PanelParty : BaseGamePanel<PanelParty>, IGamePanel
         {
             CardTable.Item itemFriend = selectHelper;
 
-            if (teamNo.Contains(m_selectTeam))
+            if (m_selectTeam >= 0 && m_selectTeam < teamNo.Count)
             {
                 formationCollection.SelectBattleGroup = AlbeRex.EnumUtils.GetEnumValue<FormationGroup>(teamNo[m_selectTeam]);
             }
@@ -771,6 +776,12 @@ public class PanelParty : BaseGamePanel<PanelParty>, IGamePanel
         }
 
         BackToPanel = 0;
+
+        if (recenterAction != null)
+        {
+            UICenterOnChildPlus.OnRecenterAdded -= recenterAction;
+            recenterAction = null;
+        }
 
         PanelCardInfo.Quit();
         PanelParty.Quit();
