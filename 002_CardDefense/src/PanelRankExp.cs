@@ -192,7 +192,11 @@ public class PanelRankExp : AMonoSingleton<PanelRankExp>, IGamePanel
         RankTable.Item current_rank = RankTable.Instance.GetData(playerData.CurrentRank);
         // After a skip, FinishAnim owns the bar. This stops the level-by-level recursion.
         if (finishSkip) { return; }
-        if (next_add >= current_rank.maxExp)
+        if (playerData.CurrentRank == 100)
+        {
+            next_add = Mathf.Min(next_add, current_rank.maxExp);
+        }
+        if (next_add >= current_rank.maxExp && playerData.CurrentRank < 100)
         {
             next_add -= current_rank.maxExp;                        //扣除該等級本身經驗
             // The remainder is stored before the tween runs, so player data is already correct if
