@@ -204,7 +204,7 @@ public class PanelSetting : BaseGamePanel<PanelSetting>, IGamePanel {
 
             window.AddEventClick(UIDialogueWindow.EventUsage.Confirm, (w) =>
             {
-                GameEvents.AlphaWait(this.handleOpenId(DataCollectionFactory.CurrentPlayerData, null, (r) =>
+                GameEvents.AlphaWait(this.handleOpenId(DataCollectionFactory.CurrentPlayerData, this.gameObject, (r) =>
                 {
                     if (r == 1)
                     {
