@@ -166,7 +166,7 @@ public class PanelTrain : BaseGamePanel<PanelTrain>, IGamePanel
 
                     // The form named by changeId is requested as well.
                     TrainTable.Item changeItem = DataTable<TrainTable, TrainTable.Item>.Instance.GetData(petItem.changeId);
-                    if (!Utils.IsBlank(changeItem.modelName))
+                    if (changeItem != null && !Utils.IsBlank(changeItem.modelName))
                     {
                         RequestPetModel(changeItem);
                     }
@@ -645,7 +645,8 @@ public class PanelTrain : BaseGamePanel<PanelTrain>, IGamePanel
         // entry, and only its first hour is the bonus window. Example with the first two hours 8
         // and 12: at 8:30 period 1 is active until 9:00; at 10:15 the labels show the coming
         // window 12:00 to 13:00 as period 2. The sixth period wraps to train_time[0] on the next
-        // day. A period is found only when its hour is below the next entry.
+        // day. A period is found when its hour is below the next entry, or for the sixth, across
+        // midnight.
         if (now.Ticks > prolific_nextTimeTick)
         {
             for (int i = 0; i < 6; i++)
@@ -661,19 +662,20 @@ public class PanelTrain : BaseGamePanel<PanelTrain>, IGamePanel
                 else
                 {
                     next = train_time[0];
-                    plusDay = 1;
+                    if (now.Hour >= time)
+                        plusDay = 1;
                 }
 
-                if (now.Hour >= time && now.Hour < next)
+                if ((now.Hour >= time && now.Hour < next) || (i == 5 && (now.Hour >= time || now.Hour < next)))
                 {
-                    if (now.Hour < time + 1)
+                    if (now.Hour >= time && now.Hour < time + 1)
                     {
                         prolific_time_startLb.text = string.Format("{0}:00", time);
                         prolific_time_endLb.text = string.Format("{0}:00", time + 1);
                         IsProlific_period = true;
                         // End of the active window. OnKeepUpdate checks it every frame and hides
                         // the banner once it has passed.
-                        prolific_timeTicks = new DateTime(now.Year, now.Month, now.Day + plusDay, time + 1, 0, 0).Ticks;
+                        prolific_timeTicks = now.Date.AddHours(time + 1).Ticks;
                         top_prolific_periodLb.text = (i + 1).ToString();
                         TimeSpan span = new TimeSpan(prolific_timeTicks - now.Ticks);
                         // Hours and minutes are shown without padding, so five minutes reads 0:5.
@@ -695,7 +697,7 @@ public class PanelTrain : BaseGamePanel<PanelTrain>, IGamePanel
 
                     // Sets when to recompute: not before the next period's start hour.
                     // OnKeepUpdate compares against this every frame.
-                    prolific_nextTimeTick = new DateTime(now.Year, now.Month, now.Day + plusDay, next, 0, 0).Ticks;
+                    prolific_nextTimeTick = now.Date.AddDays(plusDay).AddHours(next).Ticks;
                     prolific_periodLb.text = prolific_period.ToString();
                 }
             }
@@ -1246,6 +1248,7 @@ public class PanelTrain : BaseGamePanel<PanelTrain>, IGamePanel
             // When no drop is rolled, nothing is credited or tracked for this slot.
             if (info == null)
             {
+                petAllHarvestDict.Remove(Id);
                 return;
             }
             itemDrop = info.item as ItemTable.Item;
@@ -1872,9 +1875,9 @@ public class PanelTrain : BaseGamePanel<PanelTrain>, IGamePanel
 
     private void SendActionToServer(bool isAllHarvesting = false)
     {
-        // Only the current mode's list is sent. Lists of other modes wait until a release happens
-        // in that mode.
-        if (buttonState == ButtonState.Seeding)
+        // Only the current mode's list is sent, or the harvest list for harvest-all. Lists of other
+        // modes wait until a release happens in that mode.
+        if (buttonState == ButtonState.Seeding && !isAllHarvesting)
         {
             if (petCreateList.Count > 0)
             {
@@ -1917,7 +1920,7 @@ public class PanelTrain : BaseGamePanel<PanelTrain>, IGamePanel
                 petCreateList.Clear();
             }
         }
-        else if (buttonState == ButtonState.Feeding)
+        else if (buttonState == ButtonState.Feeding && !isAllHarvesting)
         {
             if (petFeedList.Count > 0)
             {
@@ -2104,6 +2107,7 @@ public class PanelTrain : BaseGamePanel<PanelTrain>, IGamePanel
                         }
                         else if (pet.RemoveImmediate)
                         {
+                            petAllHarvestDict.Remove(entry.Key);
                             m_removeList.Add(entry.Key);
                             pet.Destory();
                             pet = null;
