@@ -84,9 +84,12 @@ public class PanelVReward : AMonoSingleton<PanelVReward>, IGamePanel
 		_rewardList = rewardList;
 		if (count == null)
 		{
-			// With no counts given, the first reward gets a count of 1.
+			// With no counts given, each reward gets a count of 1.
 			_count = new List<int>();
-			_count.Add(1);
+			foreach (int id in rewardList)
+			{
+				_count.Add(1);
+			}
 		}
         else
         {
