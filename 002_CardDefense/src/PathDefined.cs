@@ -86,9 +86,8 @@ public partial class PathDefined : AMonoSingleton< PathDefined >
 			
 			key = key.ToLower();
 			
-			// A Path whose key index is out of range has a null KeyValue, and ToLower on it throws
-			// here rather than being skipped.
-			return this.PathList.Find( p => p.KeyValue.ToLower() == key );
+			// A Path whose key index is out of range has a null KeyValue, and is skipped here.
+			return this.PathList.Find( p => p.KeyValue != null && p.KeyValue.ToLower() == key );
 		}
 		
 		return null;
