@@ -874,7 +874,7 @@ public class Pet
             if (matureValue > CD_Food_Time)
             {
                 TimeSpan happyTime = new TimeSpan(matureValue - CD_Food_Time);
-                happiness_current -= 1 + (Convert.ToSingle(happyTime.Minutes) / Convert.ToSingle(PanelTrain.happiness_die));
+                happiness_current -= 1 + (Convert.ToSingle(happyTime.TotalMinutes) / Convert.ToSingle(PanelTrain.happiness_die));
                 double nextTime = 3d;
                 CD_Food_Time = System.DateTime.Now.AddMinutes(nextTime).Ticks;
                 Debug.Log("id : " + id + " & happiness_current : " + happiness_current);
