@@ -311,13 +311,13 @@ public class PanelWorld : BaseGamePanel<PanelWorld>,IGamePanel
         // The second target is computed when the first tween's callback runs, so it subtracts from
         // the enlarged scale. If the first tween ends on its target, a realm at scale 1 grows to
         // 1.5 in 0.5 s and settles back to 1 in 0.2 s.
-        PlayTween.Scale(clanTran.gameObject, 0.5f, new Vector3(clanTran.localScale.x + 0.5f, clanTran.localScale.y + 0.5f), () =>
+        PlayTween.Scale(clanTran.gameObject, 0.5f, new Vector3(clanTran.localScale.x + 0.5f, clanTran.localScale.y + 0.5f, clanTran.localScale.z), () =>
             {
 
                 // Swapping back to the full-colour atlas at the peak of the zoom makes the realm
                 // turn from grey to colour.
                 worldBG.atlas = Atlas;
-                PlayTween.Scale(clanTran.gameObject, 0.2f, new Vector3(clanTran.localScale.x - 0.5f, clanTran.localScale.y - 0.5f), () =>
+                PlayTween.Scale(clanTran.gameObject, 0.2f, new Vector3(clanTran.localScale.x - 0.5f, clanTran.localScale.y - 0.5f, clanTran.localScale.z), () =>
                     {
                         // OnKeepUpdate waits two more seconds after this flag is set, then runs
                         // the callback and leaves the map.

@@ -218,9 +218,8 @@ public class PlayTween
 			end = new Vector3 (1,1,1);
 		}
 
-		// The target z scale is always 0, whatever end.z is. A panel whose z scale is 1 therefore
-		// tweens its z toward 0.
-		TweenScale tScale = TweenScale.Begin(panel, duration, new Vector3(end.Value.x,end.Value.y));
+		// The target scale is end on all three axes.
+		TweenScale tScale = TweenScale.Begin(panel, duration, new Vector3(end.Value.x,end.Value.y,end.Value.z));
         tScale.from = panel.transform.localScale;
 
         if (CallbackWhenfinished != null)
