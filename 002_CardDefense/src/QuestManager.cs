@@ -700,7 +700,7 @@ public class QuestManager : ASingleton<QuestManager>
 
         if (victory)
         {
-            if (TriggerType == EventTriggerType.QuestBattle || TriggerType == EventTriggerType.RaidBattle)
+            if (TriggerType == EventTriggerType.QuestBattle || TriggerType == EventTriggerType.RaidBattle || TriggerType == EventTriggerType.NoBattle)
             {
                 if (currenItem != null)
                 {

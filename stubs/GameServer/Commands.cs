@@ -216,7 +216,7 @@ namespace GameServer
 					int questType = Int(finishedRow, "type"), trigger = Int(p, "TriggerType");
 					// The finish reward is given once, as the step reaches flag_count: answered as the item given, which the
 					// client adds as it adds the drops, and as the treasure of type 3 that PanelQuest shows as the quest clears.
-					if ((trigger == 1 || trigger == 3) && (questType % 10 == 1 || questType == 4 || questType == 8 || questType == 9) && ++finished.Current == Int(finishedRow, "flagCount") && Int(finishedRow, "finishReward") > 0)
+					if ((trigger == 1 || trigger == 3 || trigger == 4) && (questType % 10 == 1 || questType == 4 || questType == 8 || questType == 9) && ++finished.Current == Int(finishedRow, "flagCount") && Int(finishedRow, "finishReward") > 0)
 					{
 						data.AddRange(Give(state, Int(finishedRow, "finishReward"), Int(finishedRow, "rewardCount"), false));
 						data.Add(new QuestTreasureProto { treasureType = 3, itemData = new OwnItemProto { ItemId = Int(finishedRow, "finishReward"), Count = Int(finishedRow, "rewardCount"), PlayerId = state.Player.Id } });
