@@ -49,6 +49,7 @@ public class ResourceNotEnoughHandler : BaseHandler
                         dialogueEventDic.Add(
                             UIDialogueWindow.EventUsage.Cancel,
                             (UIDialogueWindow self) => {
+                                this.InvokeEventDeposit(realArgs, false);
                                 self.Close();
                             }
                         );
