@@ -278,8 +278,8 @@ public class SimpleAmountTip : ExampleBaseComponent, IAppendComponent
                             vally = 0;
                         }
                         BGUISprite.SetAnchor(componet.gameObject);
-                        BGUISprite.topAnchor.Set(0, beat);
-                        BGUISprite.bottomAnchor.Set(0, -vally);
+                        BGUISprite.topAnchor.Set(1, beat);
+                        BGUISprite.bottomAnchor.Set(1, -vally);
                         BGUISprite.leftAnchor.Set(1, -w);
                         BGUISprite.rightAnchor.Set(1, 0);
                         break;
