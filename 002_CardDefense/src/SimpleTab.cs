@@ -49,14 +49,14 @@ public class SimpleTab : ExampleTab
     }
 
     /// <summary>
-    /// Before the first full refresh, the value is worked out from the current sprite name rather
-    /// than the stored field.
+    /// Before the first full refresh, and unless a value was assigned, the value is worked out from
+    /// the current sprite name rather than the stored field.
     /// </summary>
     public override object Value
     {
         get
         {
-            if (!string.IsNullOrEmpty(_Prefix) && !isComplete)
+            if (!string.IsNullOrEmpty(_Prefix) && !isComplete && !allowSetValueOnce)
             {
                 AttachNameList();
                 return getValueMatchIndex();
