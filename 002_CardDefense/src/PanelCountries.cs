@@ -850,7 +850,7 @@ public class PanelCountries : BaseGamePanel<PanelCountries>, IGamePanel
 
                             circle.transform.localPosition = new Vector3(dotPos.x, dotPos.y, 1000f);
                             circle.transform.localScale = new Vector3(1f, 1f, 1f);
-                            circle.transform.localRotation = new Quaternion(0, 0, 0, 0);
+                            circle.transform.localRotation = Quaternion.identity;
                             //如果是目前該走的路
                             if (i == currentDoc)
                             {

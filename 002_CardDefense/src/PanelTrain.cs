@@ -1145,7 +1145,7 @@ public class PanelTrain : BaseGamePanel<PanelTrain>, IGamePanel
         go.transform.parent = transform;
         Vector3 pos = (Vector3)item.ItemValue;
         go.transform.localPosition = new Vector3(pos.x, pos.y, -50);
-        go.transform.localRotation = new Quaternion(0, 0, 0, 0);
+        go.transform.localRotation = Quaternion.identity;
         go.transform.localScale = new Vector3(1, 1, 1);
 
         Animator anim = go.GetComponent<Animator>();
@@ -1283,7 +1283,7 @@ public class PanelTrain : BaseGamePanel<PanelTrain>, IGamePanel
         go.transform.parent = transform.FindChild("Front_Panel");
         Vector3 pos = tran.localPosition;
         go.transform.localPosition = new Vector3(pos.x, pos.y + 40, pos.z);
-        go.transform.localRotation = new Quaternion(0, 0, 0, 0);
+        go.transform.localRotation = Quaternion.identity;
         go.transform.localScale = new Vector3(1, 1, 1);
 
         Animator anim = go.GetComponent<Animator>();

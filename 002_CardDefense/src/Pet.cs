@@ -420,7 +420,7 @@ public class Pet
         // The model sits 40 units below the given point. ChangePetModel adds the 40 back so
         // repeated rebuilds do not drift downward.
         tempObject.transform.localPosition = new Vector3(vec.x, vec.y - 40f, vec.z);
-        tempObject.transform.localRotation = new Quaternion(0, 0, 0, 0);
+        tempObject.transform.localRotation = Quaternion.identity;
         // vec_z is the uniform scale in x and y, taken from the stage helper or the table's
         // modelSize.
         tempObject.transform.localScale = new Vector3(vec_z, vec_z, 1);

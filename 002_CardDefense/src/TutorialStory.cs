@@ -67,7 +67,7 @@ public class TutorialStory : BaseStory, IGamePanel
     {
         transform.localScale = Vector3.one;
         transform.localPosition = Vector3.zero;
-        transform.localRotation = new Quaternion(0, 0, 0, 0);
+        transform.localRotation = Quaternion.identity;
     }
 
     void AppendTo(Transform target)
