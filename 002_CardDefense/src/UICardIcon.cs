@@ -621,6 +621,7 @@ public class UICardIcon : ExampleBaseComponent, IAddon, IAmountTipAddon {
     {
         lv = o.lv;
         cost = o.cost;
+        limitBreakLevel = o.LimitBreakLevel;
         rarity = o.rarity;
         battle = o.classType;
         arms = o.subType;
@@ -628,7 +629,6 @@ public class UICardIcon : ExampleBaseComponent, IAddon, IAmountTipAddon {
         titleName = o.name;
         titleNickName = o.title;
         lockup = o.lockUp;
-        limitBreakLevel = o.LimitBreakLevel;
         CardType ct;
         if (EnumUtils.TryGetEnumValue(o.cardType, out ct))
         {
