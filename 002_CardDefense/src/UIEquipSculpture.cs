@@ -159,6 +159,7 @@ public class UIEquipSculpture : UIIcon
             ShowClass(ViewClass);
             // The max level is passed in but not shown; the text is only "Lv.{lv}".
             LvValue(viewLvValue, viewMaxLvValue);
+            CostValue(viewCostValue);
         }
         else
         {
