@@ -481,8 +481,14 @@ public class UIItem : MonoBehaviour
     {
         if( ItemValue != null )
         {
-            // Convert.ChangeType needs the value to be TData already or to implement IConvertible;
-            // otherwise it throws InvalidCastException rather than returning null.
+            // A value that is already TData (or a subclass) is returned directly; a value that does
+            // not implement IConvertible and is not TData yields null. Other values go through
+            // Convert.ChangeType.
+            TData data = ItemValue as TData;
+            if( data != null || !( ItemValue is System.IConvertible ) )
+            {
+                return data;
+            }
             return (TData)System.Convert.ChangeType( ItemValue, typeof( TData ) );
         }
         return null;
