@@ -215,14 +215,14 @@ public class UIManufactureStatus : ExampleBaseComponent
 
 			var __spriteNameArr = _TabSpriteNamesDic[__tabClass];
 
-			// The clicked tab toggles between its two sprites and shows its children. Every other
+			// The clicked tab takes its selected sprite and shows its children. Every other
 			// tab is forced to the unselected sprite and hidden.
 			if (target.transform == __node)
 			{
 				// ! 自身的切換狀態。
 				if (__targetSprite.spriteName == __spriteNameArr[0])
 				{
-					__targetSprite.spriteName = __spriteNameArr[1];
+					__targetSprite.spriteName = __spriteNameArr[0];
 				}
 				else
 				{
