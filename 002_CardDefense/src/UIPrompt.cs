@@ -236,6 +236,7 @@ public class UIPrompt : ExampleBaseComponent
 			if(BGUISprite.atlas != null && BGUISprite.atlas.GetListOfSprites().Contains(spriteName))
 			{
 				BGUISprite.spriteName = spriteName;
+				BGUISprite.enabled = true;
 			}
 			else
 			{
