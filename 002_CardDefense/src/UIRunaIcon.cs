@@ -48,6 +48,8 @@ public class UIRunaIcon : ExampleBaseComponent
 		}
 		set
 		{
+			if (isLoaded)
+				setNum(value);
 			_number = value;
 		}
 	}
@@ -80,8 +82,8 @@ public class UIRunaIcon : ExampleBaseComponent
 		}
 		set
 		{
-			// The disabled look is not reapplied by Set(). A value assigned before loading is
-			// stored, but it is not drawn until it is assigned again.
+			// While the icon is not loaded, the value is only stored and RefreshNow is set. Set()
+			// applies the stored disabled look once RealRefresh finishes loading.
 			if (isLoaded)
 				setDisable(value);
 			else
@@ -278,9 +280,9 @@ public class UIRunaIcon : ExampleBaseComponent
 		if (SelectSprite == null)
 			return ;
 		SelectSprite.enabled = s;
-		// The object stays active only if the Select child is already active. Here the sprite's
-		// enabled flag is what carries the selection.
-		NGUITools.SetActiveSelf(SelectSprite.gameObject, ActiveComposition(Composition.Select));
+		// A selected mark always activates the object; otherwise it keeps its current active
+		// state. Here the sprite's enabled flag is what carries the selection.
+		NGUITools.SetActiveSelf(SelectSprite.gameObject, s || ActiveComposition(Composition.Select));
 	}
 
 
@@ -325,6 +327,8 @@ public class UIRunaIcon : ExampleBaseComponent
 	{
 		setSelect(_selected);
 		setNum(_number);
+		if (_disabled)
+			setDisable(true);
 	}
 
 	protected override void RealStart()
