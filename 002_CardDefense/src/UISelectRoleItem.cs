@@ -231,7 +231,10 @@ public class UISelectRoleItem : UIBaseComponent
 					// Existing grid children are reused by index, and new icons are only created
 					// past the current child count.
 					if (i < scrollListBox.Grid.transform.childCount)
+					{
 						icon = scrollListBox.Grid.transform.GetChild(i).GetComponent<UIIcon>();
+						icon.gameObject.SetActive(true);
+					}
 					else
 					{
 						icon = UIIcon.Create();
@@ -254,6 +257,10 @@ public class UISelectRoleItem : UIBaseComponent
 						icon.Reposition();
 					}
 				}
+
+				// Grid children past the current leader count are hidden.
+				for (int i = ParameterRelateArray.Length; i < scrollListBox.Grid.transform.childCount; i++)
+					scrollListBox.Grid.transform.GetChild(i).gameObject.SetActive(false);
 			}
 
 			scrollListBox.Reposition();
