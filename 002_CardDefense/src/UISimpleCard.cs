@@ -159,21 +159,25 @@ public class UISimpleCard : UIIcon
 		}
 	}
 
+	private UITexture _MaterialIcon;
+
 	public UITexture MaterialIcon
 	{
 		get
 		{
-			return this.gameObject.AddNewChild<UITexture>("MaterialIcon");
+			if (this._MaterialIcon == null)
+				this._MaterialIcon = this.gameObject.AddNewChild<UITexture>("MaterialIcon");
+			return this._MaterialIcon;
 		}
 	}
 
 	private void _EventChangeCharacterLockStatus()
 	{
-		// Copies the lock toggle state straight into the bound card record. The cast assumes
-		// Parameter is a CardTable.Item.
-		if (this.Parameter != null && this._Lock != null)
+		// Copies the lock toggle state straight into the bound card record, when Parameter is a
+		// CardTable.Item.
+		var data = this.Parameter as CardTable.Item;
+		if (data != null && this._Lock != null)
 		{
-			var data = (CardTable.Item)this.Parameter;
 			data.lockUp = this._Lock.Lockup;
 		}
 	}
@@ -462,8 +466,9 @@ public class UISimpleCard : UIIcon
 			if (!MaterialIcon.Display(icon))
 				MaterialIcon.Display(FileLoader.Load<Texture>(icon));
 
-			// The scale is multiplied by 2.5 each time this runs, so repeated repositions keep
-			// enlarging the icon.
+			// The scale is reset before being multiplied by 2.5, so repeated repositions keep
+			// the same icon size.
+			MaterialIcon.transform.localScale = Vector3.one;
 			MaterialIcon.transform.Zoom(2.5f);
 		}
 	}
