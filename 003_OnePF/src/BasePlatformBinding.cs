@@ -52,14 +52,15 @@ public abstract class BasePlatformBinding : MonoBehaviour
     public virtual bool InvokeVoidMethod(string methodName, params object[] parameters)
     {
         // 該当メソッドがない場合
-        if (null == this.GetType().GetMethod(methodName, InvokeBinding))
+        MethodInfo method = this.GetType().GetMethod(methodName, InvokeBinding);
+        if (null == method)
         {
             // A missing method gives false and a warning instead of an exception.
             return CommonUtil.ErrorLogBool("not implement this method = " + methodName);
         }
 
         // 戻り値がないメソッド呼び出し
-        InvokeReturnMethod(methodName, parameters);
+        method.Invoke(this, parameters);
         return true;
     }
 
