@@ -63,7 +63,9 @@ public class TextClipboardAndroidBinding : BaseAndroidBinding, ITextClipboard
 					// get our first pasted item
 					AndroidJavaObject item = clipData.Call<AndroidJavaObject>("getItemAt", 0);
 					// Only the first item is read; any further items in the clip are ignored.
-					resultString = item.Call<string>("getText");
+					AndroidJavaObject itemText = item.Call<AndroidJavaObject>("getText");
+					if (itemText != null)
+						resultString = itemText.Call<string>("toString");
 				}
 			}
 			

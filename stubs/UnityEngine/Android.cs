@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): the Android Java bridge. There is no Java VM here: the device's
 // activity runs a runnable at once and hands out one clipboard service, which keeps the clip set on it; a plain-text
-// clip is its own one item and gives its text. Other calls do nothing and return default values.
+// clip is its own one item, and its text is a char sequence that gives its string. Other calls do nothing and return
+// default values.
 using System;
 
 namespace UnityEngine
@@ -10,7 +11,7 @@ namespace UnityEngine
 	public class AndroidJavaObject : IDisposable
 	{
 		internal static readonly AndroidJavaObject activity = new AndroidJavaObject(), clipboard = new AndroidJavaObject();
-		// A clip's text; the clipboard's clip.
+		// A char sequence's string; a clip's text; the clipboard's clip.
 		internal object value;
 
 		public T Call<T>(string methodName, params object[] args)
@@ -20,8 +21,9 @@ namespace UnityEngine
 				case "getSystemService": return (T)(object)(Equals(args[0], "clipboard") ? clipboard : null);
 				case "getItemCount": return (T)(object)1;
 				case "getItemAt": return (T)(object)this;
+				case "getText": return (T)(object)new AndroidJavaObject { value = value };
 				case "getPrimaryClip":
-				case "getText": return (T)value;
+				case "toString": return (T)value;
 			}
 			return default(T);
 		}
