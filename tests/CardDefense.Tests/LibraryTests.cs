@@ -22,6 +22,9 @@ namespace CardDefense.Tests
 			Assert.Equal(new List<int> { 3, 4, 1, 2 }, GenericUtils.ShiftPrimary(new List<int> { 1, 2, 3, 4 }, 3));
 			Assert.Equal(new[] { 3, 4, 1, 2 }, new[] { 1, 2, 3, 4 }.ShiftPrimary(3));
 			Assert.Equal(new List<int> { 1, 2 }, GenericUtils.ShiftPrimary(new List<int> { 1, 2 }, 9));
+			Assert.Equal(new List<int> { 1, 2, 2 }, GenericUtils.ShiftPrimary(new List<int> { 2, 1, 2 }, 1));
+			Assert.Equal(new[] { 2, 1, 1 }, new[] { 1, 2, 1 }.ShiftPrimary(2));
+			Assert.Equal("http://ftpserver.com", StringUtils.CorrectedAbsoluteUri("ftpserver.com"));
 
 			Assert.Equal(typeof(OwnCardProto), ClassUtils.GetType("CardDefense.OwnCardProto"));
 			Assert.Equal(typeof(OwnCardProto), ClassUtils.GetType("carddefense.owncardproto"));
