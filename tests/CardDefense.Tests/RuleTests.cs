@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -34,10 +35,14 @@ namespace CardDefense.Tests
 		public void CsvCellsFillTheTableFieldsByTheirTypes()
 		{
 			var table = new ProbeTable();
+			// Read on a device whose culture writes a decimal comma: the table's dot decimals still hold.
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 			table.Read("id,ITEM1_ID,dropNumber,name,rate,speed,on,kind,kind_number\n" +
 				"1,7,3,\"Sword, \"\"big\"\"\",25%,1.5,1,Google,3\n" +
 				"2,x,0,bad,0,0,0,None,0\n" +
 				"3,,,,,,0,,\n");
+			CultureInfo.CurrentCulture = culture;
 
 			var row = table.GetData(1);
 			Assert.Equal(7, row.item1Id);
