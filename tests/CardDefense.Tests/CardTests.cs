@@ -113,7 +113,8 @@ namespace CardDefense.Tests
 		[Fact]
 		public void EquippedWeaponIsLinkedToTheCharacterOnLoad()
 		{
-			var character = NewPlayerWithCards(1)[0];
+			var characters = NewPlayerWithCards(2);
+			var character = characters[0];
 			BuyMaterial(DataTable<AlchemyTable, AlchemyTable.Item>.Instance.GetData(1));
 			var weapon = (OwnCardData)Game.Await<IPlayerResource>(done => Game.Service<AlchemyService>().PlayMaking(1, done));
 
@@ -121,9 +122,14 @@ namespace CardDefense.Tests
 			// A weapon the player doesn't hold is refused.
 			Assert.False(Game.Await<bool>(done => Game.Service<OwnCardService>().SaveCharacterEquip(character.Id, 424242, CharacterEquip.Weapon, done)));
 
-			var loaded = Reload().Single(c => c.Id == character.Id);
+			var cards = Reload();
+			var loaded = cards.Single(c => c.Id == character.Id);
 			Assert.Equal(weapon.Id, loaded.Equip1RefId);
 			Assert.Equal(weapon.Id, loaded.Equip(CharacterEquip.Weapon).Id);
+			// Put on the other character, the weapon leaves the first one's card item too.
+			Assert.True(cards.Single(c => c.Id == characters[1].Id).Equip(CharacterEquip.Weapon, loaded.Equip(CharacterEquip.Weapon)));
+			Assert.Equal(0, loaded.Equip1RefId);
+			Assert.Null(loaded.CardItem.GetEquip(CharacterEquip.Weapon));
 		}
 
 		[Fact]
