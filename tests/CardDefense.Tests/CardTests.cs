@@ -52,6 +52,8 @@ namespace CardDefense.Tests
 			Assert.Equal(exp, kept.Exp);
 			// The gold the screen charges: the main card's level times the materials times alchemy_material_per_cost.
 			Assert.Equal(gold - lv * 2 * VariableTable.AlchemyMaterialPerCost, Game.Items().Count(30300004));
+			// A rarity above 7 levels on the star7 column, as GetTargetExp reads it.
+			Assert.Equal(1, exps.GetGainingLevels(new CardTable.Item { lv = 1, rarity = 8 }, exps.GetTargetExp(1, 8)));
 		}
 
 		[Fact]
