@@ -151,5 +151,15 @@ namespace CardDefense.Tests
 			Assert.Equal(card.CardId, kept.CardId);
 			Assert.False(kept.Locked);
 		}
+
+		[Fact]
+		public void ListItemGivesBackAMonsterRecordAsACardRecord()
+		{
+			var monster = new MonsterTable.Item();
+			var item = new UnityEngine.GameObject("Item").AddComponent<UIItem>();
+			item.ItemValue = monster;
+			Assert.Same(monster, item.GetItemValue<CardTable.Item>());
+			Assert.Null(item.GetItemValue<ItemTable.Item>());
+		}
 	}
 }
