@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using CardDefense;
 using Xunit;
 
@@ -110,6 +111,18 @@ namespace CardDefense.Tests
 					Assert.Equal(5, back.OwnCardId);
 				}
 			}
+		}
+
+		[Fact]
+		public void ListSortPutsHigherFilterLevelsFirstAndValuesAscendingWithinALevel()
+		{
+			var sort = new UnityEngine.GameObject("Sort").AddComponent<ExampleSort>();
+			sort.onFetchElementValue = t => int.Parse(t.name);
+			sort.SetFilterLevel(1, t => t.name != "1");
+			sort.SetFilterLevel(2, t => t.name == "7");
+			var list = new[] { "5", "1", "7", "3" }.Select(n => new UnityEngine.GameObject(n).transform).ToList();
+			list.Sort(sort.onComparison);
+			Assert.Equal(new[] { "7", "3", "5", "1" }, list.Select(t => t.name));
 		}
 	}
 }
