@@ -28,7 +28,6 @@ namespace AlbeRex
 	using System.Collections.Generic;
 	using System.Reflection;
 
-	using LinqTools;
 
 	using AlbeRex.Extensions;
 
@@ -153,7 +152,7 @@ namespace AlbeRex
 		public static IEnumerable<Type> GetInheritedTypes(Type t)
 		{
 			if (t != null) {
-				return (t.BaseType == null || t.BaseType == typeof(object)) ? t.GetInterfaces() : LinqTools.Enumerable.Repeat(t.BaseType, 1).Concat(t.GetInterfaces()).Concat(t.BaseType.GetBaseClassesAndInterfaces()).Distinct();
+				return (t.BaseType == null || t.BaseType == typeof(object)) ? t.GetInterfaces() : Enumerable.Repeat(t.BaseType, 1).Concat(t.GetInterfaces()).Concat(t.BaseType.GetBaseClassesAndInterfaces()).Distinct();
 			}
 			return null;
 		}
@@ -221,7 +220,6 @@ namespace AlbeRex
 	using System.Collections;
 	using System.Collections.Generic;
 
-	using LinqTools;
 
 	using ProtoBuf;
 	using ProtoBuf.Meta;

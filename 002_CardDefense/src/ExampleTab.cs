@@ -3,7 +3,7 @@ using Renmeto.UnityEngine.NGUI.Extensions;
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using LinqTools;
+using System.Linq;
 using AlbeRex;
 using Renmeto.UnityEngine.Extensions;
 

@@ -5,7 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using AlbeRex;
-using LinqTools;
+using System.Linq;
 using System.Runtime.InteropServices;
 
 /// <summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using CardDefense;
 using Renmeto.UnityEngine;
 using UnityEngine;
-using LinqTools;
+using System.Linq;
 
 /// <summary>
 /// Full-screen panel that reveals drawn cards one by one. The player rubs a cover to break it open,

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Renmeto.UnityEngine.Extensions;
 using AlbeRex;
-using LinqTools;
+using System.Linq;
 using CardDefense;
 
 [Renmeto.UnityEngine.Prefab("Game/Formation/Formation")]

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using LinqTools;
+using System.Linq;
 using Renmeto.UnityEngine;
 using UnityEngine;
 using CardDefense;

@@ -4,7 +4,7 @@ using UnityEngine;
 using Renmeto.UnityEngine;
 using AlbeRex;
 using AlbeRex.Extensions;
-using LinqTools;
+using System.Linq;
 using CardDefense;
 
 /// <summary>

@@ -6,7 +6,7 @@ using System.ComponentModel;
 using CardDefense;
 using Renmeto.UnityEngine;
 using Renmeto.UnityEngine.Extensions;
-using LinqTools;
+using System.Linq;
 
 /// <summary>
 /// Base for a view whose parts are child transforms named after the members of the enum TKey; a

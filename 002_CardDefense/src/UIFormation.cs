@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using CardDefense;
 using static CardDefense.CardTable;
-using LinqTools;
+using System.Linq;
 using Renmeto.UnityEngine.NGUI.Extensions;
 using UnityEngine;
 

@@ -1,7 +1,7 @@
 namespace CardDefense
 {
     using System.Collections.Generic;
-    using LinqTools;
+    using System.Linq;
     using Renmeto;
     using Renmeto.UnityEngine;
     using Renmeto.UnityEngine.Extensions;

@@ -1,6 +1,6 @@
 using System;
 using AlbeRex;
-using LinqTools;
+using System.Linq;
 using ResourceLib;
 using UnityEngine;
 using Random = UnityEngine.Random;

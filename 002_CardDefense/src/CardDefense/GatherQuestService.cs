@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using LinqTools;
+using System.Linq;
 
 namespace CardDefense
 {

@@ -4,7 +4,7 @@ using ProtoBuf;
 using UnityEngine;
 using UnityEngine.Assertions;
 using Renmeto;
-using LinqTools;
+using System.Linq;
 
 namespace CardDefense
 {

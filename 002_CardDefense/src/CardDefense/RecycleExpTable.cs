@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Reflection;
 using System.Globalization;
-using LinqTools;
+using System.Linq;
 
 namespace CardDefense
 {

@@ -4,7 +4,7 @@ using AlbeRex;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using LinqTools;
+using System.Linq;
 using Renmeto.UnityEngine.Extensions;
 using Renmeto.UnityEngine.NGUI;
 using Renmeto.UnityEngine.NGUI.Extensions;

@@ -3,7 +3,7 @@ namespace CardDefense
     using System;
     using System.Collections.Generic;
     using System.Reflection;
-    using LinqTools;
+    using System.Linq;
     using UnityEngine;
 
     /// <summary>

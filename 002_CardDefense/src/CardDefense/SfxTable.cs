@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Reflection;
-using LinqTools;
+using System.Linq;
 
 namespace CardDefense
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ProtoBuf;
 using UnityEngine.Assertions;
-using LinqTools;
 using AlbeRex;
 using System.Linq;
 

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Welbetia;
 using AlbeRex;
-using LinqTools;
+using System.Linq;
 using Renmeto;
 using Renmeto.UnityEngine;
 using Renmeto.UnityEngine.NGUI;

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Linq.Expressions;
-using LinqTools;
+using System.Linq;
 using AlbeRex;
 
 namespace CardDefense

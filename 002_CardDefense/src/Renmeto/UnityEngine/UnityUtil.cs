@@ -6,7 +6,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 
 using AlbeRex;
-using LinqTools;
+using System.Linq;
 
 using Renmeto.UnityEngine.Extensions;
 
