@@ -47,10 +47,10 @@ namespace GameServer
 		{
 			for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
 			{
-				string candidate = Path.Combine(dir.FullName, "002_CardDefense", "Resources");
+				string candidate = Path.Combine(dir.FullName, "Resources");
 				if (Directory.Exists(candidate)) return candidate;
 			}
-			return Path.Combine(Directory.GetCurrentDirectory(), "002_CardDefense", "Resources");
+			return Path.Combine(Directory.GetCurrentDirectory(), "Resources");
 		}
 
 		public void Start()

@@ -21,7 +21,7 @@ namespace OnePF
     {
         public bool checkInventory;
         public string[] availableStoreNames;
-        // Typed Enum: OptionsVerifyMode and SearchStrategy are declared in the game's 003_OnePF
+        // Typed Enum: OptionsVerifyMode and SearchStrategy are declared in the game's src/OnePF
         // sources, which the stand-ins do not reference.
         public Enum verifyMode;
         public Enum storeSearchStrategy;

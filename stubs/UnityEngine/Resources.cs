@@ -55,7 +55,7 @@ namespace UnityEngine
 			{
 				for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
 				{
-					string candidate = Path.Combine(d.FullName, "002_CardDefense", "Resources");
+					string candidate = Path.Combine(d.FullName, "Resources");
 					if (Directory.Exists(candidate))
 						return candidate;
 				}

@@ -9,7 +9,7 @@ namespace UnityEngine
 	{
 		static bool s_QuitRequested;
 
-		/// <summary>Folder that Resources.Load reads; when null, the first `002_CardDefense/Resources` found
+		/// <summary>Folder that Resources.Load reads; when null, the first `Resources` folder found
 		/// searching upward from AppContext.BaseDirectory (then from the working directory) is used.</summary>
 		public static string ResourcesFolder { get; set; }
 
