@@ -84,46 +84,46 @@ public sealed partial class ProtoBufSerializer: ProtoBuf.Meta.TypeModel
     /// so renumbering or reordering the C# enum does not change what goes on the wire. Changing a
     /// number here breaks data already exchanged with peers that still use the old one.
     /// </summary>
-    private static void Write(CardDefense.PetProto.PetColor a, ProtoBuf.ProtoWriter b)
+    private static void Write(CardDefense.PetProto.PetColor obj, ProtoBuf.ProtoWriter writer)
     {
         // The header goes out before the value check, so an unmapped colour throws after the
         // header has already been written to the stream.
-        ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, b);
+        ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
         // Colours map to 1 through 5. For example, BLUE is sent as the single varint byte 3. No
         // colour is sent as 0.
-        if ((a == CardDefense.PetProto.PetColor.WHITE))
+        if ((obj == CardDefense.PetProto.PetColor.WHITE))
         {
-            ProtoBuf.ProtoWriter.WriteInt32(1, b);
+            ProtoBuf.ProtoWriter.WriteInt32(1, writer);
         }
         else
         {
-            if ((a == CardDefense.PetProto.PetColor.GREEN))
+            if ((obj == CardDefense.PetProto.PetColor.GREEN))
             {
-                ProtoBuf.ProtoWriter.WriteInt32(2, b);
+                ProtoBuf.ProtoWriter.WriteInt32(2, writer);
             }
             else
             {
-                if ((a == CardDefense.PetProto.PetColor.BLUE))
+                if ((obj == CardDefense.PetProto.PetColor.BLUE))
                 {
-                    ProtoBuf.ProtoWriter.WriteInt32(3, b);
+                    ProtoBuf.ProtoWriter.WriteInt32(3, writer);
                 }
                 else
                 {
-                    if ((a == CardDefense.PetProto.PetColor.PURPLE))
+                    if ((obj == CardDefense.PetProto.PetColor.PURPLE))
                     {
-                        ProtoBuf.ProtoWriter.WriteInt32(4, b);
+                        ProtoBuf.ProtoWriter.WriteInt32(4, writer);
                     }
                     else
                     {
-                        if ((a == CardDefense.PetProto.PetColor.YELLOW))
+                        if ((obj == CardDefense.PetProto.PetColor.YELLOW))
                         {
-                            ProtoBuf.ProtoWriter.WriteInt32(5, b);
+                            ProtoBuf.ProtoWriter.WriteInt32(5, writer);
                         }
                         else
                         {
                             // Any value outside the five named colours, such as a number cast into
                             // the enum, is rejected instead of being written.
-                            ProtoBuf.ProtoWriter.ThrowEnumException(b, a);
+                            ProtoBuf.ProtoWriter.ThrowEnumException(writer, obj);
                         }
                     }
                 }
@@ -135,14 +135,14 @@ public sealed partial class ProtoBufSerializer: ProtoBuf.Meta.TypeModel
     /// Reads only the varint value. The field header that Write emits must already have been
     /// consumed by the caller. The inverse of the mapping above: 3 comes back as BLUE.
     /// </summary>
-    private static CardDefense.PetProto.PetColor Read(CardDefense.PetProto.PetColor a, ProtoBuf.ProtoReader b)
+    private static CardDefense.PetProto.PetColor Read(CardDefense.PetProto.PetColor obj, ProtoBuf.ProtoReader reader)
     {
         // The starting value is only the C# default. It is returned only if ThrowEnumException
         // below returns without throwing.
         CardDefense.PetProto.PetColor result = default(CardDefense.PetProto.PetColor);
         // A 0 on the wire is not a colour and falls through to the exception, even though 0 is the
         // C# default for an enum.
-        int num = b.ReadInt32();
+        int num = reader.ReadInt32();
         if ((num == 1))
         {
             result = CardDefense.PetProto.PetColor.WHITE;
@@ -176,7 +176,7 @@ public sealed partial class ProtoBufSerializer: ProtoBuf.Meta.TypeModel
                             // Unknown numbers, for example from a peer with more colours, are
                             // reported through the reader rather than passed through as raw
                             // integers.
-                            b.ThrowEnumException(typeof(CardDefense.PetProto.PetColor), num);
+                            reader.ThrowEnumException(typeof(CardDefense.PetProto.PetColor), num);
                         }
                     }
                 }
@@ -188,44 +188,44 @@ public sealed partial class ProtoBufSerializer: ProtoBuf.Meta.TypeModel
     /// <summary>
     /// Writes a PetType as field 1 varint. Unlike PetColor, this enum's wire numbering starts at 0.
     /// </summary>
-    private static void Write(CardDefense.PetProto.PetType a, ProtoBuf.ProtoWriter b)
+    private static void Write(CardDefense.PetProto.PetType obj, ProtoBuf.ProtoWriter writer)
     {
-        ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, b);
+        ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
         // REMAKE_TYPE_10 is sent as 0 despite its name. The wire value comes only from this
         // branch, not from the member's name or its C# value.
-        if ((a == CardDefense.PetProto.PetType.REMAKE_TYPE_10))
+        if ((obj == CardDefense.PetProto.PetType.REMAKE_TYPE_10))
         {
-            ProtoBuf.ProtoWriter.WriteInt32(0, b);
+            ProtoBuf.ProtoWriter.WriteInt32(0, writer);
         }
         else
         {
-            if ((a == CardDefense.PetProto.PetType.ATTACK_CARD))
+            if ((obj == CardDefense.PetProto.PetType.ATTACK_CARD))
             {
-                ProtoBuf.ProtoWriter.WriteInt32(1, b);
+                ProtoBuf.ProtoWriter.WriteInt32(1, writer);
             }
             else
             {
-                if ((a == CardDefense.PetProto.PetType.LIFE_CARD))
+                if ((obj == CardDefense.PetProto.PetType.LIFE_CARD))
                 {
-                    ProtoBuf.ProtoWriter.WriteInt32(2, b);
+                    ProtoBuf.ProtoWriter.WriteInt32(2, writer);
                 }
                 else
                 {
-                    if ((a == CardDefense.PetProto.PetType.COST_CARD))
+                    if ((obj == CardDefense.PetProto.PetType.COST_CARD))
                     {
-                        ProtoBuf.ProtoWriter.WriteInt32(3, b);
+                        ProtoBuf.ProtoWriter.WriteInt32(3, writer);
                     }
                     else
                     {
-                        if ((a == CardDefense.PetProto.PetType.KEY_CARD))
+                        if ((obj == CardDefense.PetProto.PetType.KEY_CARD))
                         {
-                            ProtoBuf.ProtoWriter.WriteInt32(4, b);
+                            ProtoBuf.ProtoWriter.WriteInt32(4, writer);
                         }
                         else
                         {
                             // Values outside the five listed members are rejected before any value
                             // byte is written. The field header has already gone out.
-                            ProtoBuf.ProtoWriter.ThrowEnumException(b, a);
+                            ProtoBuf.ProtoWriter.ThrowEnumException(writer, obj);
                         }
                     }
                 }
@@ -237,10 +237,10 @@ public sealed partial class ProtoBufSerializer: ProtoBuf.Meta.TypeModel
     /// Reads a PetType from the value of field 1. It must decode every number the matching Write
     /// can produce, 0 through 4.
     /// </summary>
-    private static CardDefense.PetProto.PetType Read(CardDefense.PetProto.PetType a, ProtoBuf.ProtoReader b)
+    private static CardDefense.PetProto.PetType Read(CardDefense.PetProto.PetType obj, ProtoBuf.ProtoReader reader)
     {
         CardDefense.PetProto.PetType result = default(CardDefense.PetProto.PetType);
-        int num = b.ReadInt32();
+        int num = reader.ReadInt32();
         // A 0 on the wire is valid here and decodes to REMAKE_TYPE_10.
         if ((num == 0))
         {
@@ -273,7 +273,7 @@ public sealed partial class ProtoBufSerializer: ProtoBuf.Meta.TypeModel
                         else
                         {
                             // Numbers above 4 or below 0 are reported as enum errors.
-                            b.ThrowEnumException(typeof(CardDefense.PetProto.PetType), num);
+                            reader.ThrowEnumException(typeof(CardDefense.PetProto.PetType), num);
                         }
                     }
                 }
@@ -285,36 +285,36 @@ public sealed partial class ProtoBufSerializer: ProtoBuf.Meta.TypeModel
     /// <summary>
     /// Writes the login provider as field 1 varint, with numbers 0 through 3 fixed per member.
     /// </summary>
-    private static void Write(CardDefense.OpenIdType a, ProtoBuf.ProtoWriter b)
+    private static void Write(CardDefense.OpenIdType obj, ProtoBuf.ProtoWriter writer)
     {
-        ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, b);
+        ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
         // FACEBOOK is 0, which is the protobuf default for a varint field. The header is still
         // written explicitly here, so the value is sent even though it equals 0.
-        if ((a == CardDefense.OpenIdType.FACEBOOK))
+        if ((obj == CardDefense.OpenIdType.FACEBOOK))
         {
-            ProtoBuf.ProtoWriter.WriteInt32(0, b);
+            ProtoBuf.ProtoWriter.WriteInt32(0, writer);
         }
         else
         {
-            if ((a == CardDefense.OpenIdType.TWITTER))
+            if ((obj == CardDefense.OpenIdType.TWITTER))
             {
-                ProtoBuf.ProtoWriter.WriteInt32(1, b);
+                ProtoBuf.ProtoWriter.WriteInt32(1, writer);
             }
             else
             {
-                if ((a == CardDefense.OpenIdType.YAHOO))
+                if ((obj == CardDefense.OpenIdType.YAHOO))
                 {
-                    ProtoBuf.ProtoWriter.WriteInt32(2, b);
+                    ProtoBuf.ProtoWriter.WriteInt32(2, writer);
                 }
                 else
                 {
-                    if ((a == CardDefense.OpenIdType.GOOGLE))
+                    if ((obj == CardDefense.OpenIdType.GOOGLE))
                     {
-                        ProtoBuf.ProtoWriter.WriteInt32(3, b);
+                        ProtoBuf.ProtoWriter.WriteInt32(3, writer);
                     }
                     else
                     {
-                        ProtoBuf.ProtoWriter.ThrowEnumException(b, a);
+                        ProtoBuf.ProtoWriter.ThrowEnumException(writer, obj);
                     }
                 }
             }
@@ -324,10 +324,10 @@ public sealed partial class ProtoBufSerializer: ProtoBuf.Meta.TypeModel
     /// <summary>
     /// Reads the login provider. It accepts exactly 0 through 3, matching the Write above.
     /// </summary>
-    private static CardDefense.OpenIdType Read(CardDefense.OpenIdType a, ProtoBuf.ProtoReader b)
+    private static CardDefense.OpenIdType Read(CardDefense.OpenIdType obj, ProtoBuf.ProtoReader reader)
     {
         CardDefense.OpenIdType result = default(CardDefense.OpenIdType);
-        int num = b.ReadInt32();
+        int num = reader.ReadInt32();
         if ((num == 0))
         {
             result = CardDefense.OpenIdType.FACEBOOK;
@@ -353,7 +353,7 @@ public sealed partial class ProtoBufSerializer: ProtoBuf.Meta.TypeModel
                     else
                     {
                         // Any other number is reported as an enum error for OpenIdType.
-                        b.ThrowEnumException(typeof(CardDefense.OpenIdType), num);
+                        reader.ThrowEnumException(typeof(CardDefense.OpenIdType), num);
                     }
                 }
             }
