@@ -22,8 +22,7 @@ while (reader.ReadFieldHeader() > 0) {
         // one, and the property is only assigned when the read returns non-null.
         global::CardDefense.SocialFriendDataProto value = Read(_FriendData, reader);
         pb::ProtoReader.EndSubItem(tok2, reader);
-        global::CardDefense.SocialFriendDataProto vv_FriendData = value;
-        if (vv_FriendData != null) obj.FriendData = value;
+        if (value != null) obj.FriendData = value;
         break;
     }
     case 2: {
@@ -95,8 +94,7 @@ while (reader.ReadFieldHeader() > 0) {
         var tok2 = pb::ProtoReader.StartSubItem(reader);
         global::CardDefense.SocialFriendDataProto value = Read(_FriendData, reader);
         pb::ProtoReader.EndSubItem(tok2, reader);
-        global::CardDefense.SocialFriendDataProto vv_FriendData = value;
-        if (vv_FriendData != null) obj.FriendData = value;
+        if (value != null) obj.FriendData = value;
         break;
     }
     case 2: {
@@ -150,8 +148,7 @@ while (reader.ReadFieldHeader() > 0) {
         var tok2 = pb::ProtoReader.StartSubItem(reader);
         global::CardDefense.SocialFriendDataProto value = Read(_FriendData, reader);
         pb::ProtoReader.EndSubItem(tok2, reader);
-        global::CardDefense.SocialFriendDataProto vv_FriendData = value;
-        if (vv_FriendData != null) obj.FriendData = value;
+        if (value != null) obj.FriendData = value;
         break;
     }
     case 2: {
