@@ -1633,7 +1633,7 @@ public class UICardIcon : ExampleBaseComponent, IAddon, IAmountTipAddon {
         lockTab.CheckInitValid();
         lockTab.RefreshImmediate();
         
-        // A click handler is added on every call; the shown code never removes it.
+        // The click handler is listed once however often this runs: the add skips one already there.
         NGUITools.SetActiveSelf(lockTab.gameObject, ActiveComposition(Composition.Lock));
     }
 

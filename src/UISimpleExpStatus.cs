@@ -347,7 +347,7 @@ public class UISimpleExpStatus : UIBaseComponent
             }
 
             _CurrentExpPercent = __lastValue;
-            // This is the total accumulated experience, not an amount within the current level.
+            // This is the experience within the current level plus the gained amount.
             // Each level-up subtracts that level's target from it.
             _CurrentExp = cardData.exp + IncreaseTotalExp;
 
