@@ -220,14 +220,7 @@ public class UIManufactureStatus : ExampleBaseComponent
 			if (target.transform == __node)
 			{
 				// ! 自身的切換狀態。
-				if (__targetSprite.spriteName == __spriteNameArr[0])
-				{
-					__targetSprite.spriteName = __spriteNameArr[0];
-				}
-				else
-				{
-					__targetSprite.spriteName = __spriteNameArr[0];
-				}
+				__targetSprite.spriteName = __spriteNameArr[0];
 				
 				// ! 暫時開啟所屬的對應節點內容的顯示狀態。
 				__node.gameObject.ForEachChild((__child) => {__child.Show();});
