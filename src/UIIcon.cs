@@ -179,9 +179,6 @@ public class UIIcon : UIBaseComponent, IAddon, IAmountTipAddon
 			string name = Composition.Prompt.ToString();
 			if (UsePromptComponent)
 			{
-				Transform existing = base.transform.Find(name);
-				if (existing != null)
-					return NGUITools.AddMissingComponent<SimpleTab>(existing.gameObject);
 				return base.transform.AddNewChild<SimpleTab>(name, addCollider: true);
 			}
 			else 

@@ -159,15 +159,11 @@ public class UISimpleCard : UIIcon
 		}
 	}
 
-	private UITexture _MaterialIcon;
-
 	public UITexture MaterialIcon
 	{
 		get
 		{
-			if (this._MaterialIcon == null)
-				this._MaterialIcon = this.gameObject.AddNewChild<UITexture>("MaterialIcon");
-			return this._MaterialIcon;
+			return this.gameObject.AddNewChild<UITexture>("MaterialIcon");
 		}
 	}
 
@@ -466,9 +462,8 @@ public class UISimpleCard : UIIcon
 			if (!MaterialIcon.Display(icon))
 				MaterialIcon.Display(FileLoader.Load<Texture>(icon));
 
-			// The scale is reset before being multiplied by 2.5, so repeated repositions keep
+			// Zoom sets the scale to 2.5 rather than multiplying it, so repeated repositions keep
 			// the same icon size.
-			MaterialIcon.transform.localScale = Vector3.one;
 			MaterialIcon.transform.Zoom(2.5f);
 		}
 	}
