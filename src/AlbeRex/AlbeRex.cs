@@ -459,10 +459,47 @@ namespace AlbeRex
 
 	using ProtoBuf.Meta;
 
+	using System.Reflection;
+	using System.Runtime.Serialization;
 	using System.Runtime.Serialization.Formatters.Binary;
 
 	public static class StreamUtils
 	{
+		/// <summary>
+		/// Lets the formatter build only the loaded type and the types its fields hold, so a file
+		/// cannot make it create any other type.
+		/// </summary>
+		class LoadedTypeBinder : SerializationBinder
+		{
+			readonly HashSet<Type> allowed = new HashSet<Type>();
+
+			public LoadedTypeBinder(Type type)
+			{
+				Allow(type);
+			}
+
+			void Allow(Type type)
+			{
+				if (type == null || !allowed.Add(type)) return;
+				Allow(type.GetElementType());
+				foreach (Type arg in type.GetGenericArguments()) Allow(arg);
+				for (Type t = type; t != null; t = t.BaseType) {
+					foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+						if (!field.IsNotSerialized) Allow(field.FieldType);
+					}
+				}
+			}
+
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type type = Type.GetType(typeName + ", " + assemblyName);
+				if (type == null || !allowed.Contains(type)) {
+					throw new SerializationException("Unexpected type in file: " + typeName);
+				}
+				return type;
+			}
+		}
+
 		public static List<FileInfo> FindFileInfos(string targetDir, string findFileName)
 		{
 			if (!string.IsNullOrEmpty(targetDir) && !string.IsNullOrEmpty(findFileName)) {
@@ -569,6 +606,7 @@ namespace AlbeRex
 					if (fs != null) {
 						if (fs.Length > 0) {
 							BinaryFormatter sizer = new BinaryFormatter();
+							sizer.Binder = new LoadedTypeBinder(typeof(TObjct));
 							data = (TObjct)sizer.Deserialize(fs);
 						}
 						fs.Close();

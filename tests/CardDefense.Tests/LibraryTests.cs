@@ -41,6 +41,11 @@ namespace CardDefense.Tests
 			List<string> back;
 			Assert.True(StreamUtils.DeserializeOfLoad(file, out back, null));
 			Assert.Equal(new List<string> { "a", "b" }, back);
+			// A file holding another type is refused before the formatter builds it.
+			Assert.True(StreamUtils.SerializeOfSave(file, new Dictionary<string, int> { { "a", 1 } }, null));
+			Exception refused = null;
+			Assert.False(StreamUtils.DeserializeOfLoad(file, out back, e => refused = e));
+			Assert.IsType<System.Runtime.Serialization.SerializationException>(refused);
 			File.Delete(file);
 		}
 
