@@ -211,6 +211,9 @@ public class PanelTrain : BaseGamePanel<PanelTrain>, IGamePanel
     private void RequestDropIcons(int dropId)
     {
         DropTable.Item drop = DataTable<DropTable, DropTable.Item>.Instance.GetData(dropId);
+        // An unset (0) or unknown drop id has no row, so there is nothing to preload.
+        if (drop == null)
+            return;
         // Five drop slots; an id of 0 marks an empty slot.
         int[] dropItemIds = new int[] { drop.item1Id, drop.item2Id, drop.item3Id, drop.item4Id, drop.item5Id };
         foreach (int dropItemId in dropItemIds)

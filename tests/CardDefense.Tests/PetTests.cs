@@ -98,6 +98,11 @@ namespace CardDefense.Tests
 			var items = Game.Items();
 			Assert.Equal(seedShop.stackPerPackage, items.Count(seedShop.CommodityId));
 			Assert.Equal(cash - seedShop.costAmount, items.Count(seedShop.costId));
+
+			// The farm screen's request preloads each held seed's drop icons; this seed's drop2 is 0, no drop.
+			var train = new GameObject("PanelTrain").AddComponent<PanelTrain>();
+			var request = (System.Collections.IEnumerator)typeof(PanelTrain).GetMethod("OnRequest", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(train, null);
+			request.MoveNext();
 		}
 
 		[Fact]
