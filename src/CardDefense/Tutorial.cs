@@ -72,6 +72,11 @@ namespace CardDefense
       Logger.RemoveCameraEventHandler(gameObject);
     }
 
+    void OnDestroy()
+    {
+      Fight.start -= OnFightStart;
+    }
+
     void Update()
     {
       if (startTime > 0f)
@@ -717,12 +722,12 @@ namespace CardDefense
     void WaitForFight(TutorialTable.Item pItem)
     {
       int p = int.Parse(pItem.p1);
+      this.delay = p;
       // If no fight is running yet, the delay starts counting when Fight.start fires. The handler
       // removes itself, so a later fight start leaves the timer alone.
       if (Fight.IsNull() || Fight.Instance.startTime <= 0f)
       {
         Fight.start += OnFightStart;
-        this.delay = p;
         return;
       }
       OnFightStart();
