@@ -2528,8 +2528,9 @@ namespace CardDefense
             case EffectType.DHP: // 比例值加血
             case EffectType.DDxAtt:
             case EffectType.DHxAtt:
-                int att = pSkill.owner.attackPower;
-                if (pSkill.owner.chrType == ChrType.Friend) {
+                // A skill without an owner adds no attack, only its effect value.
+                int att = pSkill.owner != null ? pSkill.owner.attackPower : 0;
+                if (pSkill.owner != null && pSkill.owner.chrType == ChrType.Friend) {
                     att = (int)(att * mFight.teamAttackScale);
                 }
                 if (pSkill.data.intervalRun) {
