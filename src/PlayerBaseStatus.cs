@@ -412,22 +412,21 @@ public class PlayerBaseStatus : BaseGamePanel<PlayerBaseStatus>
     }
 
     /// <summary>
-    /// This derives the remaining countdown from the server's last AP time. With a 30 s cycle, a
-    /// recover of 1 and 75 s elapsed: 2 full cycles use 60 s, 15 s are left over, and the countdown
-    /// is 30 - 15 = 15.
+    /// This derives the remaining countdown from the server's last AP time. With a 30 s cycle and
+    /// 75 s elapsed: 2 full cycles use 60 s, 15 s are left over, and the countdown is 30 - 15 = 15.
+    /// The AP a cycle recovers does not change its length.
     /// </summary>
     private void RefreshLastCDSec()
     {
         if (playerData != null)
         {
-            int recover = GetRecoverPerVolume();
             TimeSpan ts = TimeSpan.Zero;
             if (playerData.LastActionPointDateTime != null)
                 ts = DateTime.Now - playerData.LastActionPointDateTime.Value;
 
             double diffApVolume = (double) ts.TotalSeconds/CDPerRecoverOfSeconds;
-            int recoverSec = (int) Math.Floor(diffApVolume)*recover;
-            int lastCDSec = (int) ts.TotalSeconds - recoverSec*CDPerRecoverOfSeconds;
+            int recoverSec = (int) Math.Floor(diffApVolume)*CDPerRecoverOfSeconds;
+            int lastCDSec = (int) ts.TotalSeconds - recoverSec;
             LastAPCDSec = CDPerRecoverOfSeconds - lastCDSec;
         }
     }
