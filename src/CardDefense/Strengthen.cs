@@ -1166,9 +1166,9 @@ namespace CardDefense
                         }
                         _InConfiguredForMaterialDeckList.Remove(oldDeck);
                     }
-                    // The currently staged deck card is registered as a material; with no staged
-                    // card, as in quick strengthen, the caller must add the entry itself.
-                    if (_SelectDeckForConfigure != null && !_InConfiguredForMaterialDeckList.Contains(_SelectDeckForConfigure))
+                    // A deck card staged for this slot is registered as a material. A card only
+                    // pressed is not, so quick strengthen adds its own entries.
+                    if (_PlayMaterialConfigure && _SelectDeckForConfigure != null && !_InConfiguredForMaterialDeckList.Contains(_SelectDeckForConfigure))
                     {
                         _InConfiguredForMaterialDeckList.Add(_SelectDeckForConfigure);
                     }
